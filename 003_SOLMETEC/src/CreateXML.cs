@@ -81,7 +81,7 @@ namespace SysLicensGeneration
                                   "<VERSION>" + m_strProductVer + "</VERSION>" +
                                   "<BUSINESSLICENSE>" + "NO" + "</BUSINESSLICENSE>" +
                                   "<UNLIMITEDPERIOD>" + "NO" + "</UNLIMITEDPERIOD>" +
-                                  "<PAINDINGDAY>" + "</PAINDINGDAY>" +
+                                  "<PAINDINGDAY>" + p_DemoLimit + "</PAINDINGDAY>" +
                                   "<CHECKDATE>" + "</CHECKDATE>" + "</DATA>";
 
                 m_strDestpath = p_strDestinationPath;

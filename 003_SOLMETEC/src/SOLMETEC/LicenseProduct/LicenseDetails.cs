@@ -353,7 +353,7 @@ namespace SysLicensGeneration
         {
             string strXMLUpdatedPath = null;
             string strDecryptedPath = null;
-            string ExecutingAssemblyDirectory = Path.GetDirectoryName(p_strSourcesLicenseFilePath);
+            string ExecutingAssemblyDirectory = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
             string strTempFolder = ExecutingAssemblyDirectory + @"\DecryptTemp";
             try
             {
