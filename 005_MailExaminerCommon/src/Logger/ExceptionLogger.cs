@@ -37,6 +37,15 @@ namespace Logger
         }
 
         /// <summary>
+        /// To write a message and its exception in log file.
+        /// </summary>
+        public void LogError(string p_strClassName, string p_strMethodName, string p_strMessage, Exception p_objException)
+        {
+            m_objLogFile.Error(p_strClassName + " -> " + p_strMethodName + "() : " + p_strMessage + " : " + p_objException.Message);
+            m_objLogFile.Error("Stack Trace :: " + p_objException.StackTrace);
+        }
+
+        /// <summary>
         /// To write information in log file.
         /// </summary>
         public void LogInformation(string p_strMessage)

@@ -167,7 +167,7 @@ namespace TORTEZA.MessagingHelper
                         bool msgtoemlableornot = false;
 
 
-                        foreach (var item in ((TORTEZA.SysMessagingItems.GenericMessageItem)p_emailItem).Attachments)
+                        foreach (TORTEZA.SysMessagingItems.Attachment item in ((TORTEZA.SysMessagingItems.GenericMessageItem)p_emailItem).Attachments)
                         {
                             if (item != null)
                             {
