@@ -94,6 +94,7 @@ namespace TORTEZA.SysReader2Helper
                     if (p_oChkItemType.bCkhMail) p_scanObj.m_bMail = true;
                     if (p_oChkItemType.bCkhCalendar) p_scanObj.m_bCalendar = true;
                     if (p_oChkItemType.bCkhContact) p_scanObj.m_bContact = true;
+                    if (p_oChkItemType.bCkhTask) p_scanObj.m_bTask = true;
                     if (p_oChkItemType.bCkhJournal) p_scanObj.m_bJournal = true;
                     if (p_oChkItemType.bCkhNote) p_scanObj.m_bNote = true;
                     if (p_oChkItemType.bCkhDistList) p_scanObj.m_bDistList = true;
@@ -120,6 +121,7 @@ namespace TORTEZA.SysReader2Helper
 
                 switch (p_objMailItemType)
                 {
+                    case MailItemType.EML:
                     case MailItemType.Note:
 
                         Mail l_oMailInfo = (Mail)p_obj;
@@ -460,7 +462,7 @@ namespace TORTEZA.SysReader2Helper
                 if (objApp.ClipStart != DateTime.Parse("1/1/4500 12:00:00 AM") && objApp.ClipStart != DateTime.MinValue)
                     objRec.RecurrenceStartDate = objApp.ClipStart;
 
-                if (objApp.ClipEnd != DateTime.Parse("1/1/4500 12:00:00 AM") && objApp.ClipStart != DateTime.MinValue)
+                if (objApp.ClipEnd != DateTime.Parse("1/1/4500 12:00:00 AM") && objApp.ClipEnd != DateTime.MinValue)
                     objRec.RecurrenceEndDate = objApp.ClipEnd;
 
                 if (!string.IsNullOrEmpty(objApp.RecurrenceState))
@@ -539,25 +541,25 @@ namespace TORTEZA.SysReader2Helper
                 {
 
                     case 1:
-                        p_oDay = WeekDays.Saturday;
-                        break;
-                    case 2:
                         p_oDay = WeekDays.Sunday;
                         break;
-                    case 4:
+                    case 2:
                         p_oDay = WeekDays.Monday;
                         break;
-                    case 8:
+                    case 4:
                         p_oDay = WeekDays.Tuesday;
                         break;
-                    case 16:
+                    case 8:
                         p_oDay = WeekDays.Wednesday;
                         break;
-                    case 32:
+                    case 16:
                         p_oDay = WeekDays.Thursday;
                         break;
-                    case 64:
+                    case 32:
                         p_oDay = WeekDays.Friday;
+                        break;
+                    case 64:
+                        p_oDay = WeekDays.Saturday;
                         break;
                     case 62:
                         p_oDay = WeekDays.Week_Days;
@@ -1132,8 +1134,6 @@ namespace TORTEZA.SysReader2Helper
                         break;
                 }
 
-                n_WeekDays = BitConverter.ToInt32(p_oData, i_readPointer);
-                i_readPointer += 4;
                 newData = new byte[4];
                 try
                 {
@@ -1153,7 +1153,7 @@ namespace TORTEZA.SysReader2Helper
 
                 n_Occurences = BitConverter.ToInt32(p_oData, i_readPointer);
                 s_RecurrenceWeekDays = null;
-                getWeeklyPattern(n_WeekDays, ref s_RecurrenceWeekDays);
+                getWeeklyPattern(n_DayOfWeek, ref s_RecurrenceWeekDays);
                 if (n_Occurences != -1)
                     p_oWeekly.Occurrence = n_Occurences;
 
@@ -1272,7 +1272,7 @@ namespace TORTEZA.SysReader2Helper
                     int iSlash = -1;
                     sClipStart = ClipStart.ToString();
                     iSlash = sClipStart.IndexOf("/");
-                    s_Month = sClipStart.Substring(0, iSlash);
+                    s_Month = ClipStart.Month.ToString();
                     setMonthValue(s_Month, ref l_oMonth);
                     p_oYearly.MonthOfYearEnum = l_oMonth;
                 }
