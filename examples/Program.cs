@@ -13,6 +13,7 @@ namespace Examples
             switch (args.Length > 0 ? args[0] : "")
             {
                 case "demo-licence": return LicenceExample.MakeDemo(args);
+                case "archive": return ArchiveExample.Run(args);
             }
             Console.WriteLine("usage: Examples.exe demo-licence <product> <days> <folder>");
             return 1;
