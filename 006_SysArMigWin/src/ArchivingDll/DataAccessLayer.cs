@@ -645,8 +645,10 @@ namespace PrinoVex.Archiving.Engine
 
             try
             {
-                if (this.DatabaseType == StoreType.MSAccess)
+                if (this.DatabaseType == StoreType.MSAccess || this.DatabaseType == StoreType.SqlServer)
                     selectQuery = "SELECT TOP 1 * FROM " + tableName;
+                else if (this.DatabaseType == StoreType.Oracle)
+                    selectQuery = "SELECT * FROM " + tableName + " WHERE ROWNUM = 1";
                 else
                     selectQuery = "SELECT * FROM " + tableName + " Limit 1";
 
@@ -802,9 +804,9 @@ namespace PrinoVex.Archiving.Engine
                             }
                         }
 
-                        if ((filterApply.EndsWith(" = ") == true) && (value == "null"))
+                        if ((filterApply.EndsWith(" = ") == true || filterApply.EndsWith("<>")) && (value == "null"))
                         {
-                            condition = condition + filterApply.Replace(" = ", " Is ") + value;
+                            condition = condition + filterApply.Replace(" = ", " Is ").Replace("<>", "Is Not ") + value;
                         }
                         else
                         {
@@ -940,7 +942,7 @@ namespace PrinoVex.Archiving.Engine
                 command = this.getCommand(o.ToString(), connection);
                 connection.Open();
 
-                if (command.ExecuteNonQuery() > 0)
+                if (command.ExecuteNonQuery() > 0 || o.ToString().StartsWith("CREATE "))
                     _returnValue = true;
                 else
                     _returnValue = false;
@@ -1165,7 +1167,7 @@ namespace PrinoVex.Archiving.Engine
 
                 if (e.Message.Contains("database schema has changed"))
                 {
-                    this._read(o,out p_ErrorMsg);
+                    return this._read(o,out p_ErrorMsg);
                 }
                 if (this.DatabaseType == StoreType.SQLite && (e.Message.Contains("unable to open database file") || e.Message.Contains("database is locked")))
                 {
@@ -1258,7 +1260,7 @@ namespace PrinoVex.Archiving.Engine
                 command = this.getCommand(o.ToString(), connection);
 
 
-                reader = command.ExecuteReader(CommandBehavior.SingleRow);
+                reader = command.ExecuteReader(CommandBehavior.SingleRow | CommandBehavior.CloseConnection);
             }
             catch (Exception e)
             {
@@ -1278,7 +1280,7 @@ namespace PrinoVex.Archiving.Engine
             {
                 try
                 {
-                    if ((connection != null) && ((connection.State == ConnectionState.Open)))
+                    if ((connection != null) && (reader == null) && ((connection.State == ConnectionState.Open)))
                     {
                         connection.Close();
                         connection.Dispose();
