@@ -676,7 +676,7 @@ namespace MailMigrationWizard
                 panel_Main.Controls.Clear();
                 panel_Step.BackgroundImage =  global::MailMigrationWizard.Properties.Resources.FirstStep;
                 HomeToolStripBtn.Enabled = false;
-                if (this.Export_Type == ExchangeImportExport.IMPORT || this.Export_Type == ExchangeImportExport.Thunderbird)
+                if (this.Export_Type == ExchangeImportExport.Exchange_Import || this.Export_Type == ExchangeImportExport.Thunderbird)
                 {
                     if (m_objExchangeImpExpCtrl != null)
                     {
