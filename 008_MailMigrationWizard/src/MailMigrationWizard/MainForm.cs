@@ -62,6 +62,7 @@ namespace MailMigrationWizard
             {
                 m_dictShortcutKeys = Common.ClassObjects.ResourceStrManager.m_dictShortcutKeys;
             }
+            decryptConfigSection("appSettings"); readAppSettings();
             if (p_LicType.ToUpper() == "DEMO")
             {
                 //this license type is "DEMO"
@@ -530,7 +531,7 @@ namespace MailMigrationWizard
                 }
                 else if (!m_IsCompleted)
                 {
-                    if (SysUtil.ShowAlert(MessageClass.strAppName, "Are you sure you want to close the application?", Choice.YesNoCancel, IconType.Question) == DialogResult.No)
+                    if (SysUtil.ShowAlert(MessageClass.strAppName, "Are you sure you want to close the application?", Choice.YesNoCancel, IconType.Question) != DialogResult.Yes)
                     {
                         e.Cancel = true;
                         return;

@@ -279,6 +279,7 @@ namespace MailMigrationWizard.Presenter.AddFileUserControlPresenter
                     m_objSecondStepUserControl.Dock = DockStyle.Fill;
                     m_objMainForm.panel_Main.Controls.Clear();
                     m_objMainForm.panel_Main.Controls.Add(m_objSecondStepUserControl);
+                    m_objMainForm.m_objSecondStepUsrCntrl = m_objSecondStepUserControl;
                     m_objMainForm.HomeToolStripBtn.Enabled = true;
                 }
 
