@@ -9,6 +9,16 @@ namespace Common
     public class UserDefineProperties : Form
     {
         /// <summary>
+        /// The wizard's window fills the screen and does not size itself to its content: as on Windows, where
+        /// the window is maximized (Mono leaves the docked panels out of the size and shrinks it to nothing).
+        /// </summary>
+        public override bool AutoSize
+        {
+            get { return false; }
+            set { }
+        }
+
+        /// <summary>
         /// Kind of the source files
         /// </summary>
         public MailMigrationWizard.ScanTypeFilter Scan_Type_Filter { get; set; }
