@@ -224,6 +224,7 @@ namespace Tests
             SecondStepUserControl step2 = Assert.IsType<SecondStepUserControl>(Step(f));
             Assert.Same(step2, f.m_objSecondStepUsrCntrl);
             Assert.True(f.HomeToolStripBtn.Enabled);
+            Assert.True(step2.ContainsFocus); // the keyboard (and so the shortcut keys) goes on with the step
         }
 
         [Fact]
@@ -238,6 +239,7 @@ namespace Tests
             Assert.Same(ctrl, Step(f));
             Assert.Equal(files, GridFiles(ctrl));
             Assert.False(f.HomeToolStripBtn.Enabled);
+            Assert.True(ctrl.ContainsFocus);
         }
 
         [Fact]

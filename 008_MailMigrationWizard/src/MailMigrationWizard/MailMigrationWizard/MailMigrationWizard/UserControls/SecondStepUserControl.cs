@@ -72,6 +72,23 @@ namespace MailMigrationWizard.UserControls
         {
         }
 
+        /// <summary>
+        /// The list takes the keyboard when the wizard shows this step: Mono leaves it with the step taken away,
+        /// where the shortcut keys no longer reach the main window.
+        /// </summary>
+        protected override void OnCreateControl()
+        {
+            base.OnCreateControl();
+            dgvSelectedFiles.Focus();
+        }
+
+        protected override void OnParentChanged(EventArgs e)
+        {
+            base.OnParentChanged(e);
+            if (Parent != null && IsHandleCreated)
+                dgvSelectedFiles.Focus();
+        }
+
         private void InitializeComponent()
         {
             this.lblSelectedFiles = new Label();

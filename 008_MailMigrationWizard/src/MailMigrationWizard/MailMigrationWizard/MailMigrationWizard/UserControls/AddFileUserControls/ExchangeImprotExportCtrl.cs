@@ -142,6 +142,23 @@ namespace MailMigrationWizard.UserControls.AddFileUserControls
             }
         }
 
+        /// <summary>
+        /// The list takes the keyboard when the wizard shows this step: Mono leaves it with the step taken away,
+        /// where the shortcut keys no longer reach the main window.
+        /// </summary>
+        protected override void OnCreateControl()
+        {
+            base.OnCreateControl();
+            AddFileGridView.Focus();
+        }
+
+        protected override void OnParentChanged(EventArgs e)
+        {
+            base.OnParentChanged(e);
+            if (Parent != null && IsHandleCreated)
+                AddFileGridView.Focus();
+        }
+
         private void InitializeComponent()
         {
             this.lblTitle = new Label();
