@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Forms;
-using log4net;
 using SysLicensGeneration;
 
 namespace MailMigrationWizard
