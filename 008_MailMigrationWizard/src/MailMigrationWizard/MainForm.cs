@@ -62,6 +62,7 @@ namespace MailMigrationWizard
             {
                 m_dictShortcutKeys = Common.ClassObjects.ResourceStrManager.m_dictShortcutKeys;
             }
+            decryptConfigSection("appSettings"); readAppSettings();
             if (p_LicType.ToUpper() == "DEMO")
             {
                 //this license type is "DEMO"
@@ -530,7 +531,7 @@ namespace MailMigrationWizard
                 }
                 else if (!m_IsCompleted)
                 {
-                    if (SysUtil.ShowAlert(MessageClass.strAppName, "Are you sure you want to close the application?", Choice.YesNoCancel, IconType.Question) == DialogResult.No)
+                    if (SysUtil.ShowAlert(MessageClass.strAppName, "Are you sure you want to close the application?", Choice.YesNoCancel, IconType.Question) != DialogResult.Yes)
                     {
                         e.Cancel = true;
                         return;
@@ -676,7 +677,7 @@ namespace MailMigrationWizard
                 panel_Main.Controls.Clear();
                 panel_Step.BackgroundImage =  global::MailMigrationWizard.Properties.Resources.FirstStep;
                 HomeToolStripBtn.Enabled = false;
-                if (this.Export_Type == ExchangeImportExport.IMPORT || this.Export_Type == ExchangeImportExport.Thunderbird)
+                if (this.Export_Type == ExchangeImportExport.Exchange_Import || this.Export_Type == ExchangeImportExport.Thunderbird)
                 {
                     if (m_objExchangeImpExpCtrl != null)
                     {
@@ -945,7 +946,7 @@ namespace MailMigrationWizard
             this.tableLayoutPanel_Main.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle(System.Windows.Forms.SizeType.Percent, 100F));
             this.tableLayoutPanel_Main.Controls.Add(this.panel_Top, 0, 0);
             this.tableLayoutPanel_Main.Controls.Add(this.panel_Bottom, 0, 2);
-            this.tableLayoutPanel_Main.Controls.Add(this.tableLayoutPanel1, 2, 1);
+            this.tableLayoutPanel_Main.Controls.Add(this.tableLayoutPanel1, 0, 1);
             this.tableLayoutPanel_Main.Dock = System.Windows.Forms.DockStyle.Fill;
             this.tableLayoutPanel_Main.Location = new System.Drawing.Point(0, 0);
             this.tableLayoutPanel_Main.Margin = new System.Windows.Forms.Padding(0);
