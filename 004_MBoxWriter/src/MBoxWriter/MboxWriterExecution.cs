@@ -111,7 +111,7 @@ namespace TORTEZA.MboxWriter
                 {
 
                     if (! string.IsNullOrEmpty(p_objFolder.m_strFolderName))
-                        p_objFolder.m_strFolderName = RemoveInvalidCharsFromFileName(p_objFolder.m_strFolderName);
+                        p_objFolder.m_strFolderName = MailManipulator.RemoveInvalidCharsFromFileName(p_objFolder.m_strFolderName);
                     else
                         p_objFolder.m_strFolderName = "LongPathMailStore";
                     string path = m_DestinationFolder + Path.DirectorySeparatorChar + p_objFolder.m_folderPath.TrimStart('\\');
@@ -231,7 +231,7 @@ namespace TORTEZA.MboxWriter
                     string path = m_DestinationFolder + @"\" + RemoveInvalidChar(p_objFolder.m_folderPath).TrimStart('\\');
 
                     if (!String.IsNullOrEmpty(p_objFolder.m_strFolderName))
-                        p_objFolder.m_strFolderName = RemoveInvalidCharsFromFileName(p_objFolder.m_strFolderName);
+                        p_objFolder.m_strFolderName = MailManipulator.RemoveInvalidCharsFromFileName(p_objFolder.m_strFolderName);
                     else
                         p_objFolder.m_strFolderName = "LongPathMailStore";
                     if (path.Length > 248)
@@ -352,55 +352,6 @@ namespace TORTEZA.MboxWriter
             return returnString.TrimStart('\\');
         }
 
-        private string removeInvalidChar(string strString)
-        {
-            try
-            {
-                if (strString.Contains("/"))
-                {
-                    strString = strString.Replace("/", "_");
-                }
-                if (strString.Contains("//"))
-                {
-                    strString = strString.Replace("//", "_");
-                }
-                if (strString.Contains("*"))
-                {
-                    strString = strString.Replace("*", "_");
-                }
-                if (strString.Contains("?"))
-                {
-                    strString = strString.Replace("?", "_");
-                }
-                if (strString.Contains("\""))
-                {
-                    strString = strString.Replace("\"", "_");
-                }
-                if (strString.Contains("<"))
-                {
-                    strString = strString.Replace("<", "_");
-                }
-                if (strString.Contains(">"))
-                {
-                    strString = strString.Replace(">", "_");
-                }
-                if (strString.Contains("|"))
-                {
-                    strString = strString.Replace("|", "_");
-                }
-                if (strString.Contains(" "))
-                {
-                    strString = strString.Replace(" ", "_");
-                }
-                return strString;
-            }
-            catch (Exception ex)
-            {
-                m_LogFileObj.LogError("SysFolderHierarchyView", "removeInvalidChar()", ex.Message + ex.StackTrace);
-            }
-            return null;
-        }
-        
         private void createMboxFile(string p_FilePath,bool p_AlreadyExistFlag)
         {            
             try
@@ -478,7 +429,7 @@ namespace TORTEZA.MboxWriter
                                 {
                                     Directory.CreateDirectory(sAttachPath);
                                 }
-                                mailAttach.FileName = RemoveInvalidCharsFromFileName(mailAttach.FileName);
+                                mailAttach.FileName = MailManipulator.RemoveInvalidCharsFromFileName(mailAttach.FileName);
                                 if (mailAttach.FileName.Length >= 200)
                                 {
                                     mailAttach.FileName = mailAttach.FileName.Substring(0, 100);
@@ -895,20 +846,6 @@ namespace TORTEZA.MboxWriter
         public override void Release()
         {
             SaveMBox();
-        }
-
-        private String RemoveInvalidCharsFromFileName(String filename)
-        {
-            string sanitisedNamePart = filename;
-            foreach (char invalidFileNameChar in Path.GetInvalidFileNameChars())
-            {
-                sanitisedNamePart = sanitisedNamePart.Replace(invalidFileNameChar, '_');
-            }
-            if (sanitisedNamePart.Length > 240)
-            {
-                sanitisedNamePart = sanitisedNamePart.Substring(0, 240);
-            }
-            return sanitisedNamePart;
         }
     }
 }

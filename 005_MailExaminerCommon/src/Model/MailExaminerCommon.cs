@@ -27,6 +27,8 @@ namespace TORTEZA.MailExaminerCommon
     public class AttachFilterOptions
     {
         public bool ExcludeAll, ExcludeSpecific;
+        /// <summary>The extensions (".pdf") whose data ExcludeSpecific leaves unread.</summary>
+        public string[] SpecificExtensions;
     }
 
     /// <summary>
