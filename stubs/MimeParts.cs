@@ -146,6 +146,21 @@ namespace Stubs
             }
         }
 
+        // Fields a message holds once.
+        private static readonly HashSet<string> SINGLE_FIELDS = new HashSet<string>(System.StringComparer.OrdinalIgnoreCase) { "Date", "Message-ID", "MIME-Version", "In-Reply-To", "References", "Reply-To", "Sender" };
+
+        /// <summary>
+        /// Adds a header field to a message's header: a field the message holds once replaces the one there, and
+        /// Content-* fields are left out (they describe the body, which is built from its parts).
+        /// </summary>
+        public static void AddField(HeaderList p_objHeaders, string p_strName, string p_strValue)
+        {
+            if (SINGLE_FIELDS.Contains(p_strName.Trim()))
+                p_objHeaders[p_strName.Trim()] = p_strValue;
+            else if (!p_strName.Trim().StartsWith("Content-", System.StringComparison.OrdinalIgnoreCase))
+                p_objHeaders.Add(p_strName, p_strValue);
+        }
+
         /// <summary>
         /// The header lines as text, CRLF ended.
         /// </summary>

@@ -111,7 +111,8 @@ namespace Chilkat
         }
 
         /// <summary>
-        /// Adds a header field. To, CC and BCC add their addresses (separated by commas or semicolons) to the recipients.
+        /// Adds a header field. To, CC and BCC add their addresses (separated by commas or semicolons) to the recipients;
+        /// a field a message holds once replaces the one there; Content-* fields are left out.
         /// </summary>
         public void AddHeaderField(string p_strName, string p_strValue)
         {
@@ -125,7 +126,7 @@ namespace Chilkat
             if (objList != null)
                 objList.AddRange(MimeParts.ParseList(p_strValue));
             else
-                m_objMessage.Headers.Add(p_strName, p_strValue);
+                MimeParts.AddField(m_objMessage.Headers, p_strName, p_strValue);
         }
 
         /// <summary>

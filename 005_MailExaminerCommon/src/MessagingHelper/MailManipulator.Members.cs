@@ -312,8 +312,10 @@ namespace TORTEZA.MessagingHelper
         {
             p_objMail = null;
             Mail l_objParentMail = m_objMail;
+            Action<SysMessagingItems.Attachment> l_fnFound = l;
             try
             {
+                l = null; // the attachments of the embedded mail are not the parent's
                 m_objMail = new Mail();
                 m_objMail.m_objMailID = new MailID();
                 m_objMail.m_objMailID.m_objFolderID = p_objParentMailID == null ? null : p_objParentMailID.m_objFolderID;
@@ -330,6 +332,7 @@ namespace TORTEZA.MessagingHelper
             finally
             {
                 m_objMail = l_objParentMail;
+                l = l_fnFound;
             }
             return p_objMail != null;
         }

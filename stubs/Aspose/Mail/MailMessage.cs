@@ -56,11 +56,11 @@ namespace Aspose.Email.Mail
         public string this[string p_strName] { get { return m_objHeaders[p_strName]; } }
 
         /// <summary>
-        /// Adds a header field (a field may be added more than once).
+        /// Adds a header field (a field a message holds once replaces the one there; Content-* fields are left out).
         /// </summary>
         public void Add_(string p_strName, string p_strValue)
         {
-            m_objHeaders.Add(p_strName, p_strValue);
+            MimeParts.AddField(m_objHeaders, p_strName, p_strValue);
         }
 
         /// <summary>
