@@ -154,7 +154,7 @@ namespace TORTEZA.MessagingHelper
                         {
                             Aspose.Email.Outlook.MapiMessage message = new Aspose.Email.Outlook.MapiMessage();
                             message.SetBodyContent(p_emailItem.RTFBody, Aspose.Email.Outlook.BodyContentType.Rtf);
-                            p_emailItem.HTMLBody = message.BodyHtml;
+                            p_emailItem.HTMLBody = resolveBodyTest = message.BodyHtml;
                             message.Dispose();
 
                         }
@@ -786,7 +786,7 @@ namespace TORTEZA.MessagingHelper
 
                         Itenso.Rtf.IRtfDocument rtfDoc = InterpretRtf(rtfGroup, imageAdapter);
 
-                        resolveBodyTest = ConvertHtml(rtfDoc, imageAdapter);
+                        strEmailBody = resolveBodyTest = ConvertHtml(rtfDoc, imageAdapter);
 
                     }
                     catch (Exception ex)

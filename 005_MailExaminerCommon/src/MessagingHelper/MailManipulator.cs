@@ -701,6 +701,8 @@ namespace TORTEZA.MessagingHelper
                 {
                     to_emailMesaage.Body = p_emailItem.Body;
                 }
+                else if (!string.IsNullOrEmpty(rtfToHtml))
+                    to_emailMesaage.Body = rtfToHtml;
 
                 else if (!string.IsNullOrEmpty(p_emailItem.BodyPrefix))
                 {

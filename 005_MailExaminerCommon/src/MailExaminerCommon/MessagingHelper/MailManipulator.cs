@@ -660,7 +660,7 @@ namespace TORTEZA.MessagingHelper
                     (unlike the MAPI value, which is always one of 
                     High,  Normal, or Low).
                     */
-                    m_objMail.XMailer = f_objMail.Headers["X-MSMail-Priority"];
+                    m_objMail.XMailer = f_objMail.Headers["X-Mailer"];
                 }
                 catch (Exception)
                 {
@@ -737,7 +737,7 @@ namespace TORTEZA.MessagingHelper
                             //Code Optimization : Only area of interest will be execute	
                             if (p_oAttachmentFilter != null && p_oAttachmentFilter.ExcludeSpecific)
                             {                                
-                                IsReadAttachMentData(null, ref v_IsExcludeAttachment, p_oAttachmentFilter);
+                                IsReadAttachMentData(objAttachment.Extension, ref v_IsExcludeAttachment, p_oAttachmentFilter);
                             }
                             //Code Optimization : Only area of interest will be execute
                             if (v_IsExcludeAttachment && !string.IsNullOrEmpty(GetAttachmentFileNameOnly(anAttachment.Filename)))
