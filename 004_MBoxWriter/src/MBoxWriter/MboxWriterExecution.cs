@@ -114,16 +114,13 @@ namespace TORTEZA.MboxWriter
                         p_objFolder.m_strFolderName = MailManipulator.RemoveInvalidCharsFromFileName(p_objFolder.m_strFolderName);
                     else
                         p_objFolder.m_strFolderName = "LongPathMailStore";
-                    string path = m_DestinationFolder + Path.DirectorySeparatorChar + p_objFolder.m_folderPath.TrimStart('\\');
-                    if (path.Length > 258)
+                    string path = m_DestinationFolder + Path.DirectorySeparatorChar + RemoveInvalidChar(p_objFolder.m_folderPath);
+                    if (path.Length > 248)
                     {
                         if (!string.IsNullOrEmpty (p_objFolder.m_strFolderName)) 
                         {
-                            if (p_objFolder.m_strFolderName.Length > 64)
-                            {
-                                p_objFolder.m_strFolderName = p_objFolder.m_strFolderName.Substring(0, 20) + "LongPathFile";
-                                path = m_DestinationFolder + @"\LongPathMailsFolder" + @"\" + p_objFolder.m_strFolderName;
-                            }
+                            p_objFolder.m_strFolderName = p_objFolder.m_strFolderName.Substring(0, Math.Min(20, p_objFolder.m_strFolderName.Length));
+                            path = m_DestinationFolder + @"\CDTPL" + @"\" + p_objFolder.m_strFolderName;
                         } else 
                             path = m_DestinationFolder + @"\LongPathMailsFolder" + @"\LongPathMailStore";
                     }
@@ -144,7 +141,6 @@ namespace TORTEZA.MboxWriter
                     fileName = string.Empty;
                     if (m_blMboxWriterAsThunderbird)
                     {
-                        path = path.Substring(0, path.LastIndexOf(@"\"));
                         fileName = path.TrimEnd('\\') + Path.DirectorySeparatorChar + p_objFolder.m_strFolderName;
 
                     }
@@ -154,6 +150,8 @@ namespace TORTEZA.MboxWriter
                         createMboxFile(fileName);
                     else
                         createMboxFile(fileName, true);
+                    SaveMBox();
+                    MboxBinaryWriter = null;
                     retVal = true;
                 }
                 else
@@ -257,7 +255,6 @@ namespace TORTEZA.MboxWriter
                     fileName = string.Empty;
                     if (m_blMboxWriterAsThunderbird)
                     {
-                        path = path.Substring(0, path.LastIndexOf(@"\"));
                         fileName = path.TrimEnd('\\') + Path.DirectorySeparatorChar + p_objFolder.m_strFolderName;
 
                     }
@@ -282,6 +279,8 @@ namespace TORTEZA.MboxWriter
                     switch(f_objGnrcItem.m_objIPMClassType)
                     {
                         case IPMClassType.IPM_NOTE:
+                        case IPMClassType.EML:
+                        case IPMClassType.Standard:
 
                             checkIfMinimumSpaceAvailableAtDestination(m_DestinationFolder, ((Mail)p_objItems.objGenericMsgItem).Size);
                             if (!m_ExportFaildDueToDriveFullError)
@@ -449,7 +448,6 @@ namespace TORTEZA.MboxWriter
                                             emlPath = Guid.NewGuid().ToString();
                                             destPath = folderPath;
                                             tempLocation = destPath + @"\" + emlPath + ".eml";
-
                                             msgHelper.convertEmailItemToEml(ref p_contactObject, tempLocation, destPath);
 
                                             byte[] tempAsArray = System.IO.File.ReadAllBytes(tempLocation);
@@ -588,7 +586,7 @@ namespace TORTEZA.MboxWriter
                 s = null;
                 System.GC.Collect();
             }
-            return true;
+            return retVal;
         }
 
         private void WriteBinary(string sEMLPath, StringBuilder sEML)
@@ -636,7 +634,7 @@ namespace TORTEZA.MboxWriter
                 oEmail.FromAddress = formatSenderEmailAddress(p_objMail.SenderEmailAddress);
 
                 StringBuilder sEML = new StringBuilder("From ");
-                sEML = sEML.Append(p_objMail.SenderEmailAddress).Append(" ").Append(oEmail.LocalDate.DayOfWeek.ToString().Substring(0, 3)).Append(" ");
+                sEML = sEML.Append(p_objMail.SenderEmailAddress).Append(" ").Append(p_objMail.ReceivedDateTime.DayOfWeek.ToString().Substring(0, 3)).Append(" ");
                 sEML = sEML.Append(p_objMail.ReceivedDateTime.ToString("MMMM").ToString().Substring(0, 3)).Append(" ").Append(p_objMail.ReceivedDateTime.Day).Append(" ").Append(p_objMail.ReceivedDateTime.TimeOfDay.ToString()).Append(" ").Append(p_objMail.ReceivedDateTime.Year);                
 
                 if (!string.IsNullOrEmpty(p_objMail.HTMLBody))
