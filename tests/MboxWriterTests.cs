@@ -98,7 +98,7 @@ namespace Tests
         }
 
         /// <summary>W3: a mail from its fields (recipients, HTML body, attachment, inline image) and one from its EML
-        /// file (with an attachment) are each one From_ line and MIME that MimeKit reads back.</summary>
+        /// file (with an attachment and an attached mail) are each one From_ line and MIME that MimeKit reads back.</summary>
         [Fact]
         public void W3_AddItem_WritesMailsFromFieldsAndFromEmlFiles()
         {
@@ -118,6 +118,11 @@ namespace Tests
             fields.Attachments.Add(new Attachment { FileName = "chart.png", AsArray = Png, Hidden = true });
             Mail fromFile = new Mail { m_objIPMClassType = IPMClassType.IPM_NOTE, Subject = "Plan from file", m_strEMLFilePath = eml, Attachments = new ArrayList() };
             fromFile.Attachments.Add(new Attachment { FileName = "notes.txt", AsArray = Encoding.ASCII.GetBytes("notes") });
+            fromFile.Attachments.Add(new Attachment { FileName = "Earlier", IsEmbeded = true, EmbeddedMessage = new Mail { Subject = "Earlier mail", SenderEmailAddress = "cid@example.com", Body = "Agreed." } });
+
+            // The writer's own folder for the EML of an attached mail, absent as on a fresh machine.
+            string temp = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "BRASATRO", "PrinoVex Exchange Recovery");
+            if (Directory.Exists(temp) && !Directory.EnumerateFileSystemEntries(temp).Any()) Directory.Delete(temp);
 
             IWriter writer = Open(false);
             Folder folder = BoxFolder("Sub");
@@ -147,7 +152,8 @@ namespace Tests
             Assert.Equal("Plan from file", second.Subject);
             Assert.Contains("cid:logo@x", second.HtmlBody);
             Assert.Equal("logo@x", second.BodyParts.Single(p => p.ContentType.MimeType == "image/png").ContentId);
-            Assert.Equal(new[] { "notes.txt" }, second.Attachments.Select(a => a.ContentDisposition.FileName));
+            Assert.Equal(new[] { "notes.txt", "Earlier.eml" }, second.Attachments.Select(a => a.ContentDisposition.FileName));
+            Assert.Equal("Earlier mail", ((MessagePart)second.Attachments.Last()).Message.Subject);
         }
 
         /// <summary>W4: AddFolderItems writes every item in order, mails of the EML reader (EML) and of MailManipulator

@@ -448,6 +448,7 @@ namespace TORTEZA.MboxWriter
                                             emlPath = Guid.NewGuid().ToString();
                                             destPath = folderPath;
                                             tempLocation = destPath + @"\" + emlPath + ".eml";
+                                            Directory.CreateDirectory(destPath);
                                             msgHelper.convertEmailItemToEml(ref p_contactObject, tempLocation, destPath);
 
                                             byte[] tempAsArray = System.IO.File.ReadAllBytes(tempLocation);
