@@ -1,6 +1,5 @@
 using Aspose.Email.Mapi;
 using Aspose.Email.Mail;
-using TORTEZA.Logging;
 using TORTEZA.SysMessagingItems;
 using TORTEZA.MessagingHelper;
 using MailBee.Outlook;
