@@ -158,6 +158,7 @@ namespace TORTEZA.MsgEngine
             if (string.IsNullOrEmpty(p_strkey)) throw new ArgumentNullException(p_strkey);
             if (!p_strkey.Equals("{01B5D572-D8B6-4ae0-95A2-01AA812F54B4}")) throw new Exception();
             m_strEMLFolderPathForEML = p_objDeSerialiseParams.m_strSourcePath;
+            m_strViewType = p_objDeSerialiseParams.m_strType;
 
             // de serialise 
             DeSerialize(p_objDeSerialiseParams.m_strDeserialiseFilePath);
@@ -169,6 +170,7 @@ namespace TORTEZA.MsgEngine
             m_dTblFolders = new DataTable();
             m_FolderObj = new ArrayList();
             if (!m_dTblFolders.Columns.Contains("Folder ID")) m_dTblFolders.Columns.Add("Folder ID", typeof(string));
+            m_dTblFolders.PrimaryKey = new DataColumn[] { m_dTblFolders.Columns["Folder ID"] };
 
         }
 
@@ -223,6 +225,7 @@ namespace TORTEZA.MsgEngine
         {
             m_dTblFolders = new DataTable();
             if (!m_dTblFolders.Columns.Contains("Folder ID")) m_dTblFolders.Columns.Add("Folder ID", typeof(string));
+            m_dTblFolders.PrimaryKey = new DataColumn[] { m_dTblFolders.Columns["Folder ID"] };
             m_FolderObj = new ArrayList();
             m_ScannedFolders = new Dictionary<string, FolderEntry>();
 
@@ -359,7 +362,7 @@ namespace TORTEZA.MsgEngine
         {
             try
             {
-                ExtensionList.Add("*.eml");
+                if (!ExtensionList.Contains("*.eml")) ExtensionList.Add("*.eml");
                 string[] strExtList = null;
                 string extension = String.Empty;
                 if (ConfigurationManager.AppSettings["ScanFileExt"] != null)
@@ -550,7 +553,7 @@ namespace TORTEZA.MsgEngine
                 {
                     for (int undo = 0; undo < pExtensionList.Count; undo++)
                     {
-                        f_MsgFiles = Directory.GetFiles(FolderPath.FolderPath, "*", SearchOption.AllDirectories);
+                        f_MsgFiles = Directory.GetFiles(FolderPath.FolderPath, pExtensionList[undo], SearchOption.TopDirectoryOnly);
                         ScanMails(folderIds, FolderPath, f_MsgFiles);
                     }
                 }
@@ -592,6 +595,9 @@ namespace TORTEZA.MsgEngine
                                folderId.m_strFolderID, msgId);
                             strUniqueid = mailId.GetUniqueID();
                             Mail tempMsg = getMailObj(mailId, FolderPath.folderEntryPath, f_MsgFiles[jCnt], true, true, false, 0);
+                            bool bInRange = true;
+                            if (tempMsg != null && m_ScamParams.m_objGetParams != null && m_ScamParams.m_objGetParams.ObjectFilter != null) new SysReader2CommanMethods().applyFilter(ref bInRange, m_ScamParams.m_objGetParams, tempMsg, MailItemType.EML);
+                            if (!bInRange) continue;
                             lock (m_objLock)
                             {
                                 m_ScannedFolders[folderIds].MailList.Add(strUniqueid, f_MsgFiles[jCnt]);
@@ -677,6 +683,8 @@ namespace TORTEZA.MsgEngine
 
                 if (!m_Folders.ContainsKey(tempFolder.m_folderPath))
                     m_Folders.Add(tempFolder.m_folderPath, tempFolder);
+                m_dTblFolders.Rows.Add(strUniqueFolderID);
+                m_FolderObj.Add(new Folder() { Name = dInfo.Name });
 
                 dirChilds = dInfo.GetDirectories();
                 dInfo = null;
@@ -910,7 +918,7 @@ namespace TORTEZA.MsgEngine
                     string folderpath = null;
                     MessageId mailFolderId = p_objFolderId as MessageId;
                     string strUniqueid = p_objFolderId.GetUniqueFolderID();
-                    if (m_ScannedFolders != null && !m_ScannedFolders.ContainsKey(mailFolderId.m_strFolderID))
+                    if (m_ScannedFolders != null && !m_ScannedFolders.ContainsKey(strUniqueid))
                     {
                         scannedFolder = new FolderEntry();
                         scannedFolder.FolderPath = mailFolderId.m_strFolderPath;
@@ -953,7 +961,7 @@ namespace TORTEZA.MsgEngine
                     {
                         ClsFolderCompletion objClsFldrComp = new ClsFolderCompletion();
                         objClsFldrComp.m_objFolderID = p_objFolderId;
-                        objClsFldrComp.m_uiFolderItemsCnt = iCnt;
+                        objClsFldrComp.m_uiFolderItemsCnt = (uint)items;
                         this.eFolderItemsCompletion(objClsFldrComp);
                     }
                 }
@@ -1326,7 +1334,8 @@ namespace TORTEZA.MsgEngine
                 foreach (string str in m_ScannedFolders[strUniqueFolderId].MailList.Keys)
                 {
                     mailId = MailID.GetMailIDObject(str);
-                    getMailObj(mailId, m_ScannedFolders[strUniqueFolderId].folderEntryPath, m_ScannedFolders[strUniqueFolderId].MailList[str], true, false, false, 0);
+                    Mail tempMsg = getMailObj(mailId, m_ScannedFolders[strUniqueFolderId].folderEntryPath, m_ScannedFolders[strUniqueFolderId].MailList[str], true, false, false, 0);
+                    if (this.eGetMail != null && tempMsg != null) this.eGetMail(tempMsg);
                     counta++;
                 }
             }
@@ -1366,6 +1375,7 @@ namespace TORTEZA.MsgEngine
                         f_objMail = new Mail();
                         f_objMail.m_strFolderPath = p_folderId;
                         f_objMail.m_objMailID = new MailID();
+                        if (!(m_strViewType != null && m_strViewType.Equals("Folder Explorer"))) f_objMail.m_objMailID.m_objFolderID = new FolderID(m_mailBoxId.m_strReaderID, m_mailBoxId.m_strMailboxID, p_folderId);
                         f_objMail.m_objMailID.m_strMailID = Path.GetFileName(p_strMsgFilePath);
                         f_objMail.SourceFilePath = (Path.GetDirectoryName(p_strMsgFilePath));
                         try
@@ -1437,7 +1447,7 @@ namespace TORTEZA.MsgEngine
                 }
             }
 
-            if (f_objMail != null && m_strViewType.Equals("Folder Explorer"))
+            if (f_objMail != null && m_strViewType != null && m_strViewType.Equals("Folder Explorer"))
             {
                 string dumTempMailID = f_objMail.m_objMail_ID.GetUniqueID();
                 if (m_ScannedFolders.ContainsKey(f_objMail.m_objMailID.m_objFolderID.GetUniqueFolderID()))
@@ -1828,7 +1838,7 @@ namespace TORTEZA.MsgEngine
                 }
                 else
                 {
-                    f_objMail.m_objMailID = new MailID(m_Mailbox.m_objMailboxID.m_strReaderID, m_Mailbox.m_objMailboxID.m_strMailboxID,
+                    f_objMail.m_objMailID = new MailID(m_mailBoxId.m_strReaderID, m_mailBoxId.m_strMailboxID,
                         ((GenericItemID)(p_MailObj.m_objMailID)).m_objFolderID.m_strFolderID, p_MailObj.m_objMailID.m_strMailID);
                 }
 
@@ -2087,7 +2097,7 @@ namespace TORTEZA.MsgEngine
                             }
                             else
                             {
-                                f_objAttachment.Attachment_ID = new AttachmentID(m_readerId.ToString(), m_Mailbox.m_objMailboxID.m_strMailboxID,
+                                f_objAttachment.Attachment_ID = new AttachmentID(m_readerId.ToString(), m_mailBoxId.m_strMailboxID,
                                    ((GenericItemID)(p_MailObj.m_objMailID)).m_objFolderID.m_strFolderID, f_objMail.m_objMail_ID.m_strMailID, iAttCnt.ToString());
                             }
                             f_objAttachment.Attachment_ID.m_objItemType = IPMClassType.EML;
@@ -2156,14 +2166,14 @@ namespace TORTEZA.MsgEngine
                             }
                             else
                             {
-                                f_objAttachment.Attachment_ID = new AttachmentID(m_readerId.ToString(), m_Mailbox.m_objMailboxID.m_strMailboxID,
+                                f_objAttachment.Attachment_ID = new AttachmentID(m_readerId.ToString(), m_mailBoxId.m_strMailboxID,
                                    ((GenericItemID)(p_MailObj.m_objMailID)).m_objFolderID.m_strFolderID, f_objMail.m_objMail_ID.m_strMailID, iAttCnt.ToString());
                             }
                             f_objAttachment.Attachment_ID.m_objItemType = IPMClassType.EML;
 
                             foreach (Attachment attachement in f_objMail.Attachments)
                             {
-                                if (f_objAttachment.FileName.Equals(attachement.FileName))
+                                if (attachement != null && f_objAttachment.FileName.Equals(attachement.FileName))
                                 {
                                     f_bDuplicateAttachment = true;
                                 }
@@ -2171,9 +2181,9 @@ namespace TORTEZA.MsgEngine
                             if (!f_bDuplicateAttachment)
                             {
                                 f_objMail.Attachments.Add(f_objAttachment);
-                                f_bDuplicateAttachment = false;
-                                iAttCnt++;
                             }
+                            f_bDuplicateAttachment = false;
+                            iAttCnt++;
                         }
                         catch (Exception exc)
                         {
@@ -2272,7 +2282,7 @@ namespace TORTEZA.MsgEngine
                                 }
                                 else
                                 {
-                                    f_objAttachment.Attachment_ID = new AttachmentID(m_readerId.ToString(), m_Mailbox.m_objMailboxID.m_strMailboxID,
+                                    f_objAttachment.Attachment_ID = new AttachmentID(m_readerId.ToString(), m_mailBoxId.m_strMailboxID,
                                        ((GenericItemID)(p_MailObj.m_objMailID)).m_objFolderID.m_strFolderID, f_objMail.m_objMail_ID.m_strMailID, iAttCnt.ToString());
                                 }
                                 f_objAttachment.Attachment_ID.m_objItemType = IPMClassType.EML;
@@ -2703,6 +2713,8 @@ namespace TORTEZA.MsgEngine
                 strMessageFileLocation = (string)(binaryFormatter.Deserialize(f_osFileStream));
                 m_ScannedFolders = (Dictionary<string, FolderEntry>)(binaryFormatter.Deserialize(f_osFileStream));
                 m_Mailbox = (Mailbox)(binaryFormatter.Deserialize(f_osFileStream));
+                if (m_Mailbox != null) m_mailBoxId = m_Mailbox.m_objMailboxID;
+                m_ReaderID = m_ReaderGuid.ToString();
                 if (String.IsNullOrEmpty(m_DestFolderPath)) m_DestFolderPath = strMessageFileLocation;
                 return true;
             }
@@ -2793,6 +2805,7 @@ namespace TORTEZA.MsgEngine
             {
                 f_objMail = GetMail(p_objGetParams, tmp);
                 if (f_objMail != null && eGetMail != null) eGetMail(f_objMail);
+                if (f_objMail != null) rtnCnt++;
             }
             return rtnCnt;
         }
@@ -2853,6 +2866,8 @@ namespace TORTEZA.MsgEngine
                         }
                         ScanFolderMails(p_objFolderIds.GetUniqueFolderID(), m_ScannedFolders[p_objFolderIds.GetUniqueFolderID()], ExtensionList);
                     }
+                    folderCount = (uint)m_ScannedFolders[p_objFolderIds.GetUniqueFolderID()].MailList.Count;
+                }
                     if (this.eFolderItemsCompletion != null)
                     {
                         ClsFolderCompletion objClsFldrComp = new ClsFolderCompletion();
@@ -2860,7 +2875,6 @@ namespace TORTEZA.MsgEngine
                         objClsFldrComp.m_uiFolderItemsCnt = folderCount;
                         this.eFolderItemsCompletion(objClsFldrComp);
                     }
-                }
 
             }
             catch (Exception exc)
@@ -3608,10 +3622,9 @@ namespace TORTEZA.MsgEngine
 
             if (f_objMail != null)
             {
-                f_objMail.Dispose();
                 f_objMail = null;
             }
-            return true;
+            return p_sysMail != null;
 
         }
         #endregion
