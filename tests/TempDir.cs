@@ -1,6 +1,10 @@
 using System;
 using System.IO;
 
+// The parts share process-wide state (log4net's configuration, which several constructors reset; the
+// licence beside the libraries; the EML reader's static temp folder): the tests run one at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Tests
 {
     /// <summary>A new empty folder under the system's temp folder.</summary>
