@@ -5,12 +5,9 @@ using System.Data;
 using System.Text;
 using System.Windows.Forms;
 using TORTEZA.Writer.SysWriterCommon;
-using TORTEZA.IWriter.SysIWriterCommon;
-using TORTEZA.Reader.SysReaderCommon;
 using log4net;
 using System.Diagnostics.CodeAnalysis;
 using System.Security.Cryptography;
-using TORTEZA.Reader.RegistryReader;
 using System.DirectoryServices;
 
 
