@@ -165,6 +165,7 @@ namespace TORTEZA.ADExchangeManager
             string f_AdminName = p_objExchangeUserCredentials.UserAdmin.UserName;
             string f_AdminPassword = p_objExchangeUserCredentials.UserAdmin.Password;
             string f_ServerName = p_objExchangeUserCredentials.ExchangeActDirIP;
+            p_objExchangeUserCredentials.UserSMTPAdd = null;
             if (p_bSearchInSubDomain)
             {
                 strPrefix = "GC://";
@@ -678,11 +679,12 @@ namespace TORTEZA.ADExchangeManager
                     string f_pathName = string.Format("LDAP://{0}", f_ServerName);
                     DirectoryEntry entry = new DirectoryEntry(f_pathName, f_AdminName, f_AdminPassword);
 
-                    DirectorySearcher search = new DirectorySearcher(string.Format("(&(mailnickname=*)(objectCategory=person))"));
+                    DirectorySearcher search = new DirectorySearcher(string.Format("(&(mailnickname=*)(objectCategory=person)(sAMAccountName={0}))", EscapeLdapFilterValue(p_samAccountName)));
                     search.SearchRoot = entry;
                     search.SearchScope = SearchScope.Subtree;
 
-                    f_exchServerName = search.SearchRoot.Name;
+                    f_exchServerName = search.FindOne().Properties["msExchHomeServerName"][0].ToString();
+                    f_exchServerName = f_exchServerName.Substring(f_exchServerName.ToUpper().LastIndexOf("CN=") + 3).ToUpper();
 
                 }
                 catch (Exception Ex)
@@ -1082,7 +1084,7 @@ namespace TORTEZA.ADExchangeManager
                 DirectoryEntry newUserEntry;
 
                 DirectoryEntry parent = objAdminCtrlEntry.Parent;
-                newUserEntry = parent.Children.Add(UserName, "user");
+                newUserEntry = parent.Children.Add("CN=" + UserName, "user");
 
                 newUserEntry.CommitChanges();
             }

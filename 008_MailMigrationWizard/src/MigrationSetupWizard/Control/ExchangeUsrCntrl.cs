@@ -111,7 +111,7 @@ namespace MailMigrationWizard.UserControls
         {
             InitializeComponent();
 
-            this.m_dtSelectedFiles = m_dtSelectedFiles;
+            this.m_objSelNSFDataTable = this.m_dtSelectedFiles = m_dtSelectedFiles;
 
             this.m_objMainForm = m_objMainForm;
 
