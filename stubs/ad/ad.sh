@@ -14,7 +14,11 @@ start)
     sed -e "s|@AD@|$here|g" -e "s|@RUN@|$run|g" "$here/slapd.conf" > "$run/slapd.conf"
     slapadd -q -f "$run/slapd.conf" -b "DC=corp,DC=local" -l "$here/domain.ldif"
     slapadd -q -f "$run/slapd.conf" -b "CN=Configuration,DC=corp,DC=local" -l "$here/configuration.ldif"
-    slapd -f "$run/slapd.conf" -h "ldap://127.0.0.1:$port/" >/dev/null
+    if ! slapd -f "$run/slapd.conf" -h "ldap://127.0.0.1:$port/" >/dev/null; then
+        rm -rf "$run"
+        echo "$0: slapd did not start on 127.0.0.1:$port (is the port in use?)" >&2
+        exit 1
+    fi
     for i in $(seq 100); do
         ldapsearch -x -H "ldap://127.0.0.1:$port/" -b "" -s base >/dev/null 2>&1 && break
         sleep 0.1
