@@ -14,6 +14,7 @@ namespace Examples
             {
                 case "demo-licence": return LicenceExample.MakeDemo(args);
                 case "archive": return ArchiveExample.Run(args);
+                case "exchange-users": return ExchangeUsersExample.Run(args);
             }
             Console.WriteLine("usage: Examples.exe demo-licence <product> <days> <folder>");
             return 1;
