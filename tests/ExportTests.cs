@@ -70,18 +70,6 @@ namespace Tests
             return path;
         }
 
-        private static List<MimeMessage> ReadMbox(string p_path)
-        {
-            List<MimeMessage> messages = new List<MimeMessage>();
-            using (FileStream stream = File.OpenRead(p_path))
-            {
-                MimeParser parser = new MimeParser(stream, MimeFormat.Mbox);
-                while (!parser.IsEndOfStream)
-                    messages.Add(parser.ParseMessage());
-            }
-            return messages;
-        }
-
         /// <summary>The main window past the licence gate, shown, with step 1 listing the files, moved on to step 2.</summary>
         private SecondStepUserControl StepTwo(Action<ExchangeImprotExportCtrl> p_addFiles, bool p_eml = false)
         {
@@ -114,8 +102,8 @@ namespace Tests
 
             Assert.Equal(m_dest, step2.m_strDestinationPath);
             Assert.Equal(new[] { "Inbox", "Sent" }, Directory.GetFileSystemEntries(m_dest).Select(Path.GetFileName).OrderBy(x => x));
-            Assert.Equal(new[] { "First", "Second", "Third" }, ReadMbox(Path.Combine(m_dest, "Inbox")).Select(m => m.Subject));
-            MimeMessage report = Assert.Single(ReadMbox(Path.Combine(m_dest, "Sent")));
+            Assert.Equal(new[] { "First", "Second", "Third" }, MboxWriterTests.ReadMbox(Path.Combine(m_dest, "Inbox")).Select(m => m.Subject));
+            MimeMessage report = Assert.Single(MboxWriterTests.ReadMbox(Path.Combine(m_dest, "Sent")));
             Assert.Equal("Quarterly report", report.Subject);
             Assert.Contains("<b>Quarterly report</b>", report.HtmlBody);
             MimePart pdf = (MimePart)Assert.Single(report.Attachments);
@@ -147,7 +135,7 @@ namespace Tests
                 step2.BtnExport.PerformClick();
 
             Assert.Equal(new[] { "Projects" }, Directory.GetFileSystemEntries(m_dest).Select(Path.GetFileName));
-            List<MimeMessage> messages = ReadMbox(Path.Combine(m_dest, "Projects"));
+            List<MimeMessage> messages = MboxWriterTests.ReadMbox(Path.Combine(m_dest, "Projects"));
             Assert.Equal(new[] { "Budget", "Plan" }, messages.Select(m => m.Subject).OrderBy(x => x));
             Assert.Equal("report.pdf", Assert.Single(messages.Single(m => m.Subject == "Budget").Attachments).ContentDisposition.FileName);
             Assert.Equal(new[] { "Source File,Exported,Failed", folder + ",2,0", "Total,2,0" }, Report());

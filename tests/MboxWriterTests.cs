@@ -54,7 +54,7 @@ namespace Tests
             return new CreateParams { objGenericMsgItem = new Mail { m_objIPMClassType = p_type, Subject = p_subject, SenderEmailAddress = "ann@example.com", To = "bob@example.com", Body = "Hello\r\nFrom the team", ReceivedDateTime = p_received, Attachments = new ArrayList() } };
         }
 
-        private static List<MimeMessage> ReadMbox(string p_path)
+        internal static List<MimeMessage> ReadMbox(string p_path)
         {
             List<MimeMessage> messages = new List<MimeMessage>();
             using (FileStream stream = File.OpenRead(p_path))
