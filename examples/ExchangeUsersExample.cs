@@ -35,13 +35,18 @@ namespace Examples
             Timer objTimer = new Timer { Interval = 200 };
             objTimer.Tick += (s, e) =>
             {
-                if (iRow >= 0 && !objCtrl.m_objAuthorisedMailbox.ContainsKey((string)objFiles.Rows[iRow][0]))
+                // an empty mailbox starts no lookup: nothing to wait for
+                if (iRow >= 0 && args[4 + iRow] != "" && !objCtrl.m_objAuthorisedMailbox.ContainsKey((string)objFiles.Rows[iRow][0]))
                     return;
                 if (++iRow == objFiles.Rows.Count)
                 {
                     objTimer.Stop();
                     foreach (DataGridViewRow r in objCtrl.MailboxGridView.Rows)
-                        Console.WriteLine(r.Cells[0].Value + "  " + r.Cells[1].Value + "  " + (objCtrl.m_objAuthorisedMailbox[(string)r.Cells[0].Value] ? "tick" : "cross") + "  " + r.Cells[1].Tag);
+                    {
+                        bool bFound;
+                        string strResult = objCtrl.m_objAuthorisedMailbox.TryGetValue((string)r.Cells[0].Value, out bFound) ? (bFound ? "tick" : "cross") : "no lookup";
+                        Console.WriteLine(r.Cells[0].Value + "  " + r.Cells[1].Value + "  " + strResult + "  " + r.Cells[1].Tag);
+                    }
                     return;
                 }
                 DataGridView objGrid = objCtrl.MailboxGridView;

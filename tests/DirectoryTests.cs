@@ -62,7 +62,7 @@ namespace Tests
     /// <summary>
     /// A1-A9 (001) and P5 (ExchangeUsrCntrl, 008) against the Active Directory stand-in. The seed (stubs/ad):
     /// jsmith (SMTP john.smith@corp.local, on EX2010), mjones (mary.jones@corp.local, on EX2007), pbrown (no
-    /// mailbox). Mono's limits (serverless binds, RootDSE, NativeObject, SetPassword, non-string values on save)
+    /// mailbox), alee (anna.lee@corp.local, on EX2010). Mono's limits (serverless binds, RootDSE, NativeObject, SetPassword, non-string values on save)
     /// stop A1's server search, A3's and A5's writes, A6's domain name, A7 and A8: README, "Limits under Mono".
     /// </summary>
     [Collection("Directory")]
@@ -89,6 +89,10 @@ namespace Tests
             c.SamAccountName = "Mary.Jones@corp.local";
             Assert.True(objOps.SearchUser(ref c, false));
             Assert.Equal("mary.jones@corp.local", c.UserSMTPAdd);
+            // by SMTP address, a user listed after one without proxyAddresses (pbrown)
+            c.SamAccountName = "anna.lee@corp.local";
+            Assert.True(objOps.SearchUser(ref c, false));
+            Assert.Equal("anna.lee@corp.local", c.UserSMTPAdd);
             // an unknown user: false, and no address left from the user before
             c.SamAccountName = "nobody@corp.local";
             Assert.False(objOps.SearchUser(ref c, false));

@@ -156,6 +156,31 @@ namespace Tests
             Assert.Equal("Earlier mail", ((MessagePart)second.Attachments.Last()).Message.Subject);
         }
 
+        /// <summary>W3, Thunderbird mode: an EML-file mail whose reader lists its inline image (Hidden) beside a real
+        /// attachment keeps the image inline only, once, and the attachment once.</summary>
+        [Fact]
+        public void Thunderbird_EmlItemWithInlineImage_KeepsTheImageInlineOnly()
+        {
+            string eml = Path.Combine(m_tmp, "news.eml");
+            BodyBuilder body = new BodyBuilder { HtmlBody = "<p>News</p><img src=\"cid:logo@x\">" };
+            body.LinkedResources.Add("logo.png", Png).ContentId = "logo@x";
+            body.Attachments.Add("report.txt", Encoding.ASCII.GetBytes("report"));
+            new MimeMessage(new[] { new MailboxAddress("", "ann@example.com") }, new[] { new MailboxAddress("", "bob@example.com") }, "News", body.ToMessageBody()).WriteTo(eml);
+            Mail mail = new Mail { m_objIPMClassType = IPMClassType.IPM_NOTE, Subject = "News", m_strEMLFilePath = eml, Attachments = new ArrayList() };
+            mail.Attachments.Add(new Attachment { FileName = "logo.png", AsArray = Png, ContentID = "logo@x", Hidden = true });
+            mail.Attachments.Add(new Attachment { FileName = "report.txt", AsArray = Encoding.ASCII.GetBytes("report") });
+
+            IWriter writer = Open(true);
+            Folder folder = BoxFolder("Sub");
+            writer.AddFolder(folder);
+            Assert.True(writer.AddItem(folder, new CreateParams { objGenericMsgItem = mail }));
+            writer.Release();
+
+            MimeMessage read = ReadMbox(Path.Combine(m_dest, "Box", "Box", "Sub", "Sub")).Single();
+            Assert.Equal("logo@x", read.BodyParts.Single(p => p.ContentType.MimeType == "image/png").ContentId);
+            Assert.Equal(new[] { "report.txt" }, read.Attachments.Select(a => a.ContentDisposition.FileName));
+        }
+
         /// <summary>W4: AddFolderItems writes every item in order, mails of the EML reader (EML) and of MailManipulator
         /// (Standard) as well, each From_ line with its own received date and weekday; a body line "From" is escaped.</summary>
         [Fact]

@@ -211,6 +211,17 @@ namespace Tests
             Assert.Equal("Occurs day 15 of every 2 months effective " + start.ToShortDateString() + " until " + until.ToShortDateString() + times, monthly.RecurrenceString);
         }
 
+        /// <summary>M6: a yearly "Nth weekday of a month" recurrence, as H5 decodes it (the week in WeekEnum), names the week.</summary>
+        [Fact]
+        public void SetRecurrenceString_YearlyWeekdayNamesTheWeek()
+        {
+            DateTime start = new DateTime(2024, 3, 11, 9, 0, 0);
+            AppointmentItem yearly = new AppointmentItem { IsRecurring = true, Start = start, End = start.AddHours(1), RecurrenceObject = new Recurrence { RecurrenceStartDate = start.Date, RecurrencePattern = RecType.Yearly, YearlyRecurrence = new Yearly { NoEndDate = true, Interval = 12, RecSubType = RecSubType.WeekDay, MonthOfYearEnum = Months.March, WeekEnum = Weeks.Second, WeekDaysEnum = WeekDays.Monday } } };
+            new MailManipulator().SetRecurrenceString(ref yearly);
+            Assert.StartsWith("Occurs the Second", yearly.RecurrenceString);
+            Assert.Contains("Monday of March effective", yearly.RecurrenceString);
+        }
+
         /// <summary>M7: equal mails give the same MD5, a changed field another.</summary>
         [Fact]
         public void GetMD5Value_FollowsTheIdentifyingFields()

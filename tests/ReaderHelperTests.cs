@@ -44,6 +44,23 @@ namespace Tests
             Assert.Contains("SUMMARY:Review\\, plan\\; budget", lines);
         }
 
+        /// <summary>H1: a recurring appointment, its recurrence decoded by H5, keeps its recurrence as one RRULE line.</summary>
+        [Fact]
+        public void H1_CreateIcsFile_WritesTheRecurrenceRule()
+        {
+            // every 2 weeks on Monday, Wednesday and Friday, 5 times
+            AppointmentItem appt = Recurring(2, RecurrenceBlob(0x200B, 1, 2, new[] { 0x02 | 0x08 | 0x20 }, 0x2022, 5));
+            appt.Subject = "Stand-up";
+            appt.Start = new DateTime(2020, 3, 16, 9, 0, 0);
+            appt.End = appt.Start.AddMinutes(15);
+            m_helper.setRecuurence(appt);
+
+            m_helper.CreateIcsFile(ref appt, m_tmp);
+
+            Assert.Single(File.ReadAllLines(appt.ICSPath), l => l.StartsWith("RRULE:"));
+            Assert.Contains("RRULE:FREQ=WEEKLY;INTERVAL=2;COUNT=5;BYDAY=MO,WE,FR", File.ReadAllLines(appt.ICSPath));
+        }
+
         /// <summary>H2: nothing ticked scans mail only; "all" scans every kind; otherwise the ticked kinds, tasks too.</summary>
         [Fact]
         public void H2_GetScanObject_ScansTheTickedKinds()
@@ -94,7 +111,7 @@ namespace Tests
             return fromTrue;
         }
 
-        /// <summary>H4: the zone name after the "(UTC...)" label, and the offset without its colon.</summary>
+        /// <summary>H4: the zone name after the "(UTC...)" label, and the offset without its colon (+0000 for "(UTC)").</summary>
         [Fact]
         public void H4_SetTimeZone_SplitsNameAndOffset()
         {
@@ -104,6 +121,11 @@ namespace Tests
 
             Assert.Equal(new[] { "Chennai, Kolkata, Mumbai, New Delhi", "Chennai, Kolkata, Mumbai, New Delhi", "Chennai, Kolkata, Mumbai, New Delhi" }, new[] { appt.TimeZone, appt.StartTimeZone, appt.EndTimeZone });
             Assert.Equal(new[] { "+0530", "+0530" }, new[] { appt.StartTimeZoneOffset, appt.EndTimeZoneOffset });
+
+            // a "(UTC)" label has no offset in it: +0000
+            AppointmentItem utc = new AppointmentItem { TimeZone = "(UTC) Dublin, Edinburgh, Lisbon, London" };
+            m_helper.setTimeZone(ref utc);
+            Assert.Equal(new[] { "Dublin, Edinburgh, Lisbon, London", "+0000", "+0000" }, new[] { utc.TimeZone, utc.StartTimeZoneOffset, utc.EndTimeZoneOffset });
         }
 
         /// <summary>H5: daily, weekly, monthly and yearly MS-OXOCAL recurrence blobs decoded into the appointment's

@@ -422,6 +422,8 @@ namespace TORTEZA.MboxWriter
                             {
 
                                 Attachment mailAttach = (Attachment)p_objMail.Attachments[iAttachCount];
+                                // Inline parts stay in the mail's related part after DropAttachments.
+                                if (mailAttach.Hidden) continue;
                                 sAttachPath = m_DestinationFolder;
                                 sAttachPath = sAttachPath + Path.DirectorySeparatorChar + "Attach";
                                 if (!Directory.Exists(sAttachPath))

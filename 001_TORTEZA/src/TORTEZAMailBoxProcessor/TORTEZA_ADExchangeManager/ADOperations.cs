@@ -261,6 +261,7 @@ namespace TORTEZA.ADExchangeManager
                                     ResultPropertyValueCollection valueCollection = sr.Properties["name"];
                                     ResultPropertyValueCollection valueCollection1 = sr.Properties["userprincipalname"];
                                     ResultPropertyValueCollection valueCollection2 = sr.Properties["proxyaddresses"];
+                                    if (valueCollection2 == null) continue; // Mono: no collection for a user without the attribute
                                     for (int i = 0; i < valueCollection2.Count; i++)
                                     {
                                         string temp = valueCollection2[i].ToString();

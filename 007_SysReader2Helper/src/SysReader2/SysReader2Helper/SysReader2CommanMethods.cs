@@ -238,7 +238,7 @@ namespace TORTEZA.SysReader2Helper
                             p_oCalendar.EndTimeZone = offSet.TrimStart();
                         }
 
-                        tempTimeZonnOffSet = tempTimeZonn.Substring(4, 6);
+                        tempTimeZonnOffSet = index == 4 ? "+0000" : tempTimeZonn.Substring(4, 6); // "(UTC) ..." has no offset
                         if (tempTimeZonnOffSet.Contains(":"))
                             tempTimeZonnOffSet = tempTimeZonnOffSet.Replace(":", "");
                         p_oCalendar.StartTimeZoneOffset = tempTimeZonnOffSet;

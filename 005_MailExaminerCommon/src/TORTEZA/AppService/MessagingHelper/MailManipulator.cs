@@ -212,6 +212,10 @@ namespace TORTEZA.MessagingHelper
                            l_objYearly = l_objRec.YearlyRecurrence;
                            l_iOccurences = l_objYearly.Interval;
                            RecSubType l_enRecSubtype = l_objYearly.RecSubType;
+                           if (l_enRecSubtype != RecSubType.TypeOne && l_objYearly.RepeatforUnit == null)
+                           {
+                               l_objYearly.RepeatforUnit = GetStringFromNumber((int)l_objYearly.WeekEnum + 1);
+                           }
                            if (l_objYearly.NoEndDate == true)
                            {
                                if (l_enRecSubtype == RecSubType.TypeOne)
