@@ -1088,10 +1088,11 @@ namespace TORTEZA.ADExchangeManager
                 newUserEntry = parent.Children.Add("CN=" + UserName, "user");
 
                 newUserEntry.CommitChanges();
+                bRetVal = true;
             }
             catch (Exception Ex)
             {
-                if (Ex.Message.ToUpperInvariant().Contains("ACCESS IS DENIED"))
+                if (Ex.Message.ToUpperInvariant().Contains("ACCESS IS DENIED") || !Ex.Message.ToUpperInvariant().Contains("ALREADY EXISTS"))
                 {
                     bRetVal = false;
                 }
