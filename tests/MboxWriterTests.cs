@@ -116,9 +116,11 @@ namespace Tests
             fields.HTMLBody = "<p>See the chart:</p><img src=\"chart.png\">";
             fields.Attachments.Add(new Attachment { FileName = "figures.csv", AsArray = Encoding.ASCII.GetBytes("q1,q2") });
             fields.Attachments.Add(new Attachment { FileName = "chart.png", AsArray = Png, Hidden = true });
+            fields.Attachments.Add(new Attachment { FileName = @"C:\Reports\plan.txt", AsArray = Encoding.ASCII.GetBytes("plan") });
             Mail fromFile = new Mail { m_objIPMClassType = IPMClassType.IPM_NOTE, Subject = "Plan from file", m_strEMLFilePath = eml, Attachments = new ArrayList() };
             fromFile.Attachments.Add(new Attachment { FileName = "notes.txt", AsArray = Encoding.ASCII.GetBytes("notes") });
             fromFile.Attachments.Add(new Attachment { FileName = "Earlier", IsEmbeded = true, EmbeddedMessage = new Mail { Subject = "Earlier mail", SenderEmailAddress = "cid@example.com", Body = "Agreed." } });
+            fromFile.Attachments.Add(new Attachment { FileName = @"C:\Reports\summary.txt", AsArray = Encoding.ASCII.GetBytes("summary") });
 
             // The writer's own folder for the EML of an attached mail, absent as on a fresh machine.
             string temp = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "BRASATRO", "PrinoVex Exchange Recovery");
@@ -143,8 +145,8 @@ namespace Tests
             Assert.Equal(new[] { "bob@example.com", "carol@example.com" }, first.To.Mailboxes.Select(a => a.Address));
             Assert.Equal("dave@example.com", first.Cc.Mailboxes.Single().Address);
             Assert.Equal("Quarterly figures", first.Subject);
-            MimePart csv = (MimePart)first.Attachments.Single();
-            Assert.Equal("figures.csv", csv.FileName);
+            // An attachment named with its folder keeps its file name.
+            Assert.Equal(new[] { "figures.csv", "plan.txt" }, first.Attachments.Select(a => a.ContentDisposition.FileName));
             MimePart image = (MimePart)first.BodyParts.Single(p => p.ContentType.MimeType == "image/png");
             Assert.Contains("<img src=\"cid:" + image.ContentId + "\">", first.HtmlBody);
 
@@ -152,8 +154,8 @@ namespace Tests
             Assert.Equal("Plan from file", second.Subject);
             Assert.Contains("cid:logo@x", second.HtmlBody);
             Assert.Equal("logo@x", second.BodyParts.Single(p => p.ContentType.MimeType == "image/png").ContentId);
-            Assert.Equal(new[] { "notes.txt", "Earlier.eml" }, second.Attachments.Select(a => a.ContentDisposition.FileName));
-            Assert.Equal("Earlier mail", ((MessagePart)second.Attachments.Last()).Message.Subject);
+            Assert.Equal(new[] { "notes.txt", "Earlier.eml", "summary.txt" }, second.Attachments.Select(a => a.ContentDisposition.FileName));
+            Assert.Equal("Earlier mail", ((MessagePart)second.Attachments.ElementAt(1)).Message.Subject);
         }
 
         /// <summary>W3, Thunderbird mode: an EML-file mail whose reader lists its inline image (Hidden) beside a real

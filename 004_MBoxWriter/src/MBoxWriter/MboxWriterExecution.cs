@@ -174,7 +174,11 @@ namespace TORTEZA.MboxWriter
                 {
                     string fileName = m_DestinationFolder + Path.DirectorySeparatorChar + p_objFolder.m_strFolderName + ".mbox";
                     if (!File.Exists(fileName)) 
-                        createMboxFile(fileName);                       
+                    {
+                        createMboxFile(fileName);
+                        SaveMBox();
+                        MboxBinaryWriter = null;
+                    }
                 }
                 foreach (CreateParams item in p_objCreateParamsItem)
                 {                    
@@ -430,7 +434,7 @@ namespace TORTEZA.MboxWriter
                                 {
                                     Directory.CreateDirectory(sAttachPath);
                                 }
-                                mailAttach.FileName = MailManipulator.RemoveInvalidCharsFromFileName(mailAttach.FileName);
+                                mailAttach.FileName = Path.GetFileName(MailManipulator.RemoveInvalidCharsFromFileName(mailAttach.FileName));
                                 if (mailAttach.FileName.Length >= 200)
                                 {
                                     mailAttach.FileName = mailAttach.FileName.Substring(0, 100);
@@ -664,7 +668,7 @@ namespace TORTEZA.MboxWriter
                             {
                                 Directory.CreateDirectory(sAttachPath);
                             }
-                            sAttachPath = sAttachPath + Path.DirectorySeparatorChar + mailAttach.FileName;
+                            sAttachPath = sAttachPath + Path.DirectorySeparatorChar + Path.GetFileName(MailManipulator.RemoveInvalidCharsFromFileName(mailAttach.FileName));
                             byte[] data = mailAttach.AsArray;
                             if (mailAttach.Hidden)
                             {
