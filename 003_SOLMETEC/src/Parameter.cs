@@ -190,7 +190,7 @@ namespace SysLicensGeneration
 
             try
             {
-                m_random = new System.Random ( );
+                m_random = new System.Random (Guid.NewGuid ( ).GetHashCode ( ));
 
                 m_random.NextBytes (byteResult);
 
