@@ -97,6 +97,13 @@ namespace Tests
             Assert.Equal("m1@example.com", msg.MessageId);
             Assert.Equal("Outlook 16", msg.Headers["X-Mailer"]);
             Assert.Equal(new[] { "m1.eml" }, Directory.GetFiles(m_tmp).Select(Path.GetFileName));
+
+            // A single directory-style (X.500) recipient in To and in CC is kept.
+            Mail x500 = new Mail { Subject = "X500", SenderEmailAddress = "alice@example.com", To = "/O=CORP/OU=EXCHANGE/CN=RECIPIENTS/CN=JSMITH", CC = "/O=CORP/OU=EXCHANGE/CN=RECIPIENTS/CN=MJONES", Body = "hi" };
+            Assert.True(new MailManipulator().convertEmailItemToEml(ref x500, eml, m_tmp));
+            msg = MimeMessage.Load(eml);
+            Assert.Contains("CN=JSMITH", msg.Headers["To"]);
+            Assert.Contains("CN=MJONES", msg.Headers["Cc"]);
         }
 
         /// <summary>M2: Mail -> EML through MailBee (the overload ending in false).</summary>
@@ -107,6 +114,9 @@ namespace Tests
             string eml = Path.Combine(m_tmp, "m2.eml");
             Assert.True(new MailManipulator().convertEmailItemToEml(ref mail, eml, m_tmp, false));
             AssertWritten(eml);
+            MimeMessage msg = MimeMessage.Load(eml);
+            Assert.Equal("m1@example.com", msg.MessageId);
+            Assert.Equal("Outlook 16", msg.Headers["X-Mailer"]);
         }
 
         /// <summary>M3: Mail -> MSG, read with MsgReader.</summary>

@@ -422,7 +422,7 @@ namespace TORTEZA.MessagingHelper
                                 }
                             }
                         }
-                        else if (p_emailItem.BCC.Contains(";"))
+                        else
                         {
                             string[] receipientBCC = p_emailItem.BCC.ToString().Split(';');
                             foreach (string item in receipientBCC)
@@ -464,7 +464,7 @@ namespace TORTEZA.MessagingHelper
                                 }
                             }
                         }
-                        else if (p_emailItem.CC.Contains(";"))
+                        else
                         {
                             string[] receipientBCC = p_emailItem.CC.ToString().Split(';');
                             foreach (string item in receipientBCC)
@@ -506,7 +506,7 @@ namespace TORTEZA.MessagingHelper
                                 }
                             }
                         }
-                        else if (p_emailItem.To.Contains(";"))
+                        else
                         {
                             string[] receipientBCC = p_emailItem.To.ToString().Split(';');
                             foreach (string item in receipientBCC)
@@ -737,6 +737,18 @@ namespace TORTEZA.MessagingHelper
                     }
                 }
 
+                foreach (KeyValuePair<string, ArrayList> headerProp in p_emailItem.m_dictInternetHeaderProps)
+                {
+                    string headerKey = headerProp.Key.ToLower();
+                    if (headerKey == "to" || headerKey == "from" || headerKey == "cc" || headerKey == "bcc" || headerKey == "subject" || headerKey == "content-type")
+                        continue;
+                    foreach (string headerValue in headerProp.Value)
+                    {
+                        if (!string.IsNullOrEmpty(headerValue))
+                            eml.Headers.Add(headerProp.Key, headerValue, false);
+                    }
+                }
+
                 #region ADDING Body
 
                 //Set HTML Body Message
@@ -905,7 +917,7 @@ namespace TORTEZA.MessagingHelper
                 MailBee.Mime.EmailAddressCollection eAddressCol = null;
                 if (!string.IsNullOrEmpty(p_emailItem.BCC))
                 {
-                    String[] bcc_address_list = (p_emailItem.BCC).Split(',');
+                    String[] bcc_address_list = (p_emailItem.BCC).Split(',', ';');
                     eAddressCol = new MailBee.Mime.EmailAddressCollection();
                     for (int count = 0; count < bcc_address_list.Length; count++)
                         eAddressCol.Add(bcc_address_list[count]);
@@ -914,7 +926,7 @@ namespace TORTEZA.MessagingHelper
                 eAddressCol = null;
                 if (!string.IsNullOrEmpty(p_emailItem.CC))
                 {
-                    String[] cc_address_list = (p_emailItem.CC).Split(',');
+                    String[] cc_address_list = (p_emailItem.CC).Split(',', ';');
                     eAddressCol = new MailBee.Mime.EmailAddressCollection();
                     for (int count = 0; count < cc_address_list.Length; count++)
                         eAddressCol.Add(cc_address_list[count]);

@@ -168,5 +168,16 @@ namespace MailBee.Mime
 
         /// <summary>The value of a header field (the name is trimmed), or null.</summary>
         public string this[string p_strName] { get { return m_objHeaders[p_strName.Trim()]; } }
+
+        /// <summary>
+        /// Adds a header field (a field a message holds once replaces the one there; Content-* fields are left out),
+        /// or replaces every field of that name when asked.
+        /// </summary>
+        public void Add(string p_strName, string p_strValue, bool p_bReplaceIfExists)
+        {
+            if (p_bReplaceIfExists)
+                m_objHeaders.RemoveAll(p_strName.Trim());
+            MimeParts.AddField(m_objHeaders, p_strName, p_strValue);
+        }
     }
 }
