@@ -207,10 +207,10 @@ namespace Tests
 
         /// <summary>
         /// Hosts the control in a form on a thread of its own (a window of its own, as in a program), types the
-        /// mailboxes into the rows one after another as a user would (each once the lookup before has ended),
-        /// then checks the control and closes the form.
+        /// mailboxes into the rows one after another as a user would (each once the lookup before has ended, or
+        /// all at once), then checks the control once every lookup has ended and closes the form.
         /// </summary>
-        private static void Host(DataTable p_objFiles, string[] p_strMailboxes, Action<ExchangeUsrCntrl> p_check)
+        private static void Host(DataTable p_objFiles, string[] p_strMailboxes, bool p_bAllAtOnce, Action<ExchangeUsrCntrl> p_check)
         {
             Exception objError = null;
             Thread objThread = new Thread(() =>
@@ -226,7 +226,7 @@ namespace Tests
                         int iRow = -1;
                         objTimer.Tick += (s, e) =>
                         {
-                            if (iRow >= 0 && !objCtrl.m_objAuthorisedMailbox.ContainsKey((string)objGrid.Rows[iRow].Cells[0].Value))
+                            if (iRow >= 0 && objCtrl.m_objAuthorisedMailbox.Count <= iRow)
                                 return;
                             if (++iRow == p_strMailboxes.Length)
                             {
@@ -236,11 +236,15 @@ namespace Tests
                                 objForm.Close();
                                 return;
                             }
-                            objGrid.CurrentCell = objGrid.Rows[iRow].Cells[1];
-                            objGrid.BeginEdit(true);
-                            objGrid.EditingControl.Text = p_strMailboxes[iRow];
-                            SynchronizationContext.SetSynchronizationContext(new FormContext(objForm));
-                            objGrid.EndEdit();
+                            for (; ; iRow++)
+                            {
+                                objGrid.CurrentCell = objGrid.Rows[iRow].Cells[1];
+                                objGrid.BeginEdit(true);
+                                objGrid.EditingControl.Text = p_strMailboxes[iRow];
+                                SynchronizationContext.SetSynchronizationContext(new FormContext(objForm));
+                                objGrid.EndEdit();
+                                if (!p_bAllAtOnce || iRow == p_strMailboxes.Length - 1) break;
+                            }
                         };
                         objForm.Shown += (s, e) => objTimer.Start();
                         Application.Run(objForm);
@@ -261,15 +265,17 @@ namespace Tests
         [Fact]
         public void P5_EachTypedMailboxIsLookedUpAndTickedOrCrossed()
         {
-            Host(Files("Inbox.mbox", "Sent.mbox"), new[] { "jsmith@corp.local", "nobody@corp.local" }, objCtrl =>
-            {
-                DataGridViewRowCollection rows = objCtrl.MailboxGridView.Rows;
-                Assert.Equal(new Dictionary<string, bool> { { "Inbox.mbox", true }, { "Sent.mbox", false } }, objCtrl.m_objAuthorisedMailbox);
-                Assert.True(SameImage(rows[0].Cells["Authentication"].Value, Resources.Complete));
-                Assert.True(SameImage(rows[1].Cells["Authentication"].Value, Resources.cancel1));
-                Assert.Equal("john.smith@corp.local", rows[0].Cells["ExchangeMailbox"].Tag);
-                Assert.Null(rows[1].Cells["ExchangeMailbox"].Tag);
-            });
+            // Typed one after another, and the second before the first lookup has ended.
+            foreach (bool bAllAtOnce in new[] { false, true })
+                Host(Files("Inbox.mbox", "Sent.mbox"), new[] { "jsmith@corp.local", "nobody@corp.local" }, bAllAtOnce, objCtrl =>
+                {
+                    DataGridViewRowCollection rows = objCtrl.MailboxGridView.Rows;
+                    Assert.Equal(new Dictionary<string, bool> { { "Inbox.mbox", true }, { "Sent.mbox", false } }, objCtrl.m_objAuthorisedMailbox);
+                    Assert.True(SameImage(rows[0].Cells["Authentication"].Value, Resources.Complete));
+                    Assert.True(SameImage(rows[1].Cells["Authentication"].Value, Resources.cancel1));
+                    Assert.Equal("john.smith@corp.local", rows[0].Cells["ExchangeMailbox"].Tag);
+                    Assert.Null(rows[1].Cells["ExchangeMailbox"].Tag);
+                });
         }
 
         [Fact]

@@ -134,7 +134,8 @@ namespace MailMigrationWizard
                 this.m_objFirstStepUsrCntrl = new FirstStepUsrCntrl(this, m_IsDemoVersion);
                 //Set its position in the master usercontrol
                 this.m_objFirstStepUsrCntrl.Dock = DockStyle.Fill;
-                InitializeComponent();
+                if (this.panel_Main == null)
+                    InitializeComponent();
                 this.DoubleBuffered = true;
                 log4net.Config.XmlConfigurator.Configure();
                 string strFirstTime = System.Configuration.ConfigurationManager.AppSettings["IsFirstRun"].ToUpper();
@@ -565,7 +566,7 @@ namespace MailMigrationWizard
                 Process[] proc_fbxFormat = System.Diagnostics.Process.GetProcessesByName("MailMigrationWizard");
                 foreach (Process proc in proc_fbxFormat)
                 {
-                    if (proc.ProcessName == "MailMigrationWizard")
+                    if (proc.ProcessName == "MailMigrationWizard" && proc.Id == Process.GetCurrentProcess().Id)
                     {
                         proc.Kill();
                     }

@@ -193,6 +193,7 @@ namespace MailMigrationWizard.UserControls
                         List<object> objArgs = new List<object>();
                         objArgs.Add(strUserName);
                         objArgs.Add(MailboxGridView.CurrentCell.RowIndex);
+                        objArgs.Add(new ExchangeUserCredentials { SamAccountName = strUserName, ExchangeServerIP = m_objExchUsrCredentials.ExchangeServerIP, ExchangeActDirIP = m_objExchUsrCredentials.ExchangeActDirIP, UserAdmin = m_objExchUsrCredentials.UserAdmin, ExchangeVersion = m_objExchUsrCredentials.ExchangeVersion });
                         objBG.RunWorkerAsync(objArgs);
                     }
                 }
@@ -229,7 +230,7 @@ namespace MailMigrationWizard.UserControls
                 else
                 {
                     m_objAuthorisedMailbox.Add(r.Cells["NsfFile"].Value.ToString(), bAuthendicate);
-                    r.Cells["ExchangeMailbox"].Tag = m_objExchUsrCredentials.UserSMTPAdd;
+                    r.Cells["ExchangeMailbox"].Tag = ((ExchangeUserCredentials)objResult[2]).UserSMTPAdd;
                 }
             }
             catch (Exception err)
@@ -245,16 +246,18 @@ namespace MailMigrationWizard.UserControls
             {
 
                 TORTEZA.ADExchangeManager.ADOperations objADOperations = new TORTEZA.ADExchangeManager.ADOperations();
-                bAuthendicate = objADOperations.SearchUser(ref m_objExchUsrCredentials, m_bSearchUserInSubDomain);
+                ExchangeUserCredentials objExchUsrCredentials = (ExchangeUserCredentials)((List<object>)e.Argument)[2];
+                bAuthendicate = objADOperations.SearchUser(ref objExchUsrCredentials, m_bSearchUserInSubDomain);
 
                 List<object> objArgs = e.Argument as List<object>;
                 int NoOfRows = (int)objArgs[1];
-                List<object> objResult = new List<object>() { NoOfRows, bAuthendicate};
+                List<object> objResult = new List<object>() { NoOfRows, bAuthendicate, objExchUsrCredentials};
                 e.Result = objResult;
             }
             catch (Exception err)
             {
                 m_objLogFile.Error(CLASS_NAME + "->f_objBG_DoWork(): ", err);
+                e.Result = new List<object>() { ((List<object>)e.Argument)[1], bAuthendicate, ((List<object>)e.Argument)[2] };
             }
         }
 

@@ -17,8 +17,8 @@ namespace PrinoVex
     {
         public String Filename = null;
         public String FilePath = null;
-        public Int32 Filesize = 0;
-        public FileDetails(String fileName, String filePath, Int32 filesize)
+        public Int64 Filesize = 0;
+        public FileDetails(String fileName, String filePath, Int64 filesize)
         {
             this.Filename = fileName;
             this.FilePath = filePath;
@@ -98,6 +98,7 @@ namespace PrinoVex
                             m_tokenDuplicate = tokenDuplicate;
                             tempWindowsIdentity = new WindowsIdentity(tokenDuplicate);
                             impersonationContext = tempWindowsIdentity.Impersonate();
+                            token = tokenDuplicate = IntPtr.Zero;
                         }
                         else
                         {
@@ -496,7 +497,7 @@ namespace PrinoVex
                 try
                 {
                     String m_filesize = null;
-                    int l_filesize = 0;
+                    long l_filesize = 0;
                     ObjectQuery query = null;
                     
 
@@ -529,9 +530,10 @@ namespace PrinoVex
                             if (searchCancelEvt.WaitOne(0))
                                 return;
 
+                            l_filesize = 0;
                             if (mo["FileSize"].ToString() != "0")
                             {
-                                l_filesize = Convert.ToInt32(mo["FileSize"]);
+                                l_filesize = Convert.ToInt64(mo["FileSize"]);
                                 m_filesize = l_filesize.ToString();
                             }
                             String m_filename = System.IO.Path.GetFileName(mo["Name"].ToString());
@@ -545,7 +547,7 @@ namespace PrinoVex
                         }
                     }
                 }
-                catch (Exception exx)
+                catch (Exception exx) when (!(exx is UnauthorizedAccessException) && !(exx is System.Runtime.InteropServices.COMException))
                 {
                     m_objLogFile.Error("SearchManager -> SearchJob", exx);
                 }
