@@ -384,7 +384,7 @@ namespace PrinoVex.Archiving.Engine
 
                     strFields = strFields + "[" + fields[i] + "],"; //prepare the parameter string
 
-                    if (int.TryParse(data[i], out iVal))
+                    if (int.TryParse(data[i], out iVal) && iVal.ToString() == data[i])
                     {
                         strData = strData + data[i] + ",";
                     }
@@ -437,7 +437,7 @@ namespace PrinoVex.Archiving.Engine
 
                     strFields = strFields + "[" + fields[i] + "],"; //prepare the parameter string
 
-                    if (int.TryParse(data[i], out iVal))
+                    if (int.TryParse(data[i], out iVal) && iVal.ToString() == data[i])
                     {
                         strData = strData + data[i] + ",";
                     }
@@ -1622,6 +1622,7 @@ namespace PrinoVex.Archiving.Engine
                         {
                             m_objLogFile.Error(" DataAccessLayer -> Run_TransAction() :: [For Loop]-> " + ex.StackTrace);
                             m_objLogFile.Error(ex.Message);
+                            throw;
                         }
                     }
                 }
@@ -1753,6 +1754,7 @@ namespace PrinoVex.Archiving.Engine
                         {
                             m_objLogFile.Error(" DataAccessLayer -> Run_TransAction() :: [For Loop]-> " + ex.StackTrace);
                             m_objLogFile.Error(ex.Message); 
+                            throw;
                         }
                     }
 
@@ -1854,7 +1856,7 @@ namespace PrinoVex.Archiving.Engine
 
                     if (!string.IsNullOrEmpty(data[i]))
                     {
-                        if (int.TryParse(data[i], out iVal))
+                        if (int.TryParse(data[i], out iVal) && iVal.ToString() == data[i])
                         {
                             sb.Append(fields[i] + " =  " + data[i] + "  ,");
                         }
@@ -1907,7 +1909,7 @@ namespace PrinoVex.Archiving.Engine
 
                     if (!string.IsNullOrEmpty(data[i]))
                     {
-                        if (int.TryParse(data[i], out iVal))
+                        if (int.TryParse(data[i], out iVal) && iVal.ToString() == data[i])
                         {
                             sb.Append(fields[i] + " =  " + data[i] + "  ,");
                         }
