@@ -334,6 +334,8 @@ namespace Tests
                 Assert.Equal(new object[] { att.FileName, att.FileSize, att.IsEmbeded }, new object[] { got.FileName, got.FileSize, got.IsEmbeded });
                 Assert.Equal(att.AsArray, got.AsArray);
             }
+            Mail inner = (Mail)reader.GetAttachment(atts[3].Attachment_ID).EmbeddedMessage;
+            Assert.Equal(new[] { "Inner mail", "inner body" }, new[] { inner.Subject, inner.Body.Trim() });
             ev.Clear();
 
             Assert.Equal(4u, ((IReader2)reader).GetMailList(NoFilter(), scanned.Select(m => m.m_objMailID).ToArray()));

@@ -2248,7 +2248,7 @@ namespace TORTEZA.MsgEngine
                                 }
                                 else
                                 {
-                                    setMailPropertyByChilkatMail(ref f_objEmbMailObj, f_objEmbChilkatObj, p_IsApplyAttachmentFilter, pIsGetAttachment, p_AttachmentIndex);
+                                    setMailPropertyByChilkatMail(ref f_objEmbMailObj, f_objEmbChilkatObj, p_IsApplyAttachmentFilter, false, 0);
                                 }
                                 if (f_objEmbMailObj != null && !string.IsNullOrEmpty(p_MailObj.SourceFilePath))
                                 {
