@@ -16,7 +16,7 @@ using Itenso.Rtf.Parser;
 using TORTEZA.MailExaminerCommon;
 using TORTEZA.SysMessagingItems;
 
-// The global namespace that src/MessagingHelper.cs imports.
+// The global namespace that MailManipulator.EmlConversion.cs imports.
 namespace MailExaminerCommon { }
 
 namespace TORTEZA.MessagingHelper
