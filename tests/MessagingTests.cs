@@ -156,7 +156,7 @@ namespace Tests
 
             MailManipulator manipulator = new MailManipulator { m_objMail = NewTarget() };
             List<Attachment> found = new List<Attachment>();
-            manipulator.l = found.Add;
+            manipulator.m_fnAttachmentFound = found.Add;
             Assert.True(manipulator.MailHeaderPropertiesMapping(eml, m_tmp, m_tmp, null));
             Mail mail = manipulator.m_objMail;
             Assert.Equal("Minutes", mail.Subject);

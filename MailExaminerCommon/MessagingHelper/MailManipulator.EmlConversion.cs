@@ -29,11 +29,10 @@ namespace TORTEZA.MessagingHelper
         {
             bool isConvertionSuccessful = false;
 
-            Hashtable hashTableMessage = new Hashtable();
 
             string msgBody = null;
             string sCodePage = string.Empty;
-            string resolveBodyTest = "";
+            string rtfBodyText = "";
             try
             {
                 Chilkat.Email eml = new Chilkat.Email();
@@ -41,13 +40,11 @@ namespace TORTEZA.MessagingHelper
                 //Set Email Time;
                 if (p_emailItem.SentOn != DateTime.MinValue)
                 {
-                    DateTime dt = DateTime.SpecifyKind(p_emailItem.SentOn, DateTimeKind.Local);
-                    eml.LocalDate = dt;
+                    eml.LocalDate = DateTime.SpecifyKind(p_emailItem.SentOn, DateTimeKind.Local);
                 }
                 else if (p_emailItem.ReceivedDateTime != DateTime.MinValue)
                 {
-                    DateTime dt = DateTime.SpecifyKind(p_emailItem.ReceivedDateTime, DateTimeKind.Local);
-                    eml.LocalDate = dt;
+                    eml.LocalDate = DateTime.SpecifyKind(p_emailItem.ReceivedDateTime, DateTimeKind.Local);
                 }
 
                 #region Transport Message Header Adding
@@ -144,17 +141,17 @@ namespace TORTEZA.MessagingHelper
 
                         Itenso.Rtf.IRtfDocument rtfDoc = InterpretRtf(rtfGroup, imageAdapter);
 
-                        resolveBodyTest = ConvertHtml(rtfDoc, imageAdapter);
+                        rtfBodyText = ConvertHtml(rtfDoc, imageAdapter);
 
-                        if (!string.IsNullOrEmpty(resolveBodyTest))
+                        if (!string.IsNullOrEmpty(rtfBodyText))
                         {
-                            p_emailItem.HTMLBody = resolveBodyTest;
+                            p_emailItem.HTMLBody = rtfBodyText;
                         }
                         else
                         {
                             Aspose.Email.Outlook.MapiMessage message = new Aspose.Email.Outlook.MapiMessage();
                             message.SetBodyContent(p_emailItem.RTFBody, Aspose.Email.Outlook.BodyContentType.Rtf);
-                            p_emailItem.HTMLBody = resolveBodyTest = message.BodyHtml;
+                            p_emailItem.HTMLBody = rtfBodyText = message.BodyHtml;
                             message.Dispose();
 
                         }
@@ -163,20 +160,20 @@ namespace TORTEZA.MessagingHelper
                     catch (Exception ex)
                     {
                     }
-                    if (!string.IsNullOrEmpty(p_emailItem.RTFBody) && string.IsNullOrEmpty(resolveBodyTest))
+                    if (!string.IsNullOrEmpty(p_emailItem.RTFBody) && string.IsNullOrEmpty(rtfBodyText))
                     {
                         using (RichTextBox richText = new RichTextBox())
                         {
                             richText.Rtf = p_emailItem.RTFBody;
                             if (!string.IsNullOrEmpty(richText.Text))
                             {
-                                resolveBodyTest = richText.Text;
+                                rtfBodyText = richText.Text;
                             }
                         }
                     }
                     else
                     {
-                        msgBody = resolveBodyTest;
+                        msgBody = rtfBodyText;
                     }
                 }
 
@@ -200,7 +197,7 @@ namespace TORTEZA.MessagingHelper
                     foreach (TORTEZA.SysMessagingItems.Attachment itm in p_emailItem.Attachments)
                     {
 
-                        if ((object)itm != null)
+                        if (itm != null)
                         {
                             try
                             {
@@ -337,8 +334,7 @@ namespace TORTEZA.MessagingHelper
                                 }
                                 else if (itm.Hidden)
                                 {
-                                    string Content_Id = "";
-                                    Content_Id = eml.AddRelatedData(removeInvalidChar(itm.FileName), itm.AsArray);
+                                    string Content_Id = eml.AddRelatedData(removeInvalidChar(itm.FileName), itm.AsArray);
 
                                     if (!string.IsNullOrEmpty(msgBody) && !string.IsNullOrEmpty(itm.ContentID))
                                     {
@@ -388,9 +384,9 @@ namespace TORTEZA.MessagingHelper
                     {
                         eml.Body = p_emailItem.Body;
                     }
-                    else if (!string.IsNullOrEmpty(resolveBodyTest))
+                    else if (!string.IsNullOrEmpty(rtfBodyText))
                     {
-                        eml.Body = resolveBodyTest;
+                        eml.Body = rtfBodyText;
                     }
                     else if (!string.IsNullOrEmpty(p_emailItem.BodyPrefix))
                     {
@@ -554,13 +550,13 @@ namespace TORTEZA.MessagingHelper
                 {
                     switch (p_emailItem.Importance)
                     {
-                        case 0: //olImportanceLow;
+                        case (int)MailExaminerCommon.MailImportance.Low: //olImportanceLow;
                             eml.AddHeaderField("X-Priority", "Low");
                             break;
-                        case 1: //olImportanceNormal;
+                        case (int)MailExaminerCommon.MailImportance.Normal: //olImportanceNormal;
                             eml.AddHeaderField("X-Priority", "Normal");
                             break;
-                        case 2: //olImportanceHigh;
+                        case (int)MailExaminerCommon.MailImportance.High: //olImportanceHigh;
                             eml.AddHeaderField("X-Priority", "High");
                             break;
                     }
@@ -579,12 +575,12 @@ namespace TORTEZA.MessagingHelper
                     if (!string.IsNullOrEmpty(p_emailItem.BCC))
                     {
                         //BCC doesnot add in headder so to added manually (Chilkat bug)
-                        string[] x = System.IO.File.ReadAllLines(p_emlFilePath);
+                        string[] emlLines = System.IO.File.ReadAllLines(p_emlFilePath);
                         p_emailItem.BCC = p_emailItem.BCC.Replace(" ", "");
-                        x[0] = "Bcc : " + p_emailItem.BCC.Trim() + Environment.NewLine + x[0];
+                        emlLines[0] = "Bcc : " + p_emailItem.BCC.Trim() + Environment.NewLine + emlLines[0];
 
 
-                        System.IO.File.WriteAllLines(p_emlFilePath, x);
+                        System.IO.File.WriteAllLines(p_emlFilePath, emlLines);
 
                     }
 
@@ -595,7 +591,7 @@ namespace TORTEZA.MessagingHelper
                     isConvertionSuccessful = false;
                 }
 
-                if ((object)eml != null)
+                if (eml != null)
                 {
                     eml.Dispose();
                     eml = null;
@@ -629,7 +625,7 @@ namespace TORTEZA.MessagingHelper
 
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void convertMailToMSG_2(string MSGFileName, string EMLFileName)
+        private void convertEmlFileToMsg(string MSGFileName, string EMLFileName)
         {
             Aspose.Email.Mail.MailMessage message = null;
             try
@@ -695,8 +691,7 @@ namespace TORTEZA.MessagingHelper
             bool bResult = false;
             MailBee.Mime.MailMessage eml = new MailBee.Mime.MailMessage();
 
-            Hashtable hashTableMessage = new Hashtable();
-            string resolveBodyTest = null;
+            string rtfBodyText = null;
             String strEmailBody = string.Empty;
             string sCodePage = "";
             try
@@ -798,20 +793,20 @@ namespace TORTEZA.MessagingHelper
 
                         Itenso.Rtf.IRtfDocument rtfDoc = InterpretRtf(rtfGroup, imageAdapter);
 
-                        strEmailBody = resolveBodyTest = ConvertHtml(rtfDoc, imageAdapter);
+                        strEmailBody = rtfBodyText = ConvertHtml(rtfDoc, imageAdapter);
 
                     }
                     catch (Exception ex)
                     {
                     }
-                    if (!string.IsNullOrEmpty(p_emailItem.RTFBody) && string.IsNullOrEmpty(resolveBodyTest))
+                    if (!string.IsNullOrEmpty(p_emailItem.RTFBody) && string.IsNullOrEmpty(rtfBodyText))
                     {
                         using (RichTextBox richText = new RichTextBox())
                         {
                             richText.Rtf = p_emailItem.RTFBody;
                             if (!string.IsNullOrEmpty(richText.Text))
                             {
-                                resolveBodyTest = richText.Text;
+                                rtfBodyText = richText.Text;
                             }
                         }
                     }
@@ -829,9 +824,9 @@ namespace TORTEZA.MessagingHelper
                     {
                         eml.BodyPlainText = p_emailItem.Body;
                     }
-                    else if (!string.IsNullOrEmpty(resolveBodyTest))
+                    else if (!string.IsNullOrEmpty(rtfBodyText))
                     {
-                        eml.BodyPlainText = resolveBodyTest;
+                        eml.BodyPlainText = rtfBodyText;
                     }
                     else if (!string.IsNullOrEmpty(p_emailItem.BodyPrefix))
                     {
@@ -850,7 +845,7 @@ namespace TORTEZA.MessagingHelper
                     foreach (TORTEZA.SysMessagingItems.Attachment itm in p_emailItem.Attachments)
                     {
 
-                        if ((object)itm != null)
+                        if (itm != null)
                         {
 
                             try
@@ -983,9 +978,9 @@ namespace TORTEZA.MessagingHelper
                     if (!string.IsNullOrEmpty(p_emailItem.BCC))
                     {
                         //BCC doesnot add in headder so to added manually (Chilkat bug)
-                        string[] x = System.IO.File.ReadAllLines(p_emlFilePath);
-                        x[0] = "Bcc : " + p_emailItem.BCC + Environment.NewLine + x[0];
-                        System.IO.File.WriteAllLines(p_emlFilePath, x);
+                        string[] emlLines = System.IO.File.ReadAllLines(p_emlFilePath);
+                        emlLines[0] = "Bcc : " + p_emailItem.BCC + Environment.NewLine + emlLines[0];
+                        System.IO.File.WriteAllLines(p_emlFilePath, emlLines);
                     }
 
 

@@ -33,7 +33,7 @@ namespace TORTEZA.MessagingHelper
         public Mail m_objMail;
 
         /// <summary>Called with each attachment MailHeaderPropertiesMapping finds.</summary>
-        public Action<SysMessagingItems.Attachment> l;
+        public Action<SysMessagingItems.Attachment> m_fnAttachmentFound;
 
         /// <summary>Files written for embedded mails and attachments, deleted when the outermost conversion ends.</summary>
         private List<string> m_tempPathAttachment = new List<string>();
@@ -199,8 +199,8 @@ namespace TORTEZA.MessagingHelper
                     l_objMail.m_strEMLFilePath = p_strEMLFilePath;
                     m_objMail = l_objMail;
                     foreach (SysMessagingItems.Attachment l_objAttachment in m_objMail.Attachments)
-                        if (l != null)
-                            l(l_objAttachment);
+                        if (m_fnAttachmentFound != null)
+                            m_fnAttachmentFound(l_objAttachment);
                     l_bResult = true;
                 }
             }
@@ -312,10 +312,10 @@ namespace TORTEZA.MessagingHelper
         {
             p_objMail = null;
             Mail l_objParentMail = m_objMail;
-            Action<SysMessagingItems.Attachment> l_fnFound = l;
+            Action<SysMessagingItems.Attachment> l_fnFound = m_fnAttachmentFound;
             try
             {
-                l = null; // the attachments of the embedded mail are not the parent's
+                m_fnAttachmentFound = null; // the attachments of the embedded mail are not the parent's
                 m_objMail = new Mail();
                 m_objMail.m_objMailID = new MailID();
                 m_objMail.m_objMailID.m_objFolderID = p_objParentMailID == null ? null : p_objParentMailID.m_objFolderID;
@@ -332,7 +332,7 @@ namespace TORTEZA.MessagingHelper
             finally
             {
                 m_objMail = l_objParentMail;
-                l = l_fnFound;
+                m_fnAttachmentFound = l_fnFound;
             }
             return p_objMail != null;
         }

@@ -46,13 +46,11 @@ namespace TORTEZA.MessagingHelper
                 // Date
                 if (p_emailItem.SentOn != System.DateTime.MinValue)
                 {
-                    DateTime kindSpecifynow = DateTime.SpecifyKind(p_emailItem.SentOn, DateTimeKind.Local);
-                    to_emailMesaage.Date = kindSpecifynow;
+                    to_emailMesaage.Date = DateTime.SpecifyKind(p_emailItem.SentOn, DateTimeKind.Local);
                 }
                 else if (p_emailItem.ReceivedDateTime != System.DateTime.MinValue)
                 {
-                    DateTime kindSpecifynow = DateTime.SpecifyKind(p_emailItem.ReceivedDateTime, DateTimeKind.Local);
-                    to_emailMesaage.Date = kindSpecifynow;
+                    to_emailMesaage.Date = DateTime.SpecifyKind(p_emailItem.ReceivedDateTime, DateTimeKind.Local);
                 }
 
                 if (!string.IsNullOrEmpty(p_emailItem.TransportMessageHeader))
@@ -158,16 +156,16 @@ namespace TORTEZA.MessagingHelper
                 // Handling Attachment
                 try
                 {
-                    if (((TORTEZA.SysMessagingItems.GenericMessageItem)p_emailItem).Attachments != null && ((TORTEZA.SysMessagingItems.GenericMessageItem)p_emailItem).Attachments.Count > 0)
+                    if (p_emailItem.Attachments != null && p_emailItem.Attachments.Count > 0)
                     {
                         string fileName = string.Empty;
                         string tempFileExt = string.Empty;
                         string tempFilePath = string.Empty;
                         string tempattachmentPath = string.Empty;
-                        bool msgtoemlableornot = false;
+                        bool isConverted = false;
 
 
-                        foreach (TORTEZA.SysMessagingItems.Attachment item in ((TORTEZA.SysMessagingItems.GenericMessageItem)p_emailItem).Attachments)
+                        foreach (TORTEZA.SysMessagingItems.Attachment item in p_emailItem.Attachments)
                         {
                             if (item != null)
                             {
@@ -176,7 +174,7 @@ namespace TORTEZA.MessagingHelper
                                 {
                                     try
                                     {
-                                        string orignalFileNameWithoutExt = string.Empty;
+                                        string uniqueFileName = string.Empty;
                                         if (string.IsNullOrEmpty(tempFileExt) && !string.IsNullOrEmpty(item.Attachment_Path))
                                         {
                                             tempFileExt = Path.GetExtension(item.Attachment_Path);
@@ -184,34 +182,34 @@ namespace TORTEZA.MessagingHelper
 
                                         if (!string.IsNullOrEmpty(item.Extension))
                                         {
-                                            orignalFileNameWithoutExt = Guid.NewGuid() + item.Extension;
+                                            uniqueFileName = Guid.NewGuid() + item.Extension;
                                         }
                                         else if (!string.IsNullOrEmpty(Path.GetExtension(item.FileName)))
                                         {
-                                            orignalFileNameWithoutExt = Guid.NewGuid() + Path.GetExtension(item.FileName);
+                                            uniqueFileName = Guid.NewGuid() + Path.GetExtension(item.FileName);
                                         }
 
-                                        if (string.IsNullOrEmpty(orignalFileNameWithoutExt))
+                                        if (string.IsNullOrEmpty(uniqueFileName))
                                         {
                                             if (!string.IsNullOrEmpty(item.Extension))
                                             {
-                                                orignalFileNameWithoutExt = Guid.NewGuid() + item.Extension;
+                                                uniqueFileName = Guid.NewGuid() + item.Extension;
                                             }
                                             else if (!string.IsNullOrEmpty(Path.GetExtension(item.DisplayName)))
                                             {
-                                                orignalFileNameWithoutExt = Guid.NewGuid() + Path.GetExtension(item.DisplayName);
+                                                uniqueFileName = Guid.NewGuid() + Path.GetExtension(item.DisplayName);
                                             }
                                         }
 
-                                        orignalFileNameWithoutExt = removeInvalidChar(orignalFileNameWithoutExt);
+                                        uniqueFileName = removeInvalidChar(uniqueFileName);
 
-                                        if (orignalFileNameWithoutExt.Contains("."))
+                                        if (uniqueFileName.Contains("."))
                                         {
-                                            fileName = orignalFileNameWithoutExt.Substring(0, orignalFileNameWithoutExt.LastIndexOf("."));
+                                            fileName = uniqueFileName.Substring(0, uniqueFileName.LastIndexOf("."));
                                         }
                                         else
                                         {
-                                            fileName = orignalFileNameWithoutExt;
+                                            fileName = uniqueFileName;
                                         }
                                     }
                                     catch (Exception)
@@ -245,15 +243,15 @@ namespace TORTEZA.MessagingHelper
 
                                             if (tempFileExt == ".msg")
                                             {
-                                                msgtoemlableornot = convertEmailItemToMsg(ref msg, tempFilePath, p_tempFolderPath, 1);
+                                                isConverted = convertEmailItemToMsg(ref msg, tempFilePath, p_tempFolderPath, 1);
                                             }
 
                                             else
                                             {
-                                                msgtoemlableornot = convertEmailItemToEml(ref msg, tempFilePath, p_tempFolderPath, 1);
+                                                isConverted = convertEmailItemToEml(ref msg, tempFilePath, p_tempFolderPath, 1);
                                             }
 
-                                            if (msgtoemlableornot == true)
+                                            if (isConverted == true)
                                             {
                                                 if (item.Hidden == true && item.ContentID != "")
                                                 {
@@ -736,11 +734,11 @@ namespace TORTEZA.MessagingHelper
                 {
                     switch (p_emailItem.Importance)
                     {
-                        case 0: to_emailMesaage.Priority = MailPriority.Low;
+                        case (int)MailExaminerCommon.MailImportance.Low: to_emailMesaage.Priority = MailPriority.Low;
                             break;
-                        case 1: to_emailMesaage.Priority = MailPriority.Normal;
+                        case (int)MailExaminerCommon.MailImportance.Normal: to_emailMesaage.Priority = MailPriority.Normal;
                             break;
-                        case 2: to_emailMesaage.Priority = MailPriority.High;
+                        case (int)MailExaminerCommon.MailImportance.High: to_emailMesaage.Priority = MailPriority.High;
                             break;
                         default: break;
                     }

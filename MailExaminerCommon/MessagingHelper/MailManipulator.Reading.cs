@@ -79,22 +79,22 @@ namespace TORTEZA.MessagingHelper
         /// <summary>
         /// This method reads message file in a .msg format using Aspose library  
         /// </summary>
-        /// <param name="Path">.msg file path</param>
+        /// <param name="p_strMsgFilePath">.msg file path</param>
         /// <param name="p_strFolderPath">path of the folder where .msg exists</param>
         /// <param name="p_strTempPath"></param>
         [MethodImpl(MethodImplOptions.NoInlining)] // For Checkmarks Sonar
-        public bool MailHeaderPropertyMapping_MSG(string Path, string p_strFolderPath, string p_strTempPath, AttachFilterOptions p_oAttachmentFilter, ref SysMessagingItems.Mail pMail)
+        public bool MailHeaderPropertyMapping_MSG(string p_strMsgFilePath, string p_strFolderPath, string p_strTempPath, AttachFilterOptions p_oAttachmentFilter, ref SysMessagingItems.Mail pMail)
         {
             bool returnvalue = false;
             MapiMessage asposeMailObj = null;
             try
             {
-                if(Path.Length>259)
+                if(p_strMsgFilePath.Length>259)
                 {
                     try
                     {
                         string strMessageFilePath = p_strTempPath.TrimEnd('\\') + "\\" + Guid.NewGuid().ToString() + ".msg";
-                        File.Copy(Path, strMessageFilePath);
+                        File.Copy(p_strMsgFilePath, strMessageFilePath);
                         asposeMailObj = MapiMessage.FromFile(strMessageFilePath);
                     }
                     catch (Exception objException)
@@ -103,7 +103,7 @@ namespace TORTEZA.MessagingHelper
                     }
                 }
                 else
-                    asposeMailObj = MapiMessage.FromFile(Path);                
+                    asposeMailObj = MapiMessage.FromFile(p_strMsgFilePath);                
 
                 setMailProperty(asposeMailObj, p_strFolderPath, p_strTempPath, p_oAttachmentFilter, ref pMail);
                 returnvalue = true;
@@ -215,7 +215,7 @@ namespace TORTEZA.MessagingHelper
 
                     //Instance at higher Level to Closed and Dispose
                     Chilkat.Email emailObject = null;
-                    SysMessagingItems.Mail objMailClosed = null;
+                    SysMessagingItems.Mail objEmbeddedMail = null;
 
                     foreach (MapiAttachment item in objAttachmentColl)
                     {
@@ -282,17 +282,17 @@ namespace TORTEZA.MessagingHelper
                                     else if (objAttachment.Extension.ToLower().Equals(".eml"))
                                     {
                                         emailObject = new Chilkat.Email();
-                                        objMailClosed = new SysMessagingItems.Mail();
+                                        objEmbeddedMail = new SysMessagingItems.Mail();
                                         emailObject.LoadEml(objAttachment.Attachment_Path);
-                                        objMailClosed.m_objMailID = new SysMessagingItems.MailID(pMail.m_objMail_ID.m_objFolderID.m_objMailboxId.m_strReaderID,
+                                        objEmbeddedMail.m_objMailID = new SysMessagingItems.MailID(pMail.m_objMail_ID.m_objFolderID.m_objMailboxId.m_strReaderID,
                                                                                             pMail.m_objMail_ID.m_objFolderID.m_objMailboxId.m_strMailboxID,
                                                                                             pMail.m_objMail_ID.m_objFolderID.m_strFolderID,
                                                                                             Guid.NewGuid().ToString());
-                                        GetEmbededMailPropertiesUsingChilkat(emailObject, out objMailClosed, null, p_strFolderPath, p_strTempPath);
-                                        objAttachment.EmbeddedMessage = objMailClosed;
+                                        GetEmbededMailPropertiesUsingChilkat(emailObject, out objEmbeddedMail, null, p_strFolderPath, p_strTempPath);
+                                        objAttachment.EmbeddedMessage = objEmbeddedMail;
                                         emailObject.Dispose();
                                         emailObject = null;
-                                        objMailClosed = null;
+                                        objEmbeddedMail = null;
                                     }
                                     else if (objAttachment.Extension.ToLower().Equals(".msg"))
                                     {
@@ -676,10 +676,10 @@ namespace TORTEZA.MessagingHelper
                 //Move to Out of Forloop to Used Many Time Instead of Creating Standalone Instance
                 ArrayList arAttachment = new ArrayList();
 
-                bool v_IsExcludeAttachment = false;
+                bool bReadAttachmentData = false;
 
                 //Code Optimization : Only area of interest will be execute
-                IsReadAttachMentData(null, ref v_IsExcludeAttachment, p_oAttachmentFilter);
+                IsReadAttachMentData(null, ref bReadAttachmentData, p_oAttachmentFilter);
 
                 for (int cnt=0; cnt <f_objMail.Attachments.Count;cnt++)
                 {
@@ -737,10 +737,10 @@ namespace TORTEZA.MessagingHelper
                             //Code Optimization : Only area of interest will be execute	
                             if (p_oAttachmentFilter != null && p_oAttachmentFilter.ExcludeSpecific)
                             {                                
-                                IsReadAttachMentData(objAttachment.Extension, ref v_IsExcludeAttachment, p_oAttachmentFilter);
+                                IsReadAttachMentData(objAttachment.Extension, ref bReadAttachmentData, p_oAttachmentFilter);
                             }
                             //Code Optimization : Only area of interest will be execute
-                            if (v_IsExcludeAttachment && !string.IsNullOrEmpty(GetAttachmentFileNameOnly(anAttachment.Filename)))
+                            if (bReadAttachmentData && !string.IsNullOrEmpty(GetAttachmentFileNameOnly(anAttachment.Filename)))
                             {
                                 string strAttachmentPath = p_strTempPath.TrimEnd('\\') + "\\" + GetAttachmentFileNameOnly(anAttachment.Filename);
                                 anAttachment.Save(strAttachmentPath, false);
@@ -767,9 +767,9 @@ namespace TORTEZA.MessagingHelper
 
                             arAttachment.Add(objAttachment);
 
-                            if (l != null)
+                            if (m_fnAttachmentFound != null)
                             {
-                                l(objAttachment);  
+                                m_fnAttachmentFound(objAttachment);  
                             }
 
                             objAttachment = null;
@@ -797,31 +797,31 @@ namespace TORTEZA.MessagingHelper
                                     strGeneratedFileName = objEmbedMail.Subject + ".eml";
                                     strGeneratedFileName = RemoveInvalidCharsFromFileName(strGeneratedFileName);
                                 }
-                                SysMessagingItems.Mail objMailClosed = null;
+                                SysMessagingItems.Mail objEmbeddedMail = null;
 
                                 //Code Optimization : Only area of interest will be execute
                                 if (p_oAttachmentFilter != null && p_oAttachmentFilter.ExcludeSpecific)
                                 {
-                                    IsReadAttachMentData(".eml", ref v_IsExcludeAttachment, p_oAttachmentFilter);
+                                    IsReadAttachMentData(".eml", ref bReadAttachmentData, p_oAttachmentFilter);
                                 }
                                 
-                                if (GetEmbededMailProperties(objEmbedMail, out objMailClosed,
+                                if (GetEmbededMailProperties(objEmbedMail, out objEmbeddedMail,
                                                            MakeAttachmentID("EmbededAttachment", cnt.ToString()),
-                                                           p_strFolderPath, p_strTempPath, m_objMail.m_objMailID, v_IsExcludeAttachment))
+                                                           p_strFolderPath, p_strTempPath, m_objMail.m_objMailID, bReadAttachmentData))
                                 {
                                     try
                                     {
-                                        objMailClosed.Size = objEmbedMail.Size;
-                                        objMailClosed.Attachment_ID = new SysMessagingItems.AttachmentID();
-                                        objMailClosed.Attachment_ID.m_objItemID = this.m_objMail.m_objMailID;
-                                        objMailClosed.Attachment_ID.m_objItemID.m_strGenericID = this.m_objMail.m_objMailID.m_strMailID;
-                                        objMailClosed.Attachment_ID.m_strAttachmentID = MakeAttachmentID("EmbededAttachment", cnt.ToString());                                       
+                                        objEmbeddedMail.Size = objEmbedMail.Size;
+                                        objEmbeddedMail.Attachment_ID = new SysMessagingItems.AttachmentID();
+                                        objEmbeddedMail.Attachment_ID.m_objItemID = this.m_objMail.m_objMailID;
+                                        objEmbeddedMail.Attachment_ID.m_objItemID.m_strGenericID = this.m_objMail.m_objMailID.m_strMailID;
+                                        objEmbeddedMail.Attachment_ID.m_strAttachmentID = MakeAttachmentID("EmbededAttachment", cnt.ToString());                                       
                                     }
                                     catch (Exception)
                                     {
                                     }
-                                    objMailClosed.EmbededFileName = strGeneratedFileName;
-                                    objAttachment = GetAttachmentInfoFromEmbededMail(ref objMailClosed);
+                                    objEmbeddedMail.EmbededFileName = strGeneratedFileName;
+                                    objAttachment = GetAttachmentInfoFromEmbededMail(ref objEmbeddedMail);
 
                                     if (!string.IsNullOrEmpty(strAttachmentPath) && File.Exists(strAttachmentPath))
                                     {
@@ -837,13 +837,13 @@ namespace TORTEZA.MessagingHelper
                                         }
                                     }	
                                     
-                                    objAttachment.EmbeddedMessage = objMailClosed;                             
+                                    objAttachment.EmbeddedMessage = objEmbeddedMail;                             
 
                                     arAttachment.Add(objAttachment);
 
-                                    if (l != null)
+                                    if (m_fnAttachmentFound != null)
                                     {
-                                        l(objAttachment);  
+                                        m_fnAttachmentFound(objAttachment);  
                                     }
                                 }								
                             }

@@ -141,7 +141,7 @@ namespace TORTEZA.MessagingHelper
                            l_iInterval = l_objMonthly.Interval;
                            if (l_objMonthly.NoEndDate == true)
                            {
-                               if (l_enRecSubtype == RecSubType.TypeOne)
+                               if (l_enRecSubtype == RecSubType.DayOfMonth)
                                {
                                    if (l_iInterval > 1)
                                    {
@@ -152,7 +152,7 @@ namespace TORTEZA.MessagingHelper
                                        l_strRecurrence = "Occurs day " + l_objMonthly.DayOfMonth + " of every months effective " + l_dtRecurrenceStart.ToShortDateString() + " from " + l_strTimieLine;
                                    }
                                }
-                               else if (l_enRecSubtype == RecSubType.TypeTwo)
+                               else if (l_enRecSubtype == RecSubType.WeekDay)
                                {
                                    if (l_objMonthly.RepeatforUnit == null)
                                    {
@@ -173,7 +173,7 @@ namespace TORTEZA.MessagingHelper
                            else
                            {
                                l_dtRecurrenceEnd = l_objRec.RecurrenceEndDate;
-                               if (l_enRecSubtype == RecSubType.TypeOne)
+                               if (l_enRecSubtype == RecSubType.DayOfMonth)
                                {
                                    if (l_iInterval > 1)
                                    {
@@ -184,7 +184,7 @@ namespace TORTEZA.MessagingHelper
                                        l_strRecurrence = "Occurs day " + l_objMonthly.DayOfMonth + " of every  months effective " + l_dtRecurrenceStart.ToShortDateString() + " until " + l_dtRecurrenceEnd.ToShortDateString() + " from " + l_strTimieLine;
                                    }
                                }
-                               else if (l_enRecSubtype == RecSubType.TypeTwo)
+                               else if (l_enRecSubtype == RecSubType.WeekDay)
                                {
                                    if (l_objMonthly.RepeatforUnit == null)
                                    {
@@ -212,13 +212,13 @@ namespace TORTEZA.MessagingHelper
                            l_objYearly = l_objRec.YearlyRecurrence;
                            l_iOccurences = l_objYearly.Interval;
                            RecSubType l_enRecSubtype = l_objYearly.RecSubType;
-                           if (l_enRecSubtype != RecSubType.TypeOne && l_objYearly.RepeatforUnit == null)
+                           if (l_enRecSubtype != RecSubType.DayOfMonth && l_objYearly.RepeatforUnit == null)
                            {
                                l_objYearly.RepeatforUnit = GetStringFromNumber((int)l_objYearly.WeekEnum + 1);
                            }
                            if (l_objYearly.NoEndDate == true)
                            {
-                               if (l_enRecSubtype == RecSubType.TypeOne)
+                               if (l_enRecSubtype == RecSubType.DayOfMonth)
                                {
                                    l_strRecurrence = "Occurs every " + l_objYearly.MonthOfYearEnum.ToString() + " " + l_objYearly.DayOfMonth + " effective " + l_dtRecurrenceStart.ToShortDateString() + " from " + l_strTimieLine;
                                }
@@ -230,7 +230,7 @@ namespace TORTEZA.MessagingHelper
                            else
                            {
                                l_dtRecurrenceEnd = l_objRec.RecurrenceEndDate;
-                               if (l_enRecSubtype == RecSubType.TypeOne)
+                               if (l_enRecSubtype == RecSubType.DayOfMonth)
                                {
 
                                    l_strRecurrence = "Occurs every " + l_objYearly.MonthOfYearEnum.ToString() + " " + l_objYearly.DayOfMonth + " effective " + l_dtRecurrenceStart.ToShortDateString() + " until " + l_dtRecurrenceEnd.ToShortDateString() + " from " + l_strTimieLine;

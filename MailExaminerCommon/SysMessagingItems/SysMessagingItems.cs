@@ -331,7 +331,7 @@ namespace TORTEZA.SysMessagingItems
     /// </summary>
     public enum RecType { Daily = 1, Weekly = 2, Monthly = 3, Yearly = 4 }
 
-    public enum RecSubType { DayOfMonth = 0, WeekDay = 1, TypeOne = DayOfMonth, TypeTwo = WeekDay }
+    public enum RecSubType { DayOfMonth = 0, WeekDay = 1 }
 
     public enum WeekDays { Sunday, Monday, Tuesday, Wednesday, Thursday, Friday, Saturday, Week_Days, Weekend_Days, Day }
 
