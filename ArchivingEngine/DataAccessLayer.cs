@@ -205,7 +205,7 @@ namespace PrinoVex.Archiving.Engine
         #endregion
 
         #region Database Related Methods
-        internal static string CreateConnectionString2(string p_strDbPath, string PassWord, StoreType StoreType)
+        internal static string CreateConnectionString(string p_strDbPath, string PassWord, StoreType StoreType)
         {
             string strRetVal = string.Empty;
             try
@@ -249,7 +249,7 @@ namespace PrinoVex.Archiving.Engine
                     conn.Close();
                     conn = null;
                 }
-                strConnection = CreateConnectionString2(p_strDbPath, PassWord, StoreType.SQLite);
+                strConnection = CreateConnectionString(p_strDbPath, PassWord, StoreType.SQLite);
                 m_connString = strConnection;
                 IsCreated = true;
             }
@@ -393,7 +393,7 @@ namespace PrinoVex.Archiving.Engine
                         string sData = null;
                         if (null != data[i])
                         {
-                            sData = Convert.ToString(data[i]).Replace("'","''");                                                       
+                            sData = data[i].Replace("'","''");                                                       
                         }
                         strData = strData + "'" + sData + "' ,";
                     }
@@ -446,7 +446,7 @@ namespace PrinoVex.Archiving.Engine
                         string sData = null;
                         if (null != data[i])
                         {
-                            sData = Convert.ToString(data[i]).Replace("'", "''");
+                            sData = data[i].Replace("'", "''");
                         }
                         
                         if (p_CmdParam.Contains(sData))
@@ -478,7 +478,7 @@ namespace PrinoVex.Archiving.Engine
             return sb;
         }
 
-        internal StringBuilder PrepareIndexQuery2(string p_strTableName, string p_strIndexName, string[] p_strCols)
+        internal StringBuilder PrepareIndexQuery(string p_strTableName, string p_strIndexName, string[] p_strCols)
         {
             StringBuilder __builder = null;
             try
@@ -637,7 +637,7 @@ namespace PrinoVex.Archiving.Engine
             ListDictionary ColumnDataType = new ListDictionary();
             IDbConnection connection = null;
             IDbCommand command = null;
-            IDataAdapter jetAdapter = null;
+            IDataAdapter adapter = null;
             DataSet dataset = new DataSet();
             DataTable dtSchema = null;
             string selectQuery = null;
@@ -654,8 +654,8 @@ namespace PrinoVex.Archiving.Engine
 
                 connection = this.getConnection();
                 command = this.getCommand(selectQuery, connection);
-                jetAdapter = this.getDataAdapter(command);
-                jetAdapter.Fill(dataset);
+                adapter = this.getDataAdapter(command);
+                adapter.Fill(dataset);
 
                 dtSchema = dataset.Tables[0];
                 
@@ -691,7 +691,7 @@ namespace PrinoVex.Archiving.Engine
                 }
                 catch (Exception ex)
                 {
-                    bool _locked = this.ChecDatabaseLockedOrOpen(ex, out p_ErrorMsg);
+                    this.ChecDatabaseLockedOrOpen(ex, out p_ErrorMsg);
                 }
             }
             return ColumnDataType;
@@ -929,7 +929,7 @@ namespace PrinoVex.Archiving.Engine
         /// <summary>
         /// Executes the Executes the <see cref="System.Data.IDbCommand.ExecuteNonQuery"/> command (for executing commands that return number of rows affected eg.Insert, Delete, Update Queries) and returns a bool indicating if any row got affected as aresult of execution of the query. The returned bool is true if row affected are more than 0 else it is false.
         /// </summary>
-        private bool _query(StringBuilder o, out string p_ErrorMsg)
+        private bool _query(StringBuilder query, out string p_ErrorMsg)
         {
             IDbConnection connection = null;
             IDbCommand command = null;
@@ -939,10 +939,10 @@ namespace PrinoVex.Archiving.Engine
             try
             {
                 connection = this.getConnection();
-                command = this.getCommand(o.ToString(), connection);
+                command = this.getCommand(query.ToString(), connection);
                 connection.Open();
 
-                if (command.ExecuteNonQuery() > 0 || o.ToString().StartsWith("CREATE "))
+                if (command.ExecuteNonQuery() > 0 || query.ToString().StartsWith("CREATE "))
                     _returnValue = true;
                 else
                     _returnValue = false;
@@ -958,7 +958,7 @@ namespace PrinoVex.Archiving.Engine
                 {
                     _returnValue = false;
                     m_objLogFile.Error(" DataAccessLayer -> ExecuteQuery() [StringBuilder query, out string p_ErrorMsg]: " + e.StackTrace);
-                    m_objLogFile.Error(e.Message + Environment.NewLine + o);
+                    m_objLogFile.Error(e.Message + Environment.NewLine + query);
                 }
             }
             finally
@@ -980,7 +980,7 @@ namespace PrinoVex.Archiving.Engine
                 }
                 catch (Exception ex)
                 {
-                    bool _locked = this.ChecDatabaseLockedOrOpen(ex, out p_ErrorMsg);
+                    this.ChecDatabaseLockedOrOpen(ex, out p_ErrorMsg);
                 }
             }
             return _returnValue;
@@ -1031,7 +1031,7 @@ namespace PrinoVex.Archiving.Engine
         /// <summary>
         /// Executes the Executes the <see cref="System.Data.IDbCommand.ExecuteNonQuery"/> command (for executing commands that return number of rows affected eg.Insert, Delete, Update Queries) and returns a bool indicating if any row got affected as aresult of execution of the query. The returned bool is true if row affected are more than 0 else it is false.
         /// </summary>
-        private bool _queryWithId(StringBuilder o, out int id ,out string p_ErrorMsg)
+        private bool _queryWithId(StringBuilder query, out int id ,out string p_ErrorMsg)
         {
             bool _returnValue = false;
             id = 0;
@@ -1043,13 +1043,12 @@ namespace PrinoVex.Archiving.Engine
             try
             {
                 connection = this.getConnection();
-                command = this.getCommand(o.ToString(), connection);
+                command = this.getCommand(query.ToString(), connection);
                 connection.Open();
 
                 if (command.ExecuteNonQuery() > 0)
                 {
-                    string query = this.GetLastRowIDQuery_ViaConn(connection.GetType());
-                    command.CommandText = query;
+                    command.CommandText = this.GetLastRowIDQuery_ViaConn(connection.GetType());
 
                     id = Convert.ToInt32(command.ExecuteScalar());
 
@@ -1069,7 +1068,7 @@ namespace PrinoVex.Archiving.Engine
                 else
                 {
                     m_objLogFile.Error(" DataAccessLayer -> ExecuteQuery() [Execute and out Row Id] -> " + e.StackTrace);
-                    m_objLogFile.Error(e.Message + Environment.NewLine + o); 
+                    m_objLogFile.Error(e.Message + Environment.NewLine + query); 
                     _returnValue = false;
                 }
             }
@@ -1092,7 +1091,7 @@ namespace PrinoVex.Archiving.Engine
                 }
                 catch (Exception ex)
                 {
-                    bool _locked = this.ChecDatabaseLockedOrOpen(ex, out p_ErrorMsg);
+                    this.ChecDatabaseLockedOrOpen(ex, out p_ErrorMsg);
                 }
             }
 
@@ -1143,7 +1142,7 @@ namespace PrinoVex.Archiving.Engine
             return _returnValue;
         }
 
-        private System.Data.DataSet _read(System.Text.StringBuilder o, out string p_ErrorMsg)
+        private System.Data.DataSet _read(System.Text.StringBuilder selectQuery, out string p_ErrorMsg)
         {
             DataSet dataSet = null;
             IDbConnection connection = null;
@@ -1155,7 +1154,7 @@ namespace PrinoVex.Archiving.Engine
             {
                 connection = this.getConnection();
                 connection.Open();
-                command = this.getCommand(o.ToString(), connection);
+                command = this.getCommand(selectQuery.ToString(), connection);
                 idataadapter = this.getDataAdapter(command);
                 dataSet = new DataSet();
                 idataadapter.Fill(dataSet);
@@ -1167,7 +1166,7 @@ namespace PrinoVex.Archiving.Engine
 
                 if (e.Message.Contains("database schema has changed"))
                 {
-                    return this._read(o,out p_ErrorMsg);
+                    return this._read(selectQuery,out p_ErrorMsg);
                 }
                 if (this.DatabaseType == StoreType.SQLite && (e.Message.Contains("unable to open database file") || e.Message.Contains("database is locked")))
                 {
@@ -1176,7 +1175,7 @@ namespace PrinoVex.Archiving.Engine
                 else
                 {
                     m_objLogFile.Error(" DataAccessLayer -> ExecuteRead : [StringBuilder selectQuery, out string p_ErrorMsg] -> " + e.StackTrace);
-                    m_objLogFile.Error(e.Message + Environment.NewLine + o); 
+                    m_objLogFile.Error(e.Message + Environment.NewLine + selectQuery); 
                 }
             }
             finally
@@ -1199,7 +1198,7 @@ namespace PrinoVex.Archiving.Engine
                 }
                 catch (Exception ex)
                 {
-                    bool _locked = this.ChecDatabaseLockedOrOpen(ex, out p_ErrorMsg);
+                    this.ChecDatabaseLockedOrOpen(ex, out p_ErrorMsg);
                 }
             }
 
@@ -1246,7 +1245,7 @@ namespace PrinoVex.Archiving.Engine
             return dataset;
         }
 
-        private object _reader(System.Text.StringBuilder o, out string p_ErrorMsg)
+        private object _reader(System.Text.StringBuilder selectQuery, out string p_ErrorMsg)
         {
             IDbConnection connection = null;
             IDbCommand command = null;
@@ -1257,7 +1256,7 @@ namespace PrinoVex.Archiving.Engine
             {
                 connection = this.getConnection();
                 connection.Open();
-                command = this.getCommand(o.ToString(), connection);
+                command = this.getCommand(selectQuery.ToString(), connection);
 
 
                 reader = command.ExecuteReader(CommandBehavior.SingleRow | CommandBehavior.CloseConnection);
@@ -1273,7 +1272,7 @@ namespace PrinoVex.Archiving.Engine
                 else
                 {
                     m_objLogFile.Error(" DataAccessLayer -> ExecuteReader : [StringBuilder selectQuery, out string p_ErrorMsg] -> " + e.StackTrace);
-                    m_objLogFile.Error(e.Message + Environment.NewLine + o);
+                    m_objLogFile.Error(e.Message + Environment.NewLine + selectQuery);
                 }
             }
             finally
@@ -1295,7 +1294,7 @@ namespace PrinoVex.Archiving.Engine
                 }
                 catch (Exception ex)
                 {
-                    bool _locked = this.ChecDatabaseLockedOrOpen(ex, out p_ErrorMsg);
+                    this.ChecDatabaseLockedOrOpen(ex, out p_ErrorMsg);
                 }
             }
 
@@ -1343,7 +1342,7 @@ namespace PrinoVex.Archiving.Engine
             return reader;
         }
 
-        private bool _scalar(System.Text.StringBuilder o, out object Value, out string p_ErrorMsg)
+        private bool _scalar(System.Text.StringBuilder selectQuery, out object Value, out string p_ErrorMsg)
         {
             IDbConnection connection = null;
             IDbCommand command = null;
@@ -1355,7 +1354,7 @@ namespace PrinoVex.Archiving.Engine
             {
                 connection = this.getConnection();
                 connection.Open();
-                command = this.getCommand(o.ToString(), connection);
+                command = this.getCommand(selectQuery.ToString(), connection);
 
                 Value = command.ExecuteScalar();
 
@@ -1376,7 +1375,7 @@ namespace PrinoVex.Archiving.Engine
                 {
                     _returnValue = false;
                     m_objLogFile.Error(" DataAccessLayer -> ExecuteScalar() [Read Single Value out errormsg] -> " + e.StackTrace);
-                    m_objLogFile.Error(e.Message + Environment.NewLine + o); 
+                    m_objLogFile.Error(e.Message + Environment.NewLine + selectQuery); 
                 }
             }
             finally
@@ -1397,7 +1396,7 @@ namespace PrinoVex.Archiving.Engine
                 }
                 catch (Exception ex)
                 {
-                    bool _locked = this.ChecDatabaseLockedOrOpen(ex, out p_ErrorMsg);
+                    this.ChecDatabaseLockedOrOpen(ex, out p_ErrorMsg);
                 }
             }
 
@@ -1505,7 +1504,7 @@ namespace PrinoVex.Archiving.Engine
                 }
                 catch (Exception ex)
                 {
-                    bool _locked = this.ChecDatabaseLockedOrOpen(ex, out p_ErrorMsg);
+                    this.ChecDatabaseLockedOrOpen(ex, out p_ErrorMsg);
                 }
             }
             return _returnValue;
@@ -1549,14 +1548,12 @@ namespace PrinoVex.Archiving.Engine
             
         }
 
-        private String GetLastRowIDQuery_ViaConn(Type o)
+        private String GetLastRowIDQuery_ViaConn(Type p_connectionType)
         {
             String retVal = string.Empty;
             try
             {
-                String name = o.Name;
-
-                switch (name)
+                switch (p_connectionType.Name)
                 {
                     case "SQLiteConnection":
                         retVal = "SELECT last_insert_rowid()";
@@ -1590,8 +1587,6 @@ namespace PrinoVex.Archiving.Engine
             bool retVal = false;
             p_ErrorMsg = "";
             int i;
-            string __strQuery;
-            Exception objEx; 
 
             try
             {
@@ -1606,16 +1601,14 @@ namespace PrinoVex.Archiving.Engine
                 {
                     try
                     {
-                        __strQuery = p_objList[i];
-                        command.CommandText = __strQuery;
+                        command.CommandText = p_objList[i];
                         command.ExecuteNonQuery();
                     }
                     catch (Exception ex)
                     {
-                        objEx = ex;
-                        if (this.DatabaseType == StoreType.SQLite && (objEx.Message.Equals("database is locked") || objEx.Message.Equals("unable to open database file")))
+                        if (this.DatabaseType == StoreType.SQLite && (ex.Message.Equals("database is locked") || ex.Message.Equals("unable to open database file")))
                         {
-                            p_ErrorMsg = objEx.Message;
+                            p_ErrorMsg = ex.Message;
                             return retVal;
                         }
                         else
@@ -1631,7 +1624,6 @@ namespace PrinoVex.Archiving.Engine
             }
             catch (Exception ex)
             {
-                objEx = ex;
                 if (this.DatabaseType == StoreType.SQLite && (ex.Message.Contains("unable to open database file") || ex.Message.Contains("database is locked")))
                 {
                     p_ErrorMsg = ex.Message;
@@ -1640,7 +1632,7 @@ namespace PrinoVex.Archiving.Engine
                 else
                 {
                     retVal = false;
-                    m_objLogFile.Error(" DataAccessLayer -> Run_TransAction() ->: Out Param" + objEx.StackTrace);
+                    m_objLogFile.Error(" DataAccessLayer -> Run_TransAction() ->: Out Param" + ex.StackTrace);
                     m_objLogFile.Error(ex.Message); 
                 }
             }
@@ -1660,7 +1652,7 @@ namespace PrinoVex.Archiving.Engine
                 }
                 catch (Exception ex)
                 {
-                    bool _locked = this.ChecDatabaseLockedOrOpen(ex, out p_ErrorMsg);
+                    this.ChecDatabaseLockedOrOpen(ex, out p_ErrorMsg);
                 }
             }
             return retVal;
@@ -1716,7 +1708,6 @@ namespace PrinoVex.Archiving.Engine
             bool retVal = false;
             int i , j;
             Queries.QueryDescriptor __objParam;
-            Exception objEx;
             
             try
             {
@@ -1744,10 +1735,9 @@ namespace PrinoVex.Archiving.Engine
                     }
                     catch (Exception ex)
                     {
-                        objEx = ex;
-                        if (this.DatabaseType == StoreType.SQLite && (objEx.Message.Equals("database is locked") || objEx.Message.Equals("unable to open database file")))
+                        if (this.DatabaseType == StoreType.SQLite && (ex.Message.Equals("database is locked") || ex.Message.Equals("unable to open database file")))
                         {
-                            p_ErrorMsg = objEx.Message;
+                            p_ErrorMsg = ex.Message;
                             return retVal;
                         }
                         else
@@ -1764,7 +1754,6 @@ namespace PrinoVex.Archiving.Engine
             }
             catch (Exception ex)
             {
-                objEx = ex;
                 if (this.DatabaseType == StoreType.SQLite && (ex.Message.Contains("unable to open database file") || ex.Message.Contains("database is locked")))
                 {
                     p_ErrorMsg = ex.Message;
@@ -1773,7 +1762,7 @@ namespace PrinoVex.Archiving.Engine
                 else
                 {
                     retVal = false;
-                    m_objLogFile.Error("DataAccessLayer -> Run_TransAction() -> [ParamProperties] 'Out' Param" + objEx.StackTrace);
+                    m_objLogFile.Error("DataAccessLayer -> Run_TransAction() -> [ParamProperties] 'Out' Param" + ex.StackTrace);
                     m_objLogFile.Error(ex.Message); 
                 }
             }
@@ -1793,7 +1782,7 @@ namespace PrinoVex.Archiving.Engine
                 }
                 catch (Exception ex)
                 {
-                    bool _locked = this.ChecDatabaseLockedOrOpen(ex, out p_ErrorMsg);
+                    this.ChecDatabaseLockedOrOpen(ex, out p_ErrorMsg);
                 }
             }
             return retVal;
@@ -1918,7 +1907,7 @@ namespace PrinoVex.Archiving.Engine
                             string sData = null;
                             if (null != data[i])
                             {
-                                sData = Convert.ToString(data[i]).Replace("'", "''");
+                                sData = data[i].Replace("'", "''");
                             }
                             
                             if (p_CmdParam.Contains(sData))
@@ -1955,8 +1944,8 @@ namespace PrinoVex.Archiving.Engine
         /// Deletes records from the mentioned database table.
         /// </summary>
         /// <param name="tableName">Database Table Name rom where the record to be deleted.</param>
-        /// <param name="id">Where expression selecting the records to be deleted.</param>
-        private bool _query(String tableName, String id, out string p_ErrorMsg)
+        /// <param name="p_strWhereExpr">Where expression selecting the records to be deleted.</param>
+        private bool _query(String tableName, String p_strWhereExpr, out string p_ErrorMsg)
         {
             System.Text.StringBuilder sb = new System.Text.StringBuilder(100);
             IDbConnection connection = null;
@@ -1966,8 +1955,8 @@ namespace PrinoVex.Archiving.Engine
             try
             {
                 sb.Append("DELETE FROM  " + tableName.ToUpper());
-                if (!string.IsNullOrEmpty(id))
-                    sb.Append(" WHERE " + id);
+                if (!string.IsNullOrEmpty(p_strWhereExpr))
+                    sb.Append(" WHERE " + p_strWhereExpr);
 
                 connection = this.getConnection();
                 command = this.getCommand(sb.ToString(), connection);
@@ -2009,7 +1998,7 @@ namespace PrinoVex.Archiving.Engine
             return false;
         }
 
-        public bool DeleteRecord(String tableName, String id)
+        public bool DeleteRecord(String tableName, String p_strWhereExpr)
         {
             string p_ErrorMsg = string.Empty;
             bool _returnValue = false;
@@ -2017,7 +2006,7 @@ namespace PrinoVex.Archiving.Engine
             {                
                 while (true)
                 {
-                    _returnValue = this._query(tableName, id, out p_ErrorMsg);
+                    _returnValue = this._query(tableName, p_strWhereExpr, out p_ErrorMsg);
                     if ((this.DatabaseType == StoreType.SQLite) && (p_ErrorMsg.Contains("database is locked")))
                     {
                         ManualResetEvent mre = new ManualResetEvent(false);
