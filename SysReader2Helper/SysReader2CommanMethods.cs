@@ -44,16 +44,13 @@ namespace TORTEZA.SysReader2Helper
         public void CreateIcsFile(ref AppointmentItem p_oCalendar, string p_sFolderPath)
         {
             //To create an ICS file for each Appointment
-            string sPath = null;
             try
             {
                 if (!System.IO.Directory.Exists(p_sFolderPath))
                     System.IO.Directory.CreateDirectory(p_sFolderPath);
 
                 ConvertToICS objIcs = new ConvertToICS(p_oCalendar);
-                sPath = objIcs.CreateICSText(p_sFolderPath);
-                p_oCalendar.ICSPath = sPath;
-                sPath = null;
+                p_oCalendar.ICSPath = objIcs.CreateICSText(p_sFolderPath);
 
             }
             catch (Exception ex)
@@ -389,16 +386,16 @@ namespace TORTEZA.SysReader2Helper
         /// <param name="f_oTaskItem">The f_o task item.</param>
         private void setTaskRecType(byte[] p_oData, ref TaskItem f_oTaskItem)
         {
-            string Day1 = null;
-            string Type = null;
+            string s_ReaderVersion = null;
+            string s_WriterVersion = null;
             string s_RecType = null;
             string recMode = null;
             int i_readPointer = 0;
             try
             {
-                Day1 = BitConverter.ToInt16(p_oData, i_readPointer).ToString();
+                s_ReaderVersion = BitConverter.ToInt16(p_oData, i_readPointer).ToString();
                 i_readPointer += 2;
-                Type = BitConverter.ToInt16(p_oData, i_readPointer).ToString();
+                s_WriterVersion = BitConverter.ToInt16(p_oData, i_readPointer).ToString();
                 i_readPointer += 2;
 
                 s_RecType = BitConverter.ToInt16(p_oData, i_readPointer).ToString();
@@ -429,8 +426,8 @@ namespace TORTEZA.SysReader2Helper
             {
                 return;
             }
-            Day1 = null;
-            Type = null;
+            s_ReaderVersion = null;
+            s_WriterVersion = null;
             s_RecType = null;
             recMode = null;
 
@@ -475,7 +472,7 @@ namespace TORTEZA.SysReader2Helper
                 {
                     switch (objApp.RecurrenceType)
                     {
-                        case 1:
+                        case (int)RecType.Daily:
                             objRec.RecurrencePattern = RecType.Daily;
                             //Fill the Daily Properties
                             Daily objDaily = new Daily();
@@ -485,7 +482,7 @@ namespace TORTEZA.SysReader2Helper
                             objApp.RecurrenceObject = objRec;
                             break;
 
-                        case 2:
+                        case (int)RecType.Weekly:
                             objRec.RecurrencePattern = RecType.Weekly;
                             //Fill the Weekly Properties
                             Weekly objWeekly = new Weekly();
@@ -495,7 +492,7 @@ namespace TORTEZA.SysReader2Helper
                             objApp.RecurrenceObject = objRec;
 
                             break;
-                        case 3:
+                        case (int)RecType.Monthly:
                             objRec.RecurrencePattern = RecType.Monthly;
                             //Fill the Monthly Properties
                             Monthly objMonthly = new Monthly();
@@ -503,7 +500,7 @@ namespace TORTEZA.SysReader2Helper
                             objRec.MonthlyRecurrence = objMonthly;
                             objApp.RecurrenceObject = objRec;
                             break;
-                        case 4:
+                        case (int)RecType.Yearly:
                             objRec.RecurrencePattern = RecType.Yearly;
                             //Fill the Yearly Properties
                             Yearly objYearly = new Yearly();
@@ -698,9 +695,7 @@ namespace TORTEZA.SysReader2Helper
 
             try
             {
-                char[] _BinaryString = GetIntBinaryString(p_iPattern);
-                setWeek_day(_BinaryString, ref p_sPattern);
-                _BinaryString = null;
+                setWeek_day(GetIntBinaryString(p_iPattern), ref p_sPattern);
             }
             catch (Exception ex)
             {
@@ -789,12 +784,12 @@ namespace TORTEZA.SysReader2Helper
         /// <param name="p_oMonthly">the monthly object in which values are to be filled</param>
         private void setMonthlyRec(byte[] p_oData, ref TORTEZA.SysMessagingItems.Monthly p_oMonthly)
         {
-            string Day1 = null;
-            string Type = null;
+            string s_ReaderVersion = null;
+            string s_WriterVersion = null;
             string s_RecType = null;
             string recMode = null;
             string s_CalendarType = null;
-            string s_TimeZoneStruct = null;
+            string s_FirstDateTime = null;
             int n_Interval = -1;
             int n_RegenerateTask = 0;
             string s_EndCondition = null;
@@ -808,9 +803,9 @@ namespace TORTEZA.SysReader2Helper
             try
             {
 
-                Day1 = BitConverter.ToInt16(p_oData, i_readPointer).ToString();
+                s_ReaderVersion = BitConverter.ToInt16(p_oData, i_readPointer).ToString();
                 i_readPointer += 2;
-                Type = BitConverter.ToInt16(p_oData, i_readPointer).ToString();
+                s_WriterVersion = BitConverter.ToInt16(p_oData, i_readPointer).ToString();
                 i_readPointer += 2;
                 s_RecType = BitConverter.ToInt16(p_oData, i_readPointer).ToString();
                 i_readPointer += 2;
@@ -818,7 +813,7 @@ namespace TORTEZA.SysReader2Helper
                 i_readPointer += 2;
                 s_CalendarType = BitConverter.ToInt16(p_oData, i_readPointer).ToString();
                 i_readPointer += 2;
-                s_TimeZoneStruct = BitConverter.ToInt32(p_oData, i_readPointer).ToString();
+                s_FirstDateTime = BitConverter.ToInt32(p_oData, i_readPointer).ToString();
                 i_readPointer += 4;
                 n_Interval = BitConverter.ToInt32(p_oData, i_readPointer);
                 i_readPointer += 4;
@@ -844,7 +839,7 @@ namespace TORTEZA.SysReader2Helper
                     p_oMonthly.RecSubType = RecSubType.WeekDay;
                     string str = null;
                     getWeeklyPattern(Weekdays, ref str);
-                    p_oMonthly.WeekDaysInNumber = (int)Weekdays;
+                    p_oMonthly.WeekDaysInNumber = Weekdays;
                     if (str.Contains(";"))
                     {
                         arr = str.Split(new char[] { ';' });
@@ -924,15 +919,15 @@ namespace TORTEZA.SysReader2Helper
             {
                 newData = null;
                 arr = null;
-                Day1 = null;
-                Type = null;
+                s_ReaderVersion = null;
+                s_WriterVersion = null;
                 s_RecType = null;
                 sDayMonth = null;
                 recMode = null;
                 arr = null;
                 s_CalendarType = null;
                 s_EndCondition = null;
-                s_TimeZoneStruct = null;
+                s_FirstDateTime = null;
             }
         }
 
@@ -950,12 +945,12 @@ namespace TORTEZA.SysReader2Helper
         private void setDailyRec(byte[] p_oData, ref TORTEZA.SysMessagingItems.Daily p_oDaily)
         {
 
-            string Day1 = null;
-            string Type = null;
+            string s_ReaderVersion = null;
+            string s_WriterVersion = null;
             string s_RecType = null;
             int n_everyweek = 0;
-            string s_WorkDays = null;
-            int n_WrkDay = 0;
+            string s_FirstDateTime = null;
+            int n_CalendarType = 0;
             int n_Interval = -1;
             int n_RegenerateTask = 0;
             string s_EndCondition = null;
@@ -967,17 +962,17 @@ namespace TORTEZA.SysReader2Helper
             try
             {
 
-                Day1 = BitConverter.ToInt16(p_oData, i_readPointer).ToString();
+                s_ReaderVersion = BitConverter.ToInt16(p_oData, i_readPointer).ToString();
                 i_readPointer += 2;
-                Type = BitConverter.ToInt16(p_oData, i_readPointer).ToString();
+                s_WriterVersion = BitConverter.ToInt16(p_oData, i_readPointer).ToString();
                 i_readPointer += 2;
                 s_RecType = BitConverter.ToInt16(p_oData, i_readPointer).ToString();
                 i_readPointer += 2;
                 n_everyweek = BitConverter.ToInt16(p_oData, i_readPointer);
                 i_readPointer += 2;
-                n_WrkDay = BitConverter.ToInt16(p_oData, i_readPointer);
+                n_CalendarType = BitConverter.ToInt16(p_oData, i_readPointer);
                 i_readPointer += 2;
-                s_WorkDays = BitConverter.ToInt32(p_oData, i_readPointer).ToString();
+                s_FirstDateTime = BitConverter.ToInt32(p_oData, i_readPointer).ToString();
                 i_readPointer += 4;
                 n_Interval = BitConverter.ToInt32(p_oData, i_readPointer);
                 i_readPointer += 4;
@@ -994,7 +989,7 @@ namespace TORTEZA.SysReader2Helper
                         i_readPointer -= 4;
                         break;
                     default:
-                        p_oDaily.WeekDaysInNumber = Convert.ToInt32(n_DayOfWeek);
+                        p_oDaily.WeekDaysInNumber = n_DayOfWeek;
                         break;
                 }
                 newData = new byte[4];
@@ -1064,12 +1059,12 @@ namespace TORTEZA.SysReader2Helper
             finally
             {
                 newData = null;
-                Day1 = null;
-                Type = null;
+                s_ReaderVersion = null;
+                s_WriterVersion = null;
                 s_RecType = null;
-                s_WorkDays = null;
+                s_FirstDateTime = null;
                 s_EndCondition = null;
-                Day1 = null;
+                s_ReaderVersion = null;
             }
         }
 
@@ -1087,8 +1082,8 @@ namespace TORTEZA.SysReader2Helper
         /// <param name="p_oWeekly">the weekly object in which values are to be filled</param>
         private void setWeeklyRec(byte[] p_oData, ref TORTEZA.SysMessagingItems.Weekly p_oWeekly)
         {
-            string Day1 = null;
-            string Type = null;
+            string s_ReaderVersion = null;
+            string s_WriterVersion = null;
             string s_RecType = null;
             string recMode = null;
             string s_CalendarType = null;
@@ -1096,7 +1091,6 @@ namespace TORTEZA.SysReader2Helper
             int n_RegenerateTask = 0;
             string s_EndCondition = null;
             int n_Occurences = -1;
-            int n_WeekDays = -1;
             byte[] newData = null;
             int i_readPointer = 0;
             string s_RecurrenceWeekDays = null;
@@ -1104,9 +1098,9 @@ namespace TORTEZA.SysReader2Helper
             try
             {
 
-                Day1 = BitConverter.ToInt16(p_oData, i_readPointer).ToString();
+                s_ReaderVersion = BitConverter.ToInt16(p_oData, i_readPointer).ToString();
                 i_readPointer += 2;
-                Type = BitConverter.ToInt16(p_oData, i_readPointer).ToString();
+                s_WriterVersion = BitConverter.ToInt16(p_oData, i_readPointer).ToString();
                 i_readPointer += 2;
                 s_RecType = BitConverter.ToInt16(p_oData, i_readPointer).ToString();
                 i_readPointer += 2;
@@ -1130,7 +1124,7 @@ namespace TORTEZA.SysReader2Helper
                         i_readPointer -= 4;
                         break;
                     default:
-                        p_oWeekly.WeekDaysInNumber = Convert.ToInt32(n_DayOfWeek);
+                        p_oWeekly.WeekDaysInNumber = n_DayOfWeek;
                         break;
                 }
 
@@ -1202,13 +1196,13 @@ namespace TORTEZA.SysReader2Helper
             {
                 newData = null;
                 s_RecurrenceWeekDays = null;
-                Day1 = null;
-                Type = null;
+                s_ReaderVersion = null;
+                s_WriterVersion = null;
                 s_RecType = null;
                 recMode = null;
                 s_CalendarType = null;
                 s_EndCondition = null;
-                Day1 = null;
+                s_ReaderVersion = null;
             }
         }
 
@@ -1227,12 +1221,12 @@ namespace TORTEZA.SysReader2Helper
 
         {
 
-            string Day1 = null;
-            string Type = null;
+            string s_ReaderVersion = null;
+            string s_WriterVersion = null;
             string s_RecType = null;
             string recMode = null;
             string s_CalendarType = null;
-            string s_TimeZoneStruct = null;
+            string s_FirstDateTime = null;
             int n_Interval = -1;
             int n_RegenerateTask = 0;
             string s_EndCondition = null;
@@ -1241,13 +1235,12 @@ namespace TORTEZA.SysReader2Helper
             int i_readPointer = 0;
             byte[] newData = null;
             string sDayMonth = null;
-            string sClipStart = null;
             string s_Month = null;
             try
             {
-                Day1 = BitConverter.ToInt16(p_oData, i_readPointer).ToString();
+                s_ReaderVersion = BitConverter.ToInt16(p_oData, i_readPointer).ToString();
                 i_readPointer += 2;
-                Type = BitConverter.ToInt16(p_oData, i_readPointer).ToString();
+                s_WriterVersion = BitConverter.ToInt16(p_oData, i_readPointer).ToString();
                 i_readPointer += 2;
                 s_RecType = BitConverter.ToInt16(p_oData, i_readPointer).ToString();
                 i_readPointer += 2;
@@ -1258,7 +1251,7 @@ namespace TORTEZA.SysReader2Helper
                 s_CalendarType = BitConverter.ToInt16(p_oData, i_readPointer).ToString();
                 i_readPointer += 2;
 
-                s_TimeZoneStruct = BitConverter.ToInt32(p_oData, i_readPointer).ToString();
+                s_FirstDateTime = BitConverter.ToInt32(p_oData, i_readPointer).ToString();
                 i_readPointer += 4;
 
                 n_Interval = BitConverter.ToInt32(p_oData, i_readPointer);
@@ -1269,9 +1262,6 @@ namespace TORTEZA.SysReader2Helper
                 Months l_oMonth = default(Months);
                 if (ClipStart != DateTime.Parse("1/1/4500 12:00:00 AM") && ClipStart != DateTime.MinValue)
                 {
-                    int iSlash = -1;
-                    sClipStart = ClipStart.ToString();
-                    iSlash = sClipStart.IndexOf("/");
                     s_Month = ClipStart.Month.ToString();
                     setMonthValue(s_Month, ref l_oMonth);
                     p_oYearly.MonthOfYearEnum = l_oMonth;
@@ -1363,17 +1353,16 @@ namespace TORTEZA.SysReader2Helper
             finally
             {
                 newData = null;
-                Day1 = null;
-                Type = null;
+                s_ReaderVersion = null;
+                s_WriterVersion = null;
                 sDayMonth = null;
-                sClipStart = null;
                 s_Month = null;
                 s_RecType = null;
                 recMode = null;
                 s_CalendarType = null;
-                s_TimeZoneStruct = null;
+                s_FirstDateTime = null;
                 s_EndCondition = null;
-                Day1 = null;
+                s_ReaderVersion = null;
             }
         }
 
