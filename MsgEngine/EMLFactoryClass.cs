@@ -10,7 +10,7 @@ using TORTEZA.MailExaminerCommon;
 
 namespace TORTEZA.MsgEngine
 {
-	internal class  MessageClass : System.Object
+	internal class  MessageClass
 	{
 		
 		private static string tempMailPath;

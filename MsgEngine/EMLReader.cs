@@ -72,7 +72,7 @@ namespace TORTEZA.MsgEngine
 
         private string m_strViewType = string.Empty;
 
-        private FolderID m_strFolderId;
+        private FolderID m_objFolderId;
 
         private Dictionary<string, DataTable> m_FolderId_DTMailId_MailPath;
 
@@ -214,8 +214,7 @@ namespace TORTEZA.MsgEngine
 
             m_ReaderID = m_ReaderGuid.ToString();
             m_strViewType = p_strViewType;
-            string m_strMailboxId = Guid.NewGuid().ToString();
-            m_mailBoxId = new MailboxID(m_ReaderID, m_strMailboxId);
+            m_mailBoxId = new MailboxID(m_ReaderID, Guid.NewGuid().ToString());
             MessageClass.TempMailPath = p_strDestFolderPath;
             m_DestFolderPath = p_strDestFolderPath;
             init();
@@ -297,7 +296,7 @@ namespace TORTEZA.MsgEngine
             DirectoryInfo dInfo = null;
             SysMessagingItems.Folder tempFolder = null;
             FolderID folderID = null;
-            string dumID = null;
+            string strSafeFolderPath = null;
             string strParent = null;
             try
             {
@@ -318,9 +317,9 @@ namespace TORTEZA.MsgEngine
                     tempFolder = new SysMessagingItems.Folder(folderID, m_Mailbox.m_strMailboxName,
                                             m_Mailbox.m_objMailboxID.m_strMailboxID, strParent);
                     tempFolder.m_FolderType = FolderType.RootMailBoxDirNode;
-                    dumID = strParent;
-                    dumID = RemoveInvalidChar(dumID);
-                    tempFolder.m_folderPath = @"\\" + m_Mailbox.m_strMailboxName + "\\" + dumID +"\\";
+                    strSafeFolderPath = strParent;
+                    strSafeFolderPath = RemoveInvalidChar(strSafeFolderPath);
+                    tempFolder.m_folderPath = @"\\" + m_Mailbox.m_strMailboxName + "\\" + strSafeFolderPath +"\\";
                     if (eGetFolder != null)
                     {
                         eGetFolder(tempFolder);
@@ -413,11 +412,11 @@ namespace TORTEZA.MsgEngine
             {
                 try
                 {
-                    for (int undo = 0; undo < ExtensionList.Count; undo++)
+                    for (int iExt = 0; iExt < ExtensionList.Count; iExt++)
                     {
                         try
                         {
-                            if (filepath.StartsWith(ExtensionList[undo]))
+                            if (filepath.StartsWith(ExtensionList[iExt]))
                             {
                                 isExtensionPresent = true;
                                 break;
@@ -520,13 +519,13 @@ namespace TORTEZA.MsgEngine
             {
                 sbFolderName = strString;
                 invalidchar = System.IO.Path.GetInvalidFileNameChars();
-                foreach (char punkt in invalidchar)
+                foreach (char cInvalid in invalidchar)
                 {
-                    if (punkt == '\\')
+                    if (cInvalid == '\\')
                     {
                         continue;
                     }
-                    sbFolderName = sbFolderName.Replace(punkt, '_');
+                    sbFolderName = sbFolderName.Replace(cInvalid, '_');
                 }
             }
             catch(Exception ex)
@@ -539,22 +538,22 @@ namespace TORTEZA.MsgEngine
         /// <summary>
         /// To scan the mails in the folders
         /// </summary>
-        /// <param name="folderIds">I - Folder id for reference</param>
-        /// <param name="FolderPath">I - Folder path of the folder</param>
-        private void ScanFolderMails(String folderIds, FolderEntry FolderPath, List<string> pExtensionList)
+        /// <param name="p_strUniqueFolderID">I - Folder id for reference</param>
+        /// <param name="p_objFolderEntry">I - Folder path of the folder</param>
+        private void ScanFolderMails(String p_strUniqueFolderID, FolderEntry p_objFolderEntry, List<string> pExtensionList)
         {
             m_objLogger.LogInformation("In ScanFolderMails method.");
             String[] f_MsgFiles = null;
             try
             {
                 if (m_bStopProcess) return;
-                String[] files = Directory.GetFiles(FolderPath.FolderPath, "*", SearchOption.AllDirectories);
-                if (Directory.Exists(FolderPath.FolderPath))
+                String[] files = Directory.GetFiles(p_objFolderEntry.FolderPath, "*", SearchOption.AllDirectories);
+                if (Directory.Exists(p_objFolderEntry.FolderPath))
                 {
-                    for (int undo = 0; undo < pExtensionList.Count; undo++)
+                    for (int iExt = 0; iExt < pExtensionList.Count; iExt++)
                     {
-                        f_MsgFiles = Directory.GetFiles(FolderPath.FolderPath, pExtensionList[undo], SearchOption.TopDirectoryOnly);
-                        ScanMails(folderIds, FolderPath, f_MsgFiles);
+                        f_MsgFiles = Directory.GetFiles(p_objFolderEntry.FolderPath, pExtensionList[iExt], SearchOption.TopDirectoryOnly);
+                        ScanMails(p_strUniqueFolderID, p_objFolderEntry, f_MsgFiles);
                     }
                 }
             }
@@ -565,7 +564,7 @@ namespace TORTEZA.MsgEngine
             f_MsgFiles = null;
             m_objLogger.LogInformation("Out ScanFolderMails method.");
         }
-        private void ScanMails(String folderIds, FolderEntry FolderPath, String[] f_MsgFiles)
+        private void ScanMails(String p_strUniqueFolderID, FolderEntry p_objFolderEntry, String[] f_MsgFiles)
         {
             m_objLogger.LogInformation("In ScanFolderMails method.");
             FolderID folderId = null;
@@ -575,9 +574,9 @@ namespace TORTEZA.MsgEngine
             try
             {
                 if (m_bStopProcess) return;
-                if (Directory.Exists(FolderPath.FolderPath))
+                if (Directory.Exists(p_objFolderEntry.FolderPath))
                 {
-                    folderId = FolderID.GetFolderObject(folderIds);
+                    folderId = FolderID.GetFolderObject(p_strUniqueFolderID);
 
 
                     for (int jCnt = 0; jCnt < f_MsgFiles.Length; jCnt++)
@@ -594,13 +593,13 @@ namespace TORTEZA.MsgEngine
                             MailID mailId = new MailID(m_Mailbox.m_objMailboxID.m_strReaderID, m_Mailbox.m_objMailboxID.m_strMailboxID,
                                folderId.m_strFolderID, msgId);
                             strUniqueid = mailId.GetUniqueID();
-                            Mail tempMsg = getMailObj(mailId, FolderPath.folderEntryPath, f_MsgFiles[jCnt], true, true, false, 0);
+                            Mail tempMsg = getMailObj(mailId, p_objFolderEntry.folderEntryPath, f_MsgFiles[jCnt], true, true, false, 0);
                             bool bInRange = true;
                             if (tempMsg != null && m_ScamParams.m_objGetParams != null && m_ScamParams.m_objGetParams.ObjectFilter != null) new SysReader2CommanMethods().applyFilter(ref bInRange, m_ScamParams.m_objGetParams, tempMsg, MailItemType.EML);
                             if (!bInRange) continue;
                             lock (m_objLock)
                             {
-                                m_ScannedFolders[folderIds].MailList.Add(strUniqueid, f_MsgFiles[jCnt]);
+                                m_ScannedFolders[p_strUniqueFolderID].MailList.Add(strUniqueid, f_MsgFiles[jCnt]);
                             }
 
                             if (this.eGetMail != null && tempMsg != null)
@@ -609,8 +608,7 @@ namespace TORTEZA.MsgEngine
                             }
                             else
                             {
-                                string strEmailFile = (string)f_MsgFiles[jCnt];
-                                m_objLogger.LogError("EMLReader", "EML FILE => ", strEmailFile + " is not valid file");
+                                m_objLogger.LogError("EMLReader", "EML FILE => ", f_MsgFiles[jCnt] + " is not valid file");
                             }
 
                         }
@@ -648,7 +646,7 @@ namespace TORTEZA.MsgEngine
             FolderID folderID = null;
             FolderEntry FolderEntry = null;
             string strUniqueFolderID = null;
-            string dumID = null;
+            string strSafeFolderPath = null;
             try
             {
                 if (m_bStopProcess) return;
@@ -662,9 +660,9 @@ namespace TORTEZA.MsgEngine
                                             ParentFolderId.m_strFolderID, dInfo.Name);
 
                 tempFolder.m_FolderType = FolderType.RootMailBoxDirNode;
-                dumID = pParentFolderPath + "\\" + dInfo.Name;
-                dumID = RemoveInvalidChar(dumID);
-                tempFolder.m_folderPath = @"\\" + m_Mailbox.m_strMailboxName + "\\" + dumID + "\\";
+                strSafeFolderPath = pParentFolderPath + "\\" + dInfo.Name;
+                strSafeFolderPath = RemoveInvalidChar(strSafeFolderPath);
+                tempFolder.m_folderPath = @"\\" + m_Mailbox.m_strMailboxName + "\\" + strSafeFolderPath + "\\";
                 strUniqueFolderID = folderID.GetUniqueFolderID();
                 FolderEntry = new FolderEntry();
                 FolderEntry.folder = tempFolder;
@@ -692,14 +690,14 @@ namespace TORTEZA.MsgEngine
                 if (dirChilds == null || dirChilds.Length == 0) return;
 
 
-                for (int undo = 0; undo < dirChilds.Length; undo++)
+                for (int iChild = 0; iChild < dirChilds.Length; iChild++)
                 {
 
                     if (m_bStopProcess)
                     {
                         break;
                     }
-                    FindAllFolders(dirChilds[undo].FullName, folderID, dumID);
+                    FindAllFolders(dirChilds[iChild].FullName, folderID, strSafeFolderPath);
                 }
             }
             catch (Exception exc)
@@ -903,7 +901,7 @@ namespace TORTEZA.MsgEngine
             FolderEntry scannedFolder = null;
             Boolean flag = true;
             m_bIsEml = false;
-            m_strFolderId = p_objFolderId;
+            m_objFolderId = p_objFolderId;
             m_strCurrentFolderID = p_objFolderId.m_strFolderID;
             // to stop the transaction
             if (m_StopFlag)
@@ -993,9 +991,9 @@ namespace TORTEZA.MsgEngine
         {
             string strMethodName = "ReadEmlFile";
             ReadExtensionList();
-            for (int undo = 0; undo < ExtensionList.Count; undo++)
+            for (int iExt = 0; iExt < ExtensionList.Count; iExt++)
             {
-                f_MsgFiles = Directory.GetFiles(f_strFolderPath, ExtensionList[undo]);
+                f_MsgFiles = Directory.GetFiles(f_strFolderPath, ExtensionList[iExt]);
                 for (int i = 0; i < f_MsgFiles.Length; i++)
                 {
                     try
@@ -1321,13 +1319,13 @@ namespace TORTEZA.MsgEngine
         /// To get the array of the mails
         /// </summary>
         /// <param name="p_objFolderId">Folder id</param>
-        /// <returns>counta</returns>
+        /// <returns>count of mails</returns>
         private int GetScannedFolderItems(FolderID p_objFolderId)
         {
             m_objLogger.LogInformation("In GetScannedFolderItems methods");
             string strUniqueFolderId = null;
             MailID mailId = null;
-            int counta = 0;
+            int iItemCount = 0;
             try
             {
                 strUniqueFolderId = p_objFolderId.GetUniqueFolderID();
@@ -1336,7 +1334,7 @@ namespace TORTEZA.MsgEngine
                     mailId = MailID.GetMailIDObject(str);
                     Mail tempMsg = getMailObj(mailId, m_ScannedFolders[strUniqueFolderId].folderEntryPath, m_ScannedFolders[strUniqueFolderId].MailList[str], true, false, false, 0);
                     if (this.eGetMail != null && tempMsg != null) this.eGetMail(tempMsg);
-                    counta++;
+                    iItemCount++;
                 }
             }
             catch (Exception exc)
@@ -1344,7 +1342,7 @@ namespace TORTEZA.MsgEngine
                 m_objLogger.LogError("EMLReader", "GetScannedFolderItems", exc);
             }
             m_objLogger.LogInformation("Out GetScannedFolderItems methods");
-            return counta;
+            return iItemCount;
         }
 
         #region message class code
@@ -1432,8 +1430,7 @@ namespace TORTEZA.MsgEngine
                     }
                     catch(Exception )
                     {
-                        MailManipulator obj = new MailManipulator();
-                        obj.convertEmailItemToEml(ref f_objMail, f_objMail.m_strEMLFilePath, MessageClass.TempMailPath);
+                        new MailManipulator().convertEmailItemToEml(ref f_objMail, f_objMail.m_strEMLFilePath, MessageClass.TempMailPath);
                     }
                 }
                 catch (Exception exc)
@@ -1561,7 +1558,6 @@ namespace TORTEZA.MsgEngine
             {
 
                 FileInfo fieInfo = null;
-                MailManipulator mailManipulator = null;
                 try
                 {
                     f_objMail.AbsoluteFilePath = EMLFilePath;
@@ -1581,8 +1577,7 @@ namespace TORTEZA.MsgEngine
                             }
                             catch (Exception)
                             {
-                                mailManipulator = new MailManipulator();
-                                mailManipulator.convertEmailItemToEml(ref f_objMail, f_objMail.m_strEMLFilePath, MessageClass.TempMailPath);
+                                new MailManipulator().convertEmailItemToEml(ref f_objMail, f_objMail.m_strEMLFilePath, MessageClass.TempMailPath);
                             }
                         }
                     }
@@ -1825,21 +1820,21 @@ namespace TORTEZA.MsgEngine
                 f_objMail = new Mail();
                 f_objMail.m_objIPMClassType = IPMClassType.EML;
 
-                if ((m_strViewType != null && m_strViewType.Equals("Folder Explorer")) && (((GenericItemID)(p_MailObj.m_objMailID)).m_objFolderID == null))
+                if ((m_strViewType != null && m_strViewType.Equals("Folder Explorer")) && (p_MailObj.m_objMailID.m_objFolderID == null))
                 {
-                    f_objMail.m_objMailID = new MailID(m_mailBoxId.m_strReaderID, m_strFolderId.m_objMailboxId.m_strMailboxID,
+                    f_objMail.m_objMailID = new MailID(m_mailBoxId.m_strReaderID, m_objFolderId.m_objMailboxId.m_strMailboxID,
                       p_MailObj.m_strFolderPath, p_MailObj.m_objMailID.m_strMailID);
                 }
-                else if (m_strViewType != null && m_strViewType.Equals("Folder Explorer") && !string.IsNullOrEmpty(((GenericItemID)(p_MailObj.m_objMailID)).m_objFolderID.m_strFolderID))
+                else if (m_strViewType != null && m_strViewType.Equals("Folder Explorer") && !string.IsNullOrEmpty(p_MailObj.m_objMailID.m_objFolderID.m_strFolderID))
                 {
                     f_objMail.m_objMailID = new MailID(m_mailBoxId.m_strReaderID,
-                       ((GenericItemID)(p_MailObj.m_objMailID)).m_objFolderID.m_objMailboxId.m_strMailboxID,
-                      ((GenericItemID)(p_MailObj.m_objMailID)).m_objFolderID.m_strFolderID, p_MailObj.m_objMailID.m_strMailID);
+                       p_MailObj.m_objMailID.m_objFolderID.m_objMailboxId.m_strMailboxID,
+                      p_MailObj.m_objMailID.m_objFolderID.m_strFolderID, p_MailObj.m_objMailID.m_strMailID);
                 }
                 else
                 {
                     f_objMail.m_objMailID = new MailID(m_mailBoxId.m_strReaderID, m_mailBoxId.m_strMailboxID,
-                        ((GenericItemID)(p_MailObj.m_objMailID)).m_objFolderID.m_strFolderID, p_MailObj.m_objMailID.m_strMailID);
+                        p_MailObj.m_objMailID.m_objFolderID.m_strFolderID, p_MailObj.m_objMailID.m_strMailID);
                 }
 
                 int iAttCnt = 0;
@@ -1882,10 +1877,8 @@ namespace TORTEZA.MsgEngine
 
                     try
                     {
-                        string strFromAddresss = GetValidAddress(p_chilkatMailObj.FromAddress);
-                        f_objMail.SenderEmailAddress = strFromAddresss;
+                        f_objMail.SenderEmailAddress = GetValidAddress(p_chilkatMailObj.FromAddress);
                         f_objMail.SenderName = p_chilkatMailObj.FromName;
-                        strFromAddresss = null;
                     }
                     catch (Exception exc)
                     {
@@ -1998,30 +1991,30 @@ namespace TORTEZA.MsgEngine
                             case "1(highest)":
                             case "1":
                             case "highest":
-                                f_objMail.Importance = 2;
+                                f_objMail.Importance = (int)MailImportance.High;
                                 break;
                             case "2(high)":
                             case "2":
                             case "high":
-                                f_objMail.Importance = 2;
+                                f_objMail.Importance = (int)MailImportance.High;
                                 break;
                             case "3(normal)":
                             case "3":
                             case "normal":
-                                f_objMail.Importance = 1;
+                                f_objMail.Importance = (int)MailImportance.Normal;
                                 break;
                             case "4(low)":
                             case "4":
                             case "low":
-                                f_objMail.Importance = 0;
+                                f_objMail.Importance = (int)MailImportance.Low;
                                 break;
                             case "5(lowest)":
                             case "5":
                             case "lowest":
-                                f_objMail.Importance = 0;
+                                f_objMail.Importance = (int)MailImportance.Low;
                                 break;
                             default:
-                                f_objMail.Importance = 1;
+                                f_objMail.Importance = (int)MailImportance.Normal;
                                 break;
                         }
                     }
@@ -2082,23 +2075,23 @@ namespace TORTEZA.MsgEngine
                             f_objAttachment.ContentID = p_chilkatMailObj.GetAttachmentContentID(i);
                             f_objAttachment.Hidden = false;
 
-                            if ((m_strViewType != null && m_strViewType.Equals("Folder Explorer")) && (((GenericItemID)(p_MailObj.m_objMailID)).m_objFolderID == null))
+                            if ((m_strViewType != null && m_strViewType.Equals("Folder Explorer")) && (p_MailObj.m_objMailID.m_objFolderID == null))
                             {
                                 f_objAttachment.Attachment_ID = new AttachmentID(m_mailBoxId.m_strReaderID,
-                                    m_strFolderId.m_objMailboxId.m_strMailboxID, m_strFolderId.m_strFolderID,
+                                    m_objFolderId.m_objMailboxId.m_strMailboxID, m_objFolderId.m_strFolderID,
                                     p_MailObj.m_objMailID.m_strMailID, iAttCnt.ToString());
                             }
                             else if (m_strViewType != null && m_strViewType.Equals("Folder Explorer") &&
-                                !string.IsNullOrEmpty(((GenericItemID)(p_MailObj.m_objMailID)).m_objFolderID.m_strFolderID))
+                                !string.IsNullOrEmpty(p_MailObj.m_objMailID.m_objFolderID.m_strFolderID))
                             {
-                                f_objAttachment.Attachment_ID = new AttachmentID(m_mailBoxId.m_strReaderID, ((GenericItemID)(p_MailObj.m_objMailID)).m_objFolderID.m_objMailboxId.m_strMailboxID,
-                                     ((GenericItemID)(p_MailObj.m_objMailID)).m_objFolderID.m_strFolderID,
+                                f_objAttachment.Attachment_ID = new AttachmentID(m_mailBoxId.m_strReaderID, p_MailObj.m_objMailID.m_objFolderID.m_objMailboxId.m_strMailboxID,
+                                     p_MailObj.m_objMailID.m_objFolderID.m_strFolderID,
                                      p_MailObj.m_objMailID.m_strMailID, iAttCnt.ToString());
                             }
                             else
                             {
                                 f_objAttachment.Attachment_ID = new AttachmentID(m_readerId.ToString(), m_mailBoxId.m_strMailboxID,
-                                   ((GenericItemID)(p_MailObj.m_objMailID)).m_objFolderID.m_strFolderID, f_objMail.m_objMail_ID.m_strMailID, iAttCnt.ToString());
+                                   p_MailObj.m_objMailID.m_objFolderID.m_strFolderID, f_objMail.m_objMail_ID.m_strMailID, iAttCnt.ToString());
                             }
                             f_objAttachment.Attachment_ID.m_objItemType = IPMClassType.EML;
                             f_objMail.Attachments.Add(f_objAttachment);
@@ -2151,23 +2144,23 @@ namespace TORTEZA.MsgEngine
                             f_objAttachment.ContentID = p_chilkatMailObj.GetRelatedContentID(i);
                             f_objAttachment.Hidden = true;
 
-                            if (m_strViewType != null && m_strViewType.Equals("Folder Explorer") && (((GenericItemID)(p_MailObj.m_objMailID)).m_objFolderID == null))
+                            if (m_strViewType != null && m_strViewType.Equals("Folder Explorer") && (p_MailObj.m_objMailID.m_objFolderID == null))
                             {
-                                f_objAttachment.Attachment_ID = new AttachmentID(m_mailBoxId.m_strReaderID, m_strFolderId.m_objMailboxId.m_strMailboxID,
-                                     m_strFolderId.m_strFolderID, p_MailObj.m_objMailID.m_strMailID,
+                                f_objAttachment.Attachment_ID = new AttachmentID(m_mailBoxId.m_strReaderID, m_objFolderId.m_objMailboxId.m_strMailboxID,
+                                     m_objFolderId.m_strFolderID, p_MailObj.m_objMailID.m_strMailID,
                                     iAttCnt.ToString());
                             }
                             else if (m_strViewType != null && m_strViewType.Equals("Folder Explorer") &&
-                                !string.IsNullOrEmpty(((GenericItemID)(p_MailObj.m_objMailID)).m_objFolderID.m_strFolderID))
+                                !string.IsNullOrEmpty(p_MailObj.m_objMailID.m_objFolderID.m_strFolderID))
                             {
-                                f_objAttachment.Attachment_ID = new AttachmentID(m_mailBoxId.m_strReaderID, ((GenericItemID)(p_MailObj.m_objMailID)).m_objFolderID.m_objMailboxId.m_strMailboxID,
-                                     ((GenericItemID)(p_MailObj.m_objMailID)).m_objFolderID.m_strFolderID,
+                                f_objAttachment.Attachment_ID = new AttachmentID(m_mailBoxId.m_strReaderID, p_MailObj.m_objMailID.m_objFolderID.m_objMailboxId.m_strMailboxID,
+                                     p_MailObj.m_objMailID.m_objFolderID.m_strFolderID,
                                      p_MailObj.m_objMailID.m_strMailID, iAttCnt.ToString());
                             }
                             else
                             {
                                 f_objAttachment.Attachment_ID = new AttachmentID(m_readerId.ToString(), m_mailBoxId.m_strMailboxID,
-                                   ((GenericItemID)(p_MailObj.m_objMailID)).m_objFolderID.m_strFolderID, f_objMail.m_objMail_ID.m_strMailID, iAttCnt.ToString());
+                                   p_MailObj.m_objMailID.m_objFolderID.m_strFolderID, f_objMail.m_objMail_ID.m_strMailID, iAttCnt.ToString());
                             }
                             f_objAttachment.Attachment_ID.m_objItemType = IPMClassType.EML;
 
@@ -2226,21 +2219,21 @@ namespace TORTEZA.MsgEngine
                                 subject = f_objEmbChilkatObj.Subject;
                                 f_objEmbMailObj = new Mail();
                                 f_objEmbMailObj.m_objIPMClassType = IPMClassType.EML;
-                                if ((m_strViewType != null && m_strViewType.Equals("Folder Explorer")) && (((GenericItemID)(p_MailObj.m_objMailID)).m_objFolderID == null))
+                                if ((m_strViewType != null && m_strViewType.Equals("Folder Explorer")) && (p_MailObj.m_objMailID.m_objFolderID == null))
                                 {
-                                    f_objEmbMailObj.m_objMailID = new MailID(m_mailBoxId.m_strReaderID, m_strFolderId.m_objMailboxId.m_strMailboxID,
-                                      m_strFolderId.m_strFolderID, p_MailObj.m_objMailID.m_strMailID);
+                                    f_objEmbMailObj.m_objMailID = new MailID(m_mailBoxId.m_strReaderID, m_objFolderId.m_objMailboxId.m_strMailboxID,
+                                      m_objFolderId.m_strFolderID, p_MailObj.m_objMailID.m_strMailID);
                                 }
-                                else if (m_strViewType != null && m_strViewType.Equals("Folder Explorer") && !string.IsNullOrEmpty(((GenericItemID)(p_MailObj.m_objMailID)).m_objFolderID.m_strFolderID))
+                                else if (m_strViewType != null && m_strViewType.Equals("Folder Explorer") && !string.IsNullOrEmpty(p_MailObj.m_objMailID.m_objFolderID.m_strFolderID))
                                 {
                                     f_objEmbMailObj.m_objMailID = new MailID(m_mailBoxId.m_strReaderID,
-                                       ((GenericItemID)(p_MailObj.m_objMailID)).m_objFolderID.m_objMailboxId.m_strMailboxID,
-                                      ((GenericItemID)(p_MailObj.m_objMailID)).m_objFolderID.m_strFolderID, p_MailObj.m_objMailID.m_strMailID);
+                                       p_MailObj.m_objMailID.m_objFolderID.m_objMailboxId.m_strMailboxID,
+                                      p_MailObj.m_objMailID.m_objFolderID.m_strFolderID, p_MailObj.m_objMailID.m_strMailID);
                                 }
                                 else
                                 {
                                     f_objEmbMailObj.m_objMailID = new MailID(m_readerId.ToString(), m_mailBoxId.m_strMailboxID,
-                                      ((GenericItemID)(p_MailObj.m_objMailID)).m_objFolderID.m_strFolderID, f_objMail.m_objMail_ID.m_strMailID);
+                                      p_MailObj.m_objMailID.m_objFolderID.m_strFolderID, f_objMail.m_objMail_ID.m_strMailID);
                                 }
                                 if ((m_strViewType != null && m_strViewType.Equals("Folder Explorer")))
                                 {
@@ -2266,24 +2259,24 @@ namespace TORTEZA.MsgEngine
                                     f_objAttachment.EmbeddedMessage = f_objEmbMailObj;
                                 f_objAttachment.IsEmbeded = true;
 
-                                if ((m_strViewType != null && m_strViewType.Equals("Folder Explorer")) && (((GenericItemID)(p_MailObj.m_objMailID)).m_objFolderID == null))
+                                if ((m_strViewType != null && m_strViewType.Equals("Folder Explorer")) && (p_MailObj.m_objMailID.m_objFolderID == null))
                                 {
                                     f_objAttachment.Attachment_ID = new AttachmentID(m_mailBoxId.m_strReaderID,
-                                        m_strFolderId.m_objMailboxId.m_strMailboxID, m_strFolderId.m_strFolderID,
+                                        m_objFolderId.m_objMailboxId.m_strMailboxID, m_objFolderId.m_strFolderID,
                                         p_MailObj.m_objMailID.m_strMailID, iAttCnt.ToString());
                                 }
                                 else if (m_strViewType != null && m_strViewType.Equals("Folder Explorer") &&
-                                       !string.IsNullOrEmpty(((GenericItemID)(p_MailObj.m_objMailID)).m_objFolderID.m_strFolderID))
+                                       !string.IsNullOrEmpty(p_MailObj.m_objMailID.m_objFolderID.m_strFolderID))
                                 {
-                                    f_objAttachment.Attachment_ID = new AttachmentID(m_mailBoxId.m_strReaderID, ((GenericItemID)(p_MailObj.m_objMailID)).m_objFolderID.m_objMailboxId.m_strMailboxID,
-                                         ((GenericItemID)(p_MailObj.m_objMailID)).m_objFolderID.m_strFolderID,
+                                    f_objAttachment.Attachment_ID = new AttachmentID(m_mailBoxId.m_strReaderID, p_MailObj.m_objMailID.m_objFolderID.m_objMailboxId.m_strMailboxID,
+                                         p_MailObj.m_objMailID.m_objFolderID.m_strFolderID,
                                          p_MailObj.m_objMailID.m_strMailID,
                                         iAttCnt.ToString());
                                 }
                                 else
                                 {
                                     f_objAttachment.Attachment_ID = new AttachmentID(m_readerId.ToString(), m_mailBoxId.m_strMailboxID,
-                                       ((GenericItemID)(p_MailObj.m_objMailID)).m_objFolderID.m_strFolderID, f_objMail.m_objMail_ID.m_strMailID, iAttCnt.ToString());
+                                       p_MailObj.m_objMailID.m_objFolderID.m_strFolderID, f_objMail.m_objMail_ID.m_strMailID, iAttCnt.ToString());
                                 }
                                 f_objAttachment.Attachment_ID.m_objItemType = IPMClassType.EML;
                                 
@@ -2738,7 +2731,6 @@ namespace TORTEZA.MsgEngine
             bool f_bRetVal = false;
             Stream f_osFileStream = null;
             BinaryFormatter binaryFormatter = null;
-            string strSerialisedFilepath = null;
             try
             {
                 if (m_bStopProcess)
@@ -2746,8 +2738,7 @@ namespace TORTEZA.MsgEngine
                     return false;
                 }
                 binaryFormatter = new BinaryFormatter();
-                strSerialisedFilepath = p_strSerialiseFilePath;
-                f_osFileStream = File.Open(strSerialisedFilepath, FileMode.Create);
+                f_osFileStream = File.Open(p_strSerialiseFilePath, FileMode.Create);
                 binaryFormatter.Serialize(f_osFileStream, m_ReaderGuid);
 
                 binaryFormatter.Serialize(f_osFileStream, m_strEMLFolderPathForEML);
@@ -2810,7 +2801,7 @@ namespace TORTEZA.MsgEngine
             return rtnCnt;
         }
 
-        public uint GetFolderItems(GetParams p_objGetParams, FolderID p_objFolderIds)
+        public uint GetFolderItems(GetParams p_objGetParams, FolderID p_objFolderId)
         {
             Folder folder = null;
             Mail f_objMail = null;
@@ -2818,7 +2809,7 @@ namespace TORTEZA.MsgEngine
             string[] strMsgFiles = null;
             m_bIsEml = true;
             m_objGetParams = p_objGetParams;
-            m_strFolderId = p_objFolderIds;
+            m_objFolderId = p_objFolderId;
             if (m_StopFlag)
             {
                 m_StopFlag = false;
@@ -2828,10 +2819,10 @@ namespace TORTEZA.MsgEngine
 
             try
             {
-                if (p_objFolderIds is MessageId)
+                if (p_objFolderId is MessageId)
                 {
 
-                    MessageId mailFolderId = p_objFolderIds as MessageId;
+                    MessageId mailFolderId = p_objFolderId as MessageId;
                     string folderpath = mailFolderId.m_strFolderPath;
                     if (Directory.Exists(folderpath))
                     {
@@ -2858,20 +2849,20 @@ namespace TORTEZA.MsgEngine
                         {
                             SysMessagingItems.Folder f = null;
                             m_Folders.TryGetValue(temp, out f);
-                            if ((object)f.m_objFolderID == (object)p_objFolderIds)
+                            if (f.m_objFolderID == p_objFolderId)
                             {
                                 path = temp;
                                 break;
                             }
                         }
-                        ScanFolderMails(p_objFolderIds.GetUniqueFolderID(), m_ScannedFolders[p_objFolderIds.GetUniqueFolderID()], ExtensionList);
+                        ScanFolderMails(p_objFolderId.GetUniqueFolderID(), m_ScannedFolders[p_objFolderId.GetUniqueFolderID()], ExtensionList);
                     }
-                    folderCount = (uint)m_ScannedFolders[p_objFolderIds.GetUniqueFolderID()].MailList.Count;
+                    folderCount = (uint)m_ScannedFolders[p_objFolderId.GetUniqueFolderID()].MailList.Count;
                 }
                     if (this.eFolderItemsCompletion != null)
                     {
                         ClsFolderCompletion objClsFldrComp = new ClsFolderCompletion();
-                        objClsFldrComp.m_objFolderID = p_objFolderIds;
+                        objClsFldrComp.m_objFolderID = p_objFolderId;
                         objClsFldrComp.m_uiFolderItemsCnt = folderCount;
                         this.eFolderItemsCompletion(objClsFldrComp);
                     }
@@ -3415,7 +3406,7 @@ namespace TORTEZA.MsgEngine
             string strRecipentList = string.Empty;
             string strRecipent = string.Empty;
             System.Text.Encoding encoder = null;
-            MailBee.Mime.MailMessage _objEMLReader = null;
+            MailBee.Mime.MailMessage _objMailBeeMsg = null;
             ArrayList _oTempCol = null;
             Mail f_objMail = null;
             if (string.IsNullOrEmpty(p_strEMLFilePath)) return false;
@@ -3424,40 +3415,40 @@ namespace TORTEZA.MsgEngine
 
                 try
                 {
-                    _objEMLReader = new MailBee.Mime.MailMessage();
-                    bool success = _objEMLReader.LoadMessage(p_strEMLFilePath);
+                    _objMailBeeMsg = new MailBee.Mime.MailMessage();
+                    bool success = _objMailBeeMsg.LoadMessage(p_strEMLFilePath);
                     if (!success)
                     {
                         return false;
                     }
                     f_objMail = p_sysMail;
-                    f_objMail.Size = _objEMLReader.Size;
-                    f_objMail.CreationTime = _objEMLReader.Date;
-                    f_objMail.SentOn = _objEMLReader.Date;
-                    f_objMail.LastModificationTime = _objEMLReader.Date;
-                    if (_objEMLReader.RawHeader != null)
-                        f_objMail.TransportMessageHeader = _objEMLReader.RawHeader;
-                    if (_objEMLReader.MessageID != null)
-                        f_objMail.InternetMessageID = _objEMLReader.MessageID;
+                    f_objMail.Size = _objMailBeeMsg.Size;
+                    f_objMail.CreationTime = _objMailBeeMsg.Date;
+                    f_objMail.SentOn = _objMailBeeMsg.Date;
+                    f_objMail.LastModificationTime = _objMailBeeMsg.Date;
+                    if (_objMailBeeMsg.RawHeader != null)
+                        f_objMail.TransportMessageHeader = _objMailBeeMsg.RawHeader;
+                    if (_objMailBeeMsg.MessageID != null)
+                        f_objMail.InternetMessageID = _objMailBeeMsg.MessageID;
 
                     try
                     {
-                        f_objMail.Importance = Convert.ToInt32(_objEMLReader.Importance.ToString());
+                        f_objMail.Importance = Convert.ToInt32(_objMailBeeMsg.Importance.ToString());
                     }
                     catch (Exception)
                     {
                     }
                     strRecipentList = string.Empty;
                     strRecipent = string.Empty;
-                    if (_objEMLReader.To != null)
+                    if (_objMailBeeMsg.To != null)
                     {
-                        for (int i = 0; i < _objEMLReader.To.Count; i++)
+                        for (int i = 0; i < _objMailBeeMsg.To.Count; i++)
                         {
-                            strRecipent = _objEMLReader.To[i].Email;
+                            strRecipent = _objMailBeeMsg.To[i].Email;
                             if (!string.IsNullOrEmpty(strRecipent))
                             {
                                 strRecipentList += strRecipent;
-                                if (i + 1 < _objEMLReader.To.Count)
+                                if (i + 1 < _objMailBeeMsg.To.Count)
                                     strRecipentList += ", ";
                             }
                         }
@@ -3465,17 +3456,17 @@ namespace TORTEZA.MsgEngine
                     }
                     strRecipentList = string.Empty;
                     strRecipent = string.Empty;
-                    if (_objEMLReader.Cc != null)
+                    if (_objMailBeeMsg.Cc != null)
                     {
-                        for (int i = 0; i < _objEMLReader.Cc.Count; i++)
+                        for (int i = 0; i < _objMailBeeMsg.Cc.Count; i++)
                         {
-                            strRecipent = _objEMLReader.Cc[i].Email;
+                            strRecipent = _objMailBeeMsg.Cc[i].Email;
                             if (string.IsNullOrEmpty(strRecipent))
-                                strRecipent = _objEMLReader.Cc[i].DisplayName;
+                                strRecipent = _objMailBeeMsg.Cc[i].DisplayName;
                             if (!string.IsNullOrEmpty(strRecipent))
                             {
                                 strRecipentList += strRecipent;
-                                if (i + 1 < _objEMLReader.Cc.Count)
+                                if (i + 1 < _objMailBeeMsg.Cc.Count)
                                     strRecipentList += ", ";
                             }
                         }
@@ -3483,15 +3474,15 @@ namespace TORTEZA.MsgEngine
                     }
                     strRecipentList = string.Empty;
                     strRecipent = string.Empty;
-                    if (_objEMLReader.Bcc != null)
+                    if (_objMailBeeMsg.Bcc != null)
                     {
-                        for (int i = 0; i < _objEMLReader.Bcc.Count; i++)
+                        for (int i = 0; i < _objMailBeeMsg.Bcc.Count; i++)
                         {
-                            strRecipent = _objEMLReader.Bcc[i].Email;
+                            strRecipent = _objMailBeeMsg.Bcc[i].Email;
                             if (!string.IsNullOrEmpty(strRecipent))
                             {
                                 strRecipentList += strRecipent;
-                                if (i + 1 < _objEMLReader.Bcc.Count)
+                                if (i + 1 < _objMailBeeMsg.Bcc.Count)
                                     strRecipentList += ", ";
                             }
                         }
@@ -3500,28 +3491,28 @@ namespace TORTEZA.MsgEngine
 
                     strRecipentList = string.Empty;
                     strRecipent = string.Empty;
-                    if (_objEMLReader.ReplyTo != null)
+                    if (_objMailBeeMsg.ReplyTo != null)
                     {
-                        for (int i = 0; i < _objEMLReader.ReplyTo.Count; i++)
+                        for (int i = 0; i < _objMailBeeMsg.ReplyTo.Count; i++)
                         {
-                            strRecipent = _objEMLReader.ReplyTo[i].Email;
+                            strRecipent = _objMailBeeMsg.ReplyTo[i].Email;
                             if (!string.IsNullOrEmpty(strRecipent))
                             {
                                 strRecipentList += strRecipent;
-                                if (i + 1 < _objEMLReader.ReplyTo.Count)
+                                if (i + 1 < _objMailBeeMsg.ReplyTo.Count)
                                     strRecipentList += ", ";
                             }
 
                         }
                         f_objMail.ReplyTo = strRecipentList;
                     }
-                    f_objMail.Body = _objEMLReader.BodyPlainText;
-                    f_objMail.HTMLBody = _objEMLReader.BodyHtmlText;
-                    if (!string.IsNullOrEmpty(_objEMLReader.Charset))
+                    f_objMail.Body = _objMailBeeMsg.BodyPlainText;
+                    f_objMail.HTMLBody = _objMailBeeMsg.BodyHtmlText;
+                    if (!string.IsNullOrEmpty(_objMailBeeMsg.Charset))
                     {
                         try
                         {
-                            encoder = System.Text.Encoding.GetEncoding(_objEMLReader.Charset);
+                            encoder = System.Text.Encoding.GetEncoding(_objMailBeeMsg.Charset);
                             f_objMail.InternetCodepage = encoder.CodePage;
                         }
                         catch (Exception exc)
@@ -3530,23 +3521,23 @@ namespace TORTEZA.MsgEngine
                             m_objLogger.LogError("EMLReader", "setMailPropertyByMailbee", exc);
                         }
                     }
-                    if (_objEMLReader.From != null)
+                    if (_objMailBeeMsg.From != null)
                     {
-                        f_objMail.SenderName = _objEMLReader.From.DisplayName;
-                        f_objMail.SenderEmailAddress = _objEMLReader.From.Email;
+                        f_objMail.SenderName = _objMailBeeMsg.From.DisplayName;
+                        f_objMail.SenderEmailAddress = _objMailBeeMsg.From.Email;
                     }
 
-                    f_objMail.Subject = _objEMLReader.Subject;
-                    f_objMail.ReceivedDateTime = _objEMLReader.DateReceived;
-                    f_objMail.SentOn = _objEMLReader.DateSent;
+                    f_objMail.Subject = _objMailBeeMsg.Subject;
+                    f_objMail.ReceivedDateTime = _objMailBeeMsg.DateReceived;
+                    f_objMail.SentOn = _objMailBeeMsg.DateSent;
                     if (f_objMail.ReceivedDateTime.Equals(DateTime.MinValue))
                         f_objMail.ReceivedDateTime = f_objMail.SentOn;
                     if (f_objMail.SentOn.Equals(DateTime.MinValue))
                         f_objMail.SentOn = f_objMail.ReceivedDateTime;
                     if (f_objMail.ReceivedDateTime.Equals(DateTime.MinValue) && f_objMail.SentOn.Equals(DateTime.MinValue))
                     {
-                        f_objMail.ReceivedDateTime = _objEMLReader.Date;
-                        f_objMail.SentOn = _objEMLReader.Date;
+                        f_objMail.ReceivedDateTime = _objMailBeeMsg.Date;
+                        f_objMail.SentOn = _objMailBeeMsg.Date;
                     }
 
                     #region Collect the attachment details
@@ -3554,7 +3545,7 @@ namespace TORTEZA.MsgEngine
                     Attachment objAttachment = null;
                     _oTempCol = new ArrayList();
                     bool f_bDuplicateAttachment = false;
-                    for (int i = 0; i < _objEMLReader.Attachments.Count; i++)
+                    for (int i = 0; i < _objMailBeeMsg.Attachments.Count; i++)
                     {
                         objAttachment = new Attachment();
                         objAttachment.Attachment_ID = new AttachmentID();
@@ -3562,7 +3553,7 @@ namespace TORTEZA.MsgEngine
                         objAttachment.Attachment_ID.m_objItemID.m_strGenericID = f_objMail.m_objMailID.m_strMailID;
                         objAttachment.Attachment_ID.m_strAttachmentID = Guid.NewGuid().ToString();
                         objAttachment.Attachment_ID.m_objItemType = IPMClassType.EML;
-                        f_objAttachement = _objEMLReader.Attachments[i];
+                        f_objAttachement = _objMailBeeMsg.Attachments[i];
                         if (f_objAttachement != null)
                         {
                             if (!f_objAttachement.IsMessageInside)
@@ -3610,10 +3601,10 @@ namespace TORTEZA.MsgEngine
                 }
                 finally
                 {
-                    if (_objEMLReader != null)
+                    if (_objMailBeeMsg != null)
                     {
-                        _objEMLReader.Dispose();
-                        _objEMLReader = null;
+                        _objMailBeeMsg.Dispose();
+                        _objMailBeeMsg = null;
                         _oTempCol = null;
                     }
                 }
