@@ -35,7 +35,7 @@ namespace TORTEZA.MboxWriter
         public MboxWriterExecution (CreateWriterParams p_objCreateParam)
         {
             m_DestinationFolder = String.Empty;
-            m_Size = (long)0;
+            m_Size = 0;
             m_IsHTML = false;
             m_LogFileObj = new ExceptionLogger("SysFolderHierarchyView");
             m_CreatedFolders = new Hashtable();
@@ -44,8 +44,7 @@ namespace TORTEZA.MboxWriter
             try
             {
                 //Input paramerter p_objCreateParam.p_strPath is the path of MBox file
-                string destFolder = Path.GetDirectoryName(p_objCreateParam.p_strPath);
-                m_DestinationFolder = destFolder;
+                m_DestinationFolder = Path.GetDirectoryName(p_objCreateParam.p_strPath);
                 m_Mode = p_objCreateParam.objMode;
                 m_Size = p_objCreateParam.SizeLimit;
                 m_IsHTML = p_objCreateParam.IsHtml;
@@ -75,8 +74,8 @@ namespace TORTEZA.MboxWriter
             {
                 try
                 {
-                    string m_PathAdvacedCase = String.Concat(@"\\?\", p_FilePath);
-                    SafeFileHandle fileHandle = FilePathCreation.CreateFile(m_PathAdvacedCase, FilePathCreation.EFileAccess.GenericWrite, FilePathCreation.EFileShare.None,IntPtr.Zero,FilePathCreation.ECreationDisposition.CreateAlways, 0, IntPtr.Zero);
+                    string longPath = String.Concat(@"\\?\", p_FilePath);
+                    SafeFileHandle fileHandle = FilePathCreation.CreateFile(longPath, FilePathCreation.EFileAccess.GenericWrite, FilePathCreation.EFileShare.None,IntPtr.Zero,FilePathCreation.ECreationDisposition.CreateAlways, 0, IntPtr.Zero);
                     int err = Marshal.GetLastWin32Error();
                     if (fileHandle.IsInvalid)
                     {
@@ -196,7 +195,6 @@ namespace TORTEZA.MboxWriter
         {
             try
             {
-                int _maxDestinationFile = f_SizeOfOBJ;
                 string _destinationDriveRoot = null;
 
 
@@ -206,7 +204,7 @@ namespace TORTEZA.MboxWriter
                 }
 
                 System.IO.DriveInfo destinationDrive = new System.IO.DriveInfo(_destinationDriveRoot);
-                if (destinationDrive.AvailableFreeSpace < _maxDestinationFile)
+                if (destinationDrive.AvailableFreeSpace < f_SizeOfOBJ)
                 {
                     RaiseOnExportDriveFull();
                     m_ExportFaildDueToDriveFullError = true;
@@ -378,7 +376,7 @@ namespace TORTEZA.MboxWriter
             string folderPath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\" + foldername + "\\PrinoVex Exchange Recovery";
 
             MailManipulator msgHelper = new MailManipulator();
-            Mail p_contactObject = null;
+            Mail embeddedMail = null;
             string tempLocation = null;
 
 
@@ -405,11 +403,11 @@ namespace TORTEZA.MboxWriter
 
 
                 StringBuilder sEML = new StringBuilder("From ");
-                String d = formatSenderEmailAddress(oChilkat.FromAddress);
+                String senderAddress = formatSenderEmailAddress(oChilkat.FromAddress);
                 try
                 {
                     sEML = sEML.Append(oChilkat.FromAddress).Append(" ").Append(oChilkat.LocalDate.DayOfWeek.ToString().Substring(0, 3)).Append(" ");
-                    sEML = sEML.Append(oChilkat.LocalDate.ToString("MMMM").ToString().Substring(0, 3)).Append(" ").Append(oChilkat.LocalDate.Day).Append(" ").Append(oChilkat.LocalDate.TimeOfDay.ToString()).Append(" ").Append(oChilkat.LocalDate.Year);
+                    sEML = sEML.Append(oChilkat.LocalDate.ToString("MMMM").Substring(0, 3)).Append(" ").Append(oChilkat.LocalDate.Day).Append(" ").Append(oChilkat.LocalDate.TimeOfDay.ToString()).Append(" ").Append(oChilkat.LocalDate.Year);
                 }
                 catch (Exception) { }
 
@@ -449,15 +447,14 @@ namespace TORTEZA.MboxWriter
                                         if (mailAttach.EmbeddedMessage != null)
                                         {
                                             msgHelper = new MailManipulator();
-                                            p_contactObject = (Mail)mailAttach.EmbeddedMessage;
+                                            embeddedMail = (Mail)mailAttach.EmbeddedMessage;
 
                                             emlPath = Guid.NewGuid().ToString();
                                             destPath = folderPath;
                                             tempLocation = destPath + @"\" + emlPath + ".eml";
                                             Directory.CreateDirectory(destPath);
-                                            msgHelper.convertEmailItemToEml(ref p_contactObject, tempLocation, destPath);
+                                            msgHelper.convertEmailItemToEml(ref embeddedMail, tempLocation, destPath);
 
-                                            byte[] tempAsArray = System.IO.File.ReadAllBytes(tempLocation);
                                             mailAttach.AsArray = System.IO.File.ReadAllBytes(tempLocation);
 
                                             sAttachPath = sAttachPath + ".eml";
@@ -580,10 +577,10 @@ namespace TORTEZA.MboxWriter
                     oChilkat.Dispose();
                     oChilkat = null;
                 }
-                if( p_contactObject != null)
+                if( embeddedMail != null)
                 {
-                    p_contactObject.Dispose();
-                    p_contactObject = null;
+                    embeddedMail.Dispose();
+                    embeddedMail = null;
                 }
                 if (msgHelper != null)
                 {                   
@@ -642,7 +639,7 @@ namespace TORTEZA.MboxWriter
 
                 StringBuilder sEML = new StringBuilder("From ");
                 sEML = sEML.Append(p_objMail.SenderEmailAddress).Append(" ").Append(p_objMail.ReceivedDateTime.DayOfWeek.ToString().Substring(0, 3)).Append(" ");
-                sEML = sEML.Append(p_objMail.ReceivedDateTime.ToString("MMMM").ToString().Substring(0, 3)).Append(" ").Append(p_objMail.ReceivedDateTime.Day).Append(" ").Append(p_objMail.ReceivedDateTime.TimeOfDay.ToString()).Append(" ").Append(p_objMail.ReceivedDateTime.Year);                
+                sEML = sEML.Append(p_objMail.ReceivedDateTime.ToString("MMMM").Substring(0, 3)).Append(" ").Append(p_objMail.ReceivedDateTime.Day).Append(" ").Append(p_objMail.ReceivedDateTime.TimeOfDay.ToString()).Append(" ").Append(p_objMail.ReceivedDateTime.Year);                
 
                 if (!string.IsNullOrEmpty(p_objMail.HTMLBody))
                 {
@@ -810,9 +807,7 @@ namespace TORTEZA.MboxWriter
                         //Check whether the source contains the Attachment FileName.
                         if (newString.Contains(p_Attachmnt.FileName))
                         {
-                            String replacedString = f_Body.Replace(newString, "cid:" + Content_Id);
-                            f_Body = "";
-                            f_Body = replacedString;
+                            f_Body = f_Body.Replace(newString, "cid:" + Content_Id);
                         }
 
                     }

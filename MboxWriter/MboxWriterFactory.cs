@@ -10,8 +10,7 @@ namespace TORTEZA.MboxWriter
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override IWriter CreateInstance(CreateWriterParams p_objCreateParam)
         {
-            IWriter objInstance = new MboxWriterExecution(p_objCreateParam);
-            return objInstance;
+            return new MboxWriterExecution(p_objCreateParam);
         }
         #endregion
     }
