@@ -123,20 +123,16 @@ namespace TORTEZA.ADExchangeManager
                 f_AdminName = getUserSMTPAddress(null, p_AdminName, p_AdminPass, p_ServerName);
             m_objLogFile.LogError("ADOperations", "SearchUser", "Admin SMTP  1 : " + f_AdminName);
 
-            string f_AdminPass = p_AdminPass;
-            string f_ServerName = p_ServerName;
-            string f_sAMAccountName = p_samAccountName;
-
             try
             {
-                string f_pathName = string.Format("LDAP://{0}", f_ServerName);
-                DirectoryEntry entry = new DirectoryEntry(f_pathName, f_AdminName, f_AdminPass);
+                string f_pathName = string.Format("LDAP://{0}", p_ServerName);
+                DirectoryEntry entry = new DirectoryEntry(f_pathName, f_AdminName, p_AdminPass);
 
                 DirectorySearcher search = new DirectorySearcher(string.Format("(&(objectCategory=*)(objectClass=user))"));
                 search.SearchRoot = entry;
                 search.SearchScope = System.DirectoryServices.SearchScope.Subtree;
 
-                string f_UserSMTPAdd = getSMTPAddress(search, f_sAMAccountName);
+                string f_UserSMTPAdd = getSMTPAddress(search, p_samAccountName);
                 if (!string.IsNullOrEmpty(f_UserSMTPAdd))
                 {
                     m_objLogFile.LogError("ADOperations", "SearchUser", "User's SMTP is : " + f_UserSMTPAdd);
@@ -216,23 +212,23 @@ namespace TORTEZA.ADExchangeManager
                                 try
                                 {
                                     ResultPropertyValueCollection valueCollection = sr.Properties["name"];
-                                    ResultPropertyValueCollection valueCollection1 = sr.Properties["userprincipalname"];
-                                    if (valueCollection1.Count > 0)
-                                        if(!m_dictUsersInAd.ContainsKey(valueCollection1[0].ToString()))
-                                        m_dictUsersInAd.Add(valueCollection1[0].ToString(), valueCollection[0].ToString());
+                                    ResultPropertyValueCollection upnValueCollection = sr.Properties["userprincipalname"];
+                                    if (upnValueCollection.Count > 0)
+                                        if(!m_dictUsersInAd.ContainsKey(upnValueCollection[0].ToString()))
+                                        m_dictUsersInAd.Add(upnValueCollection[0].ToString(), valueCollection[0].ToString());
 
 
-                                    if (valueCollection1[0].ToString().ToLower().Trim() == f_sAMAccountName.ToLower())
+                                    if (upnValueCollection[0].ToString().ToLower().Trim() == f_sAMAccountName.ToLower())
                                     {
-                                        ResultPropertyValueCollection valueCollection2 = sr.Properties["proxyaddresses"];
-                                        for (int i = 0; i < valueCollection2.Count; i++)
+                                        ResultPropertyValueCollection mailValueCollection = sr.Properties["proxyaddresses"];
+                                        for (int i = 0; i < mailValueCollection.Count; i++)
                                         {
-                                            string temp = valueCollection2[i].ToString();
+                                            string temp = mailValueCollection[i].ToString();
                                             if (temp.StartsWith("SMTP:"))
                                             {
-                                                if (valueCollection2[i].ToString().Contains(":"))
+                                                if (mailValueCollection[i].ToString().Contains(":"))
                                                 {
-                                                    p_objExchangeUserCredentials.UserSMTPAdd = valueCollection2[i].ToString().Substring(valueCollection2[i].ToString().IndexOf(":") + 1, valueCollection2[i].ToString().Length - (valueCollection2[i].ToString().IndexOf(":") + 1));
+                                                    p_objExchangeUserCredentials.UserSMTPAdd = mailValueCollection[i].ToString().Substring(mailValueCollection[i].ToString().IndexOf(":") + 1, mailValueCollection[i].ToString().Length - (mailValueCollection[i].ToString().IndexOf(":") + 1));
                                                 }
                                             }
                                         }
@@ -241,10 +237,10 @@ namespace TORTEZA.ADExchangeManager
                                     }
 
                                 }
-                                catch (Exception q)
+                                catch (Exception Ex)
                                 {
-                                    m_objLogFile.LogError("ADOperations", "SearchUser", q.Message);
-                                    m_objLogFile.LogError("ADOperations", "SearchUser", q.StackTrace);
+                                    m_objLogFile.LogError("ADOperations", "SearchUser", Ex.Message);
+                                    m_objLogFile.LogError("ADOperations", "SearchUser", Ex.StackTrace);
                                 }
                             }
                             if (bSearchSuccess)
@@ -259,21 +255,21 @@ namespace TORTEZA.ADExchangeManager
                                 {
                                     SearchResult sr = (SearchResult)o;
                                     ResultPropertyValueCollection valueCollection = sr.Properties["name"];
-                                    ResultPropertyValueCollection valueCollection1 = sr.Properties["userprincipalname"];
-                                    ResultPropertyValueCollection valueCollection2 = sr.Properties["proxyaddresses"];
-                                    if (valueCollection2 == null) continue; // Mono: no collection for a user without the attribute
-                                    for (int i = 0; i < valueCollection2.Count; i++)
+                                    ResultPropertyValueCollection upnValueCollection = sr.Properties["userprincipalname"];
+                                    ResultPropertyValueCollection mailValueCollection = sr.Properties["proxyaddresses"];
+                                    if (mailValueCollection == null) continue; // Mono: no collection for a user without the attribute
+                                    for (int i = 0; i < mailValueCollection.Count; i++)
                                     {
-                                        string temp = valueCollection2[i].ToString();
+                                        string temp = mailValueCollection[i].ToString();
                                         if (temp.StartsWith("SMTP:"))
                                         {
-                                            if (valueCollection2[i].ToString().Contains(":"))
+                                            if (mailValueCollection[i].ToString().Contains(":"))
                                             {
-                                                string temp99 = valueCollection2[i].ToString();
-                                                temp99 = temp99.Substring(temp99.IndexOf(":") + 1, temp99.Length - temp99.IndexOf(":") - 1);
-                                                if (f_sAMAccountName.ToLower() == temp99.ToLower())
+                                                string smtpAddress = mailValueCollection[i].ToString();
+                                                smtpAddress = smtpAddress.Substring(smtpAddress.IndexOf(":") + 1, smtpAddress.Length - smtpAddress.IndexOf(":") - 1);
+                                                if (f_sAMAccountName.ToLower() == smtpAddress.ToLower())
                                                 {
-                                                    p_objExchangeUserCredentials.UserSMTPAdd = valueCollection2[i].ToString().Substring(valueCollection2[i].ToString().IndexOf(":") + 1, valueCollection2[i].ToString().Length - (valueCollection2[i].ToString().IndexOf(":") + 1));
+                                                    p_objExchangeUserCredentials.UserSMTPAdd = mailValueCollection[i].ToString().Substring(mailValueCollection[i].ToString().IndexOf(":") + 1, mailValueCollection[i].ToString().Length - (mailValueCollection[i].ToString().IndexOf(":") + 1));
                                                     if (!m_dictUsersInAd.ContainsKey(p_objExchangeUserCredentials.UserSMTPAdd))
                                                     m_dictUsersInAd.Add(p_objExchangeUserCredentials.UserSMTPAdd, valueCollection[0].ToString());
                                                     bSearchSuccess = true;
@@ -427,15 +423,15 @@ namespace TORTEZA.ADExchangeManager
                             ResultPropertyValueCollection valueCollection = resultProps["name"];
                             ResultPropertyValueCollection mailValueCollection = resultProps["proxyAddresses"];
                             ResultPropertyValueCollection valueColLegacyExchangeDN = resultProps["legacyExchangeDN"];
-                            ResultPropertyValueCollection upnValueCollection = resultProps["samaccountname"];
+                            ResultPropertyValueCollection samValueCollection = resultProps["samaccountname"];
 
                             for (int i = 0; i < mailValueCollection.Count; i++)
                             {
                                 string temp = mailValueCollection[i].ToString();
                                 if (temp.StartsWith("SMTP:"))
                                 {
-                                    string upnAdd = upnValueCollection[0].ToString();
-                                    if (upnAdd == p_samAccountName)
+                                    string samName = samValueCollection[0].ToString();
+                                    if (samName == p_samAccountName)
                                     {
                                         f_UserFoundInAD = true;
                                     }
@@ -720,15 +716,15 @@ namespace TORTEZA.ADExchangeManager
                     ResultPropertyValueCollection valueCollection = resultProps["name"];
                     ResultPropertyValueCollection mailValueCollection = resultProps["proxyAddresses"];
                     ResultPropertyValueCollection valueColLegacyExchangeDN = resultProps["legacyExchangeDN"];
-                    ResultPropertyValueCollection upnValueCollection = resultProps["samaccountname"];
+                    ResultPropertyValueCollection samValueCollection = resultProps["samaccountname"];
 
                     for (int i = 0; i < mailValueCollection.Count; i++)
                     {
                         string temp = mailValueCollection[i].ToString();
                         if (temp.StartsWith("SMTP:"))
                         {
-                            string upnAdd = upnValueCollection[0].ToString().ToLower();
-                            if (string.Equals(upnAdd, f_adminName, StringComparison.OrdinalIgnoreCase))
+                            string samName = samValueCollection[0].ToString().ToLower();
+                            if (string.Equals(samName, f_adminName, StringComparison.OrdinalIgnoreCase))
                             {
                                 f_adminSMTPAdd = mailValueCollection[i].ToString().Substring(mailValueCollection[i].ToString().IndexOf(":") + 1, mailValueCollection[i].ToString().Length - (mailValueCollection[i].ToString().IndexOf(":") + 1));
 
@@ -752,19 +748,16 @@ namespace TORTEZA.ADExchangeManager
 
             IList<UserSettingName> userSettingNameCol = new List<UserSettingName>() { Independentsoft.Exchange.Autodiscover.UserSettingName.InternalEwsUrl };
 
-            string f_UserEmailID = p_AdminEmailID;
-            string f_UserCredential = p_AdminCredentials;
-            string f_AdminEmailID = p_samAccountName;
 
             GetUserSettingsResponse response = null;
-            System.Net.NetworkCredential cred = new System.Net.NetworkCredential(f_UserEmailID, f_UserCredential);
+            System.Net.NetworkCredential cred = new System.Net.NetworkCredential(p_AdminEmailID, p_AdminCredentials);
 
             AutodiscoverService discoveryService =
                     new AutodiscoverService("https://autodiscover-s.outlook.com/Autodiscover/Autodiscover.xml", cred);
             bool isValidID = false;
             try
             {
-                response = discoveryService.GetUserSettings(f_UserEmailID, userSettingNameCol);
+                response = discoveryService.GetUserSettings(p_AdminEmailID, userSettingNameCol);
 
                 if (response.UserResponses.Count > 0)
                 {
@@ -776,7 +769,7 @@ namespace TORTEZA.ADExchangeManager
                     {
                         exchService = new Service("https://outlook.office365.com/EWS/Exchange.asmx", cred);
 
-                        exchService.ExchangeImpersonation = new Identity(f_AdminEmailID);
+                        exchService.ExchangeImpersonation = new Identity(p_samAccountName);
                         isValidID = true;
                     }
                 }
@@ -802,19 +795,16 @@ namespace TORTEZA.ADExchangeManager
 
             IList<UserSettingName> userSettingNameCol = new List<UserSettingName>() { Independentsoft.Exchange.Autodiscover.UserSettingName.InternalEwsUrl };
 
-            string f_UserEmailID = p_AdminEmailID;
-            string f_UserCredential = p_AdminCredentials;
-            string f_AdminEmailID = p_samAccountName;
 
             GetUserSettingsResponse response = null;
-            System.Net.NetworkCredential cred = new System.Net.NetworkCredential(f_UserEmailID, f_UserCredential);
+            System.Net.NetworkCredential cred = new System.Net.NetworkCredential(p_AdminEmailID, p_AdminCredentials);
 
             AutodiscoverService discoveryService =
                     new AutodiscoverService("https://autodiscover-s.outlook.com/Autodiscover/Autodiscover.xml", cred);
             bool isValidID = false;
             try
             {
-                response = discoveryService.GetUserSettings(f_UserEmailID, userSettingNameCol);
+                response = discoveryService.GetUserSettings(p_AdminEmailID, userSettingNameCol);
 
                 if (response.UserResponses.Count > 0)
                 {
@@ -826,7 +816,7 @@ namespace TORTEZA.ADExchangeManager
                     {
                         exchService = new Service("https://outlook.office365.com/EWS/Exchange.asmx", cred);
                         if(f_useImpersonation)
-                            exchService.ExchangeImpersonation = new Identity(f_AdminEmailID);
+                            exchService.ExchangeImpersonation = new Identity(p_samAccountName);
                         try
                         {
                             FindFolderResponse response1 = exchService.FindFolder(StandardFolder.Inbox);
@@ -901,9 +891,9 @@ namespace TORTEZA.ADExchangeManager
                     ResultPropertyValueCollection valueCollection = resultProps["name"];
                     ResultPropertyValueCollection mailValueCollection = resultProps["proxyAddresses"];
                     ResultPropertyValueCollection valueColLegacyExchangeDN = resultProps["legacyExchangeDN"];
-                    ResultPropertyValueCollection upnValueCollection = resultProps["samaccountname"];
+                    ResultPropertyValueCollection samValueCollection = resultProps["samaccountname"];
 
-                    if (string.Compare(SamAccountName, upnValueCollection[0].ToString(), true) == 0)
+                    if (string.Compare(SamAccountName, samValueCollection[0].ToString(), true) == 0)
                     {
                         for (int i = 0; i < mailValueCollection.Count; i++)
                         {
@@ -984,15 +974,15 @@ namespace TORTEZA.ADExchangeManager
                         ResultPropertyValueCollection valueCollection = resultProps["name"];
                         ResultPropertyValueCollection mailValueCollection = resultProps["proxyAddresses"];
                         ResultPropertyValueCollection valueColLegacyExchangeDN = resultProps["legacyExchangeDN"];
-                        ResultPropertyValueCollection upnValueCollection = resultProps["samaccountname"];
+                        ResultPropertyValueCollection samValueCollection = resultProps["samaccountname"];
 
                         for (int i = 0; i < mailValueCollection.Count; i++)
                         {
                             string temp = mailValueCollection[i].ToString();
                             if (temp.StartsWith("SMTP:"))
                             {
-                                string upnAdd = upnValueCollection[0].ToString();
-                                if (upnAdd == p_SamAcuntName)
+                                string samName = samValueCollection[0].ToString();
+                                if (samName == p_SamAcuntName)
                                 {
                                     f_userSMTPAdd = mailValueCollection[i].ToString().Substring(mailValueCollection[i].ToString().IndexOf(":") + 1, mailValueCollection[i].ToString().Length - (mailValueCollection[i].ToString().IndexOf(":") + 1));
                                 }

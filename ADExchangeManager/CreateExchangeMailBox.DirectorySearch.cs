@@ -47,7 +47,7 @@ namespace TORTEZA.ADExchangeManager
             }
             catch (Exception objException)
             {
-                m_objFile.LogError(CLASS_NAME, "GetRootDSEProperty", "DomainName:'" + DomainName + "' PropertyName:'" + propertyName + "'", objException);
+                m_objLogFile.LogError(CLASS_NAME, "GetRootDSEProperty", "DomainName:'" + DomainName + "' PropertyName:'" + propertyName + "'", objException);
             }
             return propertyValue;
         }
@@ -78,7 +78,7 @@ namespace TORTEZA.ADExchangeManager
             }
             catch (Exception objException)
             {
-                m_objFile.LogError(CLASS_NAME, "GetExchangeServerPaths", objException);
+                m_objLogFile.LogError(CLASS_NAME, "GetExchangeServerPaths", objException);
             }
             return FindDirectoryEntries(conditions, SearchScope.Subtree, exchServersDirectoryEntry);
         }
@@ -92,7 +92,7 @@ namespace TORTEZA.ADExchangeManager
             }
             catch (Exception objException)
             {
-                m_objFile.LogError(CLASS_NAME, "RetrieveStorageGroupsForExchangeServer", objException);
+                m_objLogFile.LogError(CLASS_NAME, "RetrieveStorageGroupsForExchangeServer", objException);
             }
             return FindDirectoryEntries(conditions, SearchScope.Subtree, ExchangeServerDirectoryEntry);
         }
@@ -106,7 +106,7 @@ namespace TORTEZA.ADExchangeManager
             }
             catch (Exception objException)
             {
-                m_objFile.LogError(CLASS_NAME, "RetrieveStoresOfExchangeServer", objException);
+                m_objLogFile.LogError(CLASS_NAME, "RetrieveStoresOfExchangeServer", objException);
             }
             return FindDirectoryEntries(conditions, SearchScope.Subtree, ExchangeStorageGroupDirEntry);
         }
@@ -121,7 +121,7 @@ namespace TORTEZA.ADExchangeManager
             }
             catch (Exception objException)
             {
-                m_objFile.LogError(CLASS_NAME, "FindDirectoryEntries", objException);
+                m_objLogFile.LogError(CLASS_NAME, "FindDirectoryEntries", objException);
             }
             return FindDirectoryEntries(filter, Scope, FromDirectoryEntry);
         }
@@ -154,7 +154,7 @@ namespace TORTEZA.ADExchangeManager
             }
             catch (Exception objException)
             {
-                m_objFile.LogError(CLASS_NAME, "FindDirectoryEntries", objException);
+                m_objLogFile.LogError(CLASS_NAME, "FindDirectoryEntries", objException);
             }
             return objSearchResultCollection;
         }
@@ -169,7 +169,7 @@ namespace TORTEZA.ADExchangeManager
             }
             catch (Exception objException)
             {
-                m_objFile.LogError(CLASS_NAME, "CreateFilterAND", objException);
+                m_objLogFile.LogError(CLASS_NAME, "CreateFilterAND", objException);
             }
             return filter;
         }
@@ -195,7 +195,7 @@ namespace TORTEZA.ADExchangeManager
             }
             catch (Exception objException)
             {
-                m_objFile.LogError(CLASS_NAME, "CreateFilter", objException);
+                m_objLogFile.LogError(CLASS_NAME, "CreateFilter", objException);
             }
             return Filter;
         }

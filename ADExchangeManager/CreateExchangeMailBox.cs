@@ -9,7 +9,7 @@ namespace TORTEZA.ADExchangeManager
     public partial class CreateExchangeMailBox
     {
         public const string CLASS_NAME = "CreateExchangeMailBox";
-        public static ExceptionLogger m_objFile = new ExceptionLogger(CLASS_NAME);
+        public static ExceptionLogger m_objLogFile = new ExceptionLogger(CLASS_NAME);
 
         /// <summary>
         /// Creates a mailbox for the user
@@ -91,7 +91,7 @@ namespace TORTEZA.ADExchangeManager
             catch (Exception ObjException)
             {
                 Status = false;
-                m_objFile.LogError(CLASS_NAME, "CreateMailBoxForUser", "MailID:'" + MailID + "' UserLDAPPath:'" + UserLDAPPath + "' MSExchangeServerPath:'" + MSExchangeServerPath + "' PathOfMailStore:'" + pathOfMailStore + "'", ObjException);
+                m_objLogFile.LogError(CLASS_NAME, "CreateMailBoxForUser", "MailID:'" + MailID + "' UserLDAPPath:'" + UserLDAPPath + "' MSExchangeServerPath:'" + MSExchangeServerPath + "' PathOfMailStore:'" + pathOfMailStore + "'", ObjException);
                 TORTEZAResponse = "Error in CreateMailBoxForUser:: MailID:'" + MailID + "' UserLDAPPath:'" + UserLDAPPath + "' MSExchangeServerPath:'" + MSExchangeServerPath + "' PathOfMailStore:'" + pathOfMailStore + "' Due To:'" + ObjException.Message + "'";
             }
             finally
@@ -141,7 +141,7 @@ namespace TORTEZA.ADExchangeManager
                         if (Current == null)
                         {
                             //Null search result object in Exchange server path search result collection.
-                            m_objFile.LogError(CLASS_NAME, "GetExchangeServerPathsAndMailsStorePaths", "Current exchange path object is null.");
+                            m_objLogFile.LogError(CLASS_NAME, "GetExchangeServerPathsAndMailsStorePaths", "Current exchange path object is null.");
                             continue;
                         }
                         SearchResult CurrentExchangeServerPath = (SearchResult)Current;
@@ -149,7 +149,7 @@ namespace TORTEZA.ADExchangeManager
                         if (CurrentExchangeServerDirectoryEntry == null)
                         {
                             //Current exchange directory entry is null.
-                            m_objFile.LogError(CLASS_NAME, "GetExchangeServerPathsAndMailsStorePaths", "Exchange server directory entry is null.");
+                            m_objLogFile.LogError(CLASS_NAME, "GetExchangeServerPathsAndMailsStorePaths", "Exchange server directory entry is null.");
                             continue;
                         }
                         CurrentExchangeServerDirectoryEntry.Username = AdminUserName;
@@ -160,7 +160,7 @@ namespace TORTEZA.ADExchangeManager
                         if (String.IsNullOrEmpty(legacyExchangeDN))
                         {
                             //Its possible that there is an mailbox that does not belong to exchange server at all.
-                            m_objFile.LogError(CLASS_NAME, "GetExchangeServerPathsAndMailsStorePaths", "legacyExchangeDN is null for ExchangeServer:'" + CurrentExchangeServerDirectoryEntry.Path + "'");
+                            m_objLogFile.LogError(CLASS_NAME, "GetExchangeServerPathsAndMailsStorePaths", "legacyExchangeDN is null for ExchangeServer:'" + CurrentExchangeServerDirectoryEntry.Path + "'");
                             continue;
                         }
                         string strExchangeServerVersion = GetExchangeServerVersionFromDirectoryEntry(CurrentExchangeServerDirectoryEntry);
@@ -180,14 +180,14 @@ namespace TORTEZA.ADExchangeManager
                                     if (SrGroupCurrent == null)
                                     {
                                         //Null search result object in Storage group search result collection.
-                                        m_objFile.LogError(CLASS_NAME, "GetExchangeServerPathsAndMailsStorePaths", "Current storage group object is null.");
+                                        m_objLogFile.LogError(CLASS_NAME, "GetExchangeServerPathsAndMailsStorePaths", "Current storage group object is null.");
                                         continue;
                                     }
                                     SearchResult CurrentStorageGroup = (SearchResult)SrGroupCurrent;
                                     DirectoryEntry CurrentStorageGroupDirectoryEntry = CurrentStorageGroup.GetDirectoryEntry();
                                     if (CurrentStorageGroupDirectoryEntry == null)
                                     {
-                                        m_objFile.LogError(CLASS_NAME, "GetExchangeServerPathsAndMailsStorePaths", "Current storage group directory entry is null.");
+                                        m_objLogFile.LogError(CLASS_NAME, "GetExchangeServerPathsAndMailsStorePaths", "Current storage group directory entry is null.");
                                         continue;
                                     }
                                     CurrentStorageGroupDirectoryEntry.Username = AdminUserName;
@@ -202,14 +202,14 @@ namespace TORTEZA.ADExchangeManager
                                             if (StoreCurrent == null)
                                             {
                                                 //Null search result object in Storage group search result collection.
-                                                m_objFile.LogError(CLASS_NAME, "GetExchangeServerPathsAndMailsStorePaths", "Current store object is null.");
+                                                m_objLogFile.LogError(CLASS_NAME, "GetExchangeServerPathsAndMailsStorePaths", "Current store object is null.");
                                                 continue;
                                             }
                                             SearchResult CurrentStore = (SearchResult)StoreCurrent;
                                             DirectoryEntry CurrentStoreDirectoryEntry = CurrentStore.GetDirectoryEntry();
                                             if (CurrentStoreDirectoryEntry == null)
                                             {
-                                                m_objFile.LogError(CLASS_NAME, "GetExchangeServerPathsAndMailsStorePaths", "Current store directory entry is null.");
+                                                m_objLogFile.LogError(CLASS_NAME, "GetExchangeServerPathsAndMailsStorePaths", "Current store directory entry is null.");
                                                 continue;
                                             }
                                             CurrentStoreDirectoryEntry.Username = AdminUserName;
@@ -220,14 +220,14 @@ namespace TORTEZA.ADExchangeManager
                                     }
                                     else
                                     {
-                                        m_objFile.LogError(CLASS_NAME, "GetExchangeServerPathsAndMailsStorePaths", "unable to retrieve mailstore path for ExchangeServer:'" + CurrentStorageGroupDirectoryEntry.Path + "'");
+                                        m_objLogFile.LogError(CLASS_NAME, "GetExchangeServerPathsAndMailsStorePaths", "unable to retrieve mailstore path for ExchangeServer:'" + CurrentStorageGroupDirectoryEntry.Path + "'");
                                     }
                                 }
                                 Store_StorageGroup_ExchServer_Path.Add(legacyExchangeDN, StoresPathArrayList);
                             }
                             else
                             {
-                                m_objFile.LogError(CLASS_NAME, "GetExchangeServerPathsAndMailsStorePaths", "unable to get mailstore path for ExchangeServer:'" + CurrentExchangeServerDirectoryEntry.Properties["legacyExchangeDN"].Value.ToString());
+                                m_objLogFile.LogError(CLASS_NAME, "GetExchangeServerPathsAndMailsStorePaths", "unable to get mailstore path for ExchangeServer:'" + CurrentExchangeServerDirectoryEntry.Properties["legacyExchangeDN"].Value.ToString());
                             }
                         }
                         else
@@ -257,7 +257,7 @@ namespace TORTEZA.ADExchangeManager
                             }
                             else
                             {
-                                m_objFile.LogError(CLASS_NAME, "GetExchangeServerPathsAndMailsStorePaths", "unable to retrieve mailstore paths for Exchange 2010:: DomainName:'" + DomainName + "' ExchangeServer:'" + CurrentExchangeServerDirectoryEntry.Path + "'");
+                                m_objLogFile.LogError(CLASS_NAME, "GetExchangeServerPathsAndMailsStorePaths", "unable to retrieve mailstore paths for Exchange 2010:: DomainName:'" + DomainName + "' ExchangeServer:'" + CurrentExchangeServerDirectoryEntry.Path + "'");
                             }
                         }
 
@@ -271,7 +271,7 @@ namespace TORTEZA.ADExchangeManager
             }
             catch (Exception objException)
             {
-                m_objFile.LogError(CLASS_NAME, "GetExchangeServerPathsAndMailsStorePaths", "DomainName:'" + DomainName + "'", objException);
+                m_objLogFile.LogError(CLASS_NAME, "GetExchangeServerPathsAndMailsStorePaths", "DomainName:'" + DomainName + "'", objException);
             }
             return Store_StorageGroup_ExchServer_Path;
         }
@@ -295,18 +295,15 @@ namespace TORTEZA.ADExchangeManager
                         {
                             if (serNumForExchServerVer.Contains("14"))
                             {
-                                serNumForExchServerVer = "Exchange 2010";
-                                strObjVersion = serNumForExchServerVer;
+                                strObjVersion = "Exchange 2010";
                             }
                             else if (serNumForExchServerVer.Contains("8"))
                             {
-                                serNumForExchServerVer = "Exchange 2007";
-                                strObjVersion = serNumForExchServerVer;
+                                strObjVersion = "Exchange 2007";
                             }
                             else if (serNumForExchServerVer.Contains("6"))
                             {
-                                serNumForExchServerVer = "Exchange 2003";
-                                strObjVersion = serNumForExchServerVer;
+                                strObjVersion = "Exchange 2003";
                             }
                             else
                             {
@@ -375,20 +372,20 @@ namespace TORTEZA.ADExchangeManager
                                 }
                                 catch (Exception objException)
                                 {
-                                    m_objFile.LogError(CLASS_NAME, "GetShortAndFullExchServPathAndMailStorePath", "for->ExchangeServerPathsAndMailsStorePaths", objException);
+                                    m_objLogFile.LogError(CLASS_NAME, "GetShortAndFullExchServPathAndMailStorePath", "for->ExchangeServerPathsAndMailsStorePaths", objException);
                                 }
                             }
                         }
                     }
                     catch (Exception objException)
                     {
-                        m_objFile.LogError(CLASS_NAME, "GetShortAndFullExchServPathAndMailStorePath", "foreach->ServerNameAndMailStorePaths", objException);
+                        m_objLogFile.LogError(CLASS_NAME, "GetShortAndFullExchServPathAndMailStorePath", "foreach->ServerNameAndMailStorePaths", objException);
                     }
                 }
             }
             catch (Exception objException)
             {
-                m_objFile.LogError(CLASS_NAME, "GetShortAndFullExchServPathAndMailStorePath", objException);
+                m_objLogFile.LogError(CLASS_NAME, "GetShortAndFullExchServPathAndMailStorePath", objException);
             }
         }
 
@@ -412,7 +409,7 @@ namespace TORTEZA.ADExchangeManager
             }
             catch (Exception objException)
             {
-                m_objFile.LogError(CLASS_NAME, "GetFullExchServerPathFromShortExchServerPath", objException);
+                m_objLogFile.LogError(CLASS_NAME, "GetFullExchServerPathFromShortExchServerPath", objException);
             }
             return tempFullExchServerPath;
         }
@@ -462,7 +459,7 @@ namespace TORTEZA.ADExchangeManager
             }
             catch (Exception objException)
             {
-                m_objFile.LogError(CLASS_NAME, "GetFullMailStorePathFromShortMailStorePath", "FullExchServerPath:'" + FullExchServerPath + "'ShortMailStorePath:'" + ShortMailStorePath + "'", objException);
+                m_objLogFile.LogError(CLASS_NAME, "GetFullMailStorePathFromShortMailStorePath", "FullExchServerPath:'" + FullExchServerPath + "'ShortMailStorePath:'" + ShortMailStorePath + "'", objException);
             }
             return fullMailStorePath;
         }
