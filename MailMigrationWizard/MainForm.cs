@@ -214,7 +214,6 @@ namespace MailMigrationWizard
 
         private void LoadAddFileAndFolderCtrl()
         {
-            string strMethodName = "LoadAddFileAndFolderCtrl";
             try
             {
                 panel_Step.BackgroundImage = global::MailMigrationWizard.Properties.Resources.step_Mbox1;
@@ -443,7 +442,6 @@ namespace MailMigrationWizard
         
         public string ReadRegistry()
         {
-            string strMethodName = "ReadRegistry()";
             string strLNVerion = string.Empty;
             String Key = "Lotus.NotesSession\\CurVer";
             try
@@ -539,8 +537,8 @@ namespace MailMigrationWizard
                     }
                 }
                 deleteTempLocationFiles(); 
-                Process[] procmsgFormat = System.Diagnostics.Process.GetProcessesByName("MailMigrationWCFServiceHost");
-                foreach (Process proc in procmsgFormat)
+                Process[] procServiceHosts = System.Diagnostics.Process.GetProcessesByName("MailMigrationWCFServiceHost");
+                foreach (Process proc in procServiceHosts)
                 {
                     if (proc.ProcessName == "MailMigrationWCFServiceHost")
                     {
@@ -563,8 +561,8 @@ namespace MailMigrationWizard
                 catch (Exception)
                 {
                 }
-                Process[] proc_fbxFormat = System.Diagnostics.Process.GetProcessesByName("MailMigrationWizard");
-                foreach (Process proc in proc_fbxFormat)
+                Process[] procWizards = System.Diagnostics.Process.GetProcessesByName("MailMigrationWizard");
+                foreach (Process proc in procWizards)
                 {
                     if (proc.ProcessName == "MailMigrationWizard" && proc.Id == Process.GetCurrentProcess().Id)
                     {
@@ -587,14 +585,14 @@ namespace MailMigrationWizard
 		{
 			try
 			{
-				string strFilePath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\ExportReport";
+				string strReportPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\ExportReport";
 
-					string[] dirs = Directory.GetFiles(strFilePath);
-					foreach (string dir in dirs)
+					string[] strFiles = Directory.GetFiles(strReportPath);
+					foreach (string strFile in strFiles)
 					{
 						try
 						{
-							File.Delete(dir);
+							File.Delete(strFile);
 						}
 						catch (Exception)
 						{

@@ -336,8 +336,7 @@ namespace PrinoVex
                     SearchThreadData objSearchThreadData = new SearchThreadData(m_path, m_username, m_passwrd, m_domainname, m_extension, m_currentHost);
                     objSearchThreadData.ThreadIndex = index;
                     doneEvent = new ManualResetEvent(false);
-                    WaitCallback waitCallback = new WaitCallback(threadCall);
-                    System.Threading.ThreadPool.QueueUserWorkItem(waitCallback, objSearchThreadData);
+                    System.Threading.ThreadPool.QueueUserWorkItem(new WaitCallback(threadCall), objSearchThreadData);
                     index++;
                 }
                 doneEvent.WaitOne();
@@ -452,11 +451,10 @@ namespace PrinoVex
                     return;
 
                 aPath = GetDrive(p_path);
-                String m_folderpath = aPath[0].ToString() + ":";
-                String m_dirpath = aPath[1].ToString();
+                String m_folderpath = aPath[0] + ":";
+                String m_dirpath = aPath[1];
                 m_dirpath = m_dirpath.TrimEnd('\\') + "\\";
                 m_dirpath = m_dirpath.Replace("\\", "\\\\");
-                System.Collections.ArrayList m_dirpaths = new System.Collections.ArrayList();
 
                 HostSearchResult objHostSearchResult = new HostSearchResult();
 
@@ -490,13 +488,9 @@ namespace PrinoVex
                 else
                     objScope = new ManagementScope("\\\\" + p_currentHost + "\\root\\Cimv2");
 
-                String m_username = p_username;
-                String m_domainname = p_domainname;
-                String m_passwrd = p_passwrd;
 
                 try
                 {
-                    String m_filesize = null;
                     long l_filesize = 0;
                     ObjectQuery query = null;
                     
@@ -534,7 +528,6 @@ namespace PrinoVex
                             if (mo["FileSize"].ToString() != "0")
                             {
                                 l_filesize = Convert.ToInt64(mo["FileSize"]);
-                                m_filesize = l_filesize.ToString();
                             }
                             String m_filename = System.IO.Path.GetFileName(mo["Name"].ToString());
                             String m_filepath = System.IO.Path.GetFullPath(mo["Name"].ToString());

@@ -107,13 +107,13 @@ namespace MailMigrationWizard.UserControls
             }
         }
 
-        public ExchangeUsrCntrl(DataTable m_dtSelectedFiles, MainForm m_objMainForm)
+        public ExchangeUsrCntrl(DataTable p_dtSelectedFiles, MainForm p_objMainForm)
         {
             InitializeComponent();
 
-            this.m_objSelNSFDataTable = this.m_dtSelectedFiles = m_dtSelectedFiles;
+            this.m_objSelNSFDataTable = this.m_dtSelectedFiles = p_dtSelectedFiles;
 
-            this.m_objMainForm = m_objMainForm;
+            this.m_objMainForm = p_objMainForm;
 
             fillGrid();
 
@@ -174,7 +174,6 @@ namespace MailMigrationWizard.UserControls
 
         private void MailboxGridView_CellEndEdit(object sender, DataGridViewCellEventArgs e)
         {
-            bool bAuthendicate = false;
             try
             {
                 if (MailboxGridView.CurrentCell.ColumnIndex == 1)
@@ -209,17 +208,17 @@ namespace MailMigrationWizard.UserControls
             try
             {
                 List<object> objResult = e.Result as List<object>;
-                int NoOfRows = (int)objResult[0];
+                int iRowIndex = (int)objResult[0];
                 bool bAuthendicate = (bool)objResult[1];
-                DataGridViewRow r = MailboxGridView.Rows[NoOfRows];
+                DataGridViewRow r = MailboxGridView.Rows[iRowIndex];
 
                 if (bAuthendicate == true)
                 {
-                    MailboxGridView.Rows[NoOfRows].Cells["Authentication"].Value = global::MailMigrationWizard.Properties.Resources.Complete;
+                    MailboxGridView.Rows[iRowIndex].Cells["Authentication"].Value = global::MailMigrationWizard.Properties.Resources.Complete;
                 }
                 else
                 {
-                    MailboxGridView.Rows[NoOfRows].Cells["Authentication"].Value = global::MailMigrationWizard.Properties.Resources.cancel1;
+                    MailboxGridView.Rows[iRowIndex].Cells["Authentication"].Value = global::MailMigrationWizard.Properties.Resources.cancel1;
                 }
 
                 if (m_objAuthorisedMailbox.ContainsKey(r.Cells["NsfFile"].Value.ToString()))
@@ -250,9 +249,8 @@ namespace MailMigrationWizard.UserControls
                 bAuthendicate = objADOperations.SearchUser(ref objExchUsrCredentials, m_bSearchUserInSubDomain);
 
                 List<object> objArgs = e.Argument as List<object>;
-                int NoOfRows = (int)objArgs[1];
-                List<object> objResult = new List<object>() { NoOfRows, bAuthendicate, objExchUsrCredentials};
-                e.Result = objResult;
+                int iRowIndex = (int)objArgs[1];
+                e.Result = new List<object>() { iRowIndex, bAuthendicate, objExchUsrCredentials};
             }
             catch (Exception err)
             {
@@ -477,9 +475,9 @@ namespace MailMigrationWizard.UserControls
 
                     DirectorySearcher dirSearch = new DirectorySearcher(domai, "(&(objectClass=USER)(sAMAccountName=" + EscapeLdapFilterValue(strSamAccountName) + "))", null, SearchScope.Subtree);
 
-                    SearchResult directorySearcher = dirSearch.FindOne();
+                    SearchResult objSearchResult = dirSearch.FindOne();
 
-                    DirectoryEntry m_ADDriectoryEntry = directorySearcher.GetDirectoryEntry();
+                    DirectoryEntry m_ADDriectoryEntry = objSearchResult.GetDirectoryEntry();
 
                     string strFoundSamAccountName = null;
 

@@ -26,10 +26,10 @@ namespace MailMigrationWizard.Presenter.AddFileUserControlPresenter
         {
             m_objExchangeImpExpCtrl = exchangeImprotExportCtrl;
         }
-        public ExchangeImportExportPresenter(UserControls.AddFileUserControls.ExchangeImprotExportCtrl exchangeImprotExportCtrl, MainForm m_objMainForm)
+        public ExchangeImportExportPresenter(UserControls.AddFileUserControls.ExchangeImprotExportCtrl exchangeImprotExportCtrl, MainForm p_objMainForm)
         {
             m_objExchangeImpExpCtrl = exchangeImprotExportCtrl;
-            this.m_objMainForm = m_objMainForm;
+            this.m_objMainForm = p_objMainForm;
         }
         #endregion
 
@@ -67,8 +67,7 @@ namespace MailMigrationWizard.Presenter.AddFileUserControlPresenter
                 // Instantiate my view of a standard folder browser dialog.
                 LogicNP.FolderViewControl.FolderBrowserDialog folderBrowserDialog = new LogicNP.FolderViewControl.FolderBrowserDialog();
                 SetFolderBrowserDialogProperties(folderBrowserDialog);
-                string title = "Select folder that contains " + m_objExchangeImpExpCtrl.m_ScanFilter.ToString() + " Files";
-                folderBrowserDialog.Description = title;
+                folderBrowserDialog.Description = "Select folder that contains " + m_objExchangeImpExpCtrl.m_ScanFilter.ToString() + " Files";
                 folderBrowserDialog.FolderBrowserDialogForm.Icon = MailMigrationWizard.Properties.Resources.prinovex;
 
                 // Show the folder browser dialog.
@@ -204,7 +203,7 @@ namespace MailMigrationWizard.Presenter.AddFileUserControlPresenter
                     objOpenFileDialog.Filter = (Properties.Resources.DMGFilter);
 
                 else if (m_objExchangeImpExpCtrl.m_ScanFilter == ScanTypeFilter.MBOX)
-                    objOpenFileDialog.Filter = objOpenFileDialog.Filter ="";
+                    objOpenFileDialog.Filter = "";
                 else
                     objOpenFileDialog.Filter = "";
                 
