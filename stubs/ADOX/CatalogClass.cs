@@ -1,5 +1,5 @@
 // Stands in for ADOX.CatalogClass (Microsoft ADO Extensions for DDL, the COM library msadox.dll), with which
-// the archiving data layer (006) creates an Access (Jet) database. Jet and ADOX are Windows COM components
+// the archiving data layer (ArchivingEngine) creates an Access (Jet) database. Jet and ADOX are Windows COM components
 // that cannot be had here, so Create says the platform does not support it.
 using System;
 

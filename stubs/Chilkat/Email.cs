@@ -1,5 +1,5 @@
 // Stands in for Chilkat's Email class (Chilkat .NET, commercial; its mixed-mode assembly would not load under Mono):
-// the members that 002 (EMLReader), 004 (MboxWriterExecution) and 005 (MailManipulator) call, the MIME work done by MimeKit.
+// the members that EMLReader, MboxWriterExecution and MailManipulator call, the MIME work done by MimeKit.
 using System;
 using System.IO;
 using System.Linq;

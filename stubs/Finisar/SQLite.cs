@@ -1,4 +1,4 @@
-// Stands in for Finisar.SQLite (the ADO.NET provider for SQLite that the archiving data layer, 006, uses),
+// Stands in for Finisar.SQLite (the ADO.NET provider for SQLite that the archiving data layer, ArchivingEngine, uses),
 // which cannot be had here. It hands the work on to System.Data.SQLite and keeps what its callers rely on
 // from Finisar: "New=True" in the connection string starts a new database file, and an exception's message
 // is SQLite's own error text ("database is locked", "unable to open database file", ...).

@@ -1,6 +1,6 @@
 // Stands in for Independentsoft.Exchange and Independentsoft.Exchange.Autodiscover (a commercial client of
-// Exchange Web Services and Autodiscover), which the Active Directory library (001 ADOperations) and the
-// wizard's ExchangeUsrCntrl (008) call. There is no Exchange server or Office 365 here: the services are
+// Exchange Web Services and Autodiscover), which the Active Directory library (ADOperations) and the
+// wizard's ExchangeUsrCntrl call. There is no Exchange server or Office 365 here: the services are
 // built as the code asks, and each call that would reach one fails as an unreachable service does
 // (WebException, ConnectFailure). Only the members the code calls; no type named User (the model has one).
 namespace Independentsoft.Exchange

@@ -1,5 +1,5 @@
 // Stands in for Itenso's RTF library (Itenso.Rtf: parser, interpreter, image adapter and HTML converter; not served on
-// NuGet): the types that 005's MailManipulator names for its RTF -> HTML helpers. The RTF is read and turned into HTML
+// NuGet): the types that MailManipulator names for its RTF -> HTML helpers. The RTF is read and turned into HTML
 // by RtfPipe; pictures go into the HTML as data URIs in the image format asked for.
 using System;
 using System.Drawing;
@@ -173,7 +173,7 @@ namespace Itenso.Rtf.Converter.Html
 namespace Itenso.Rtf.Support
 {
     /// <summary>
-    /// Keeps the namespace in being (005 imports it and uses nothing from it); a namespace from another assembly is
+    /// Keeps the namespace in being (MailManipulator imports it and uses nothing from it); a namespace from another assembly is
     /// known only through a type in it.
     /// </summary>
     internal static class NamespaceMarker

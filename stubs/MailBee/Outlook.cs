@@ -1,4 +1,4 @@
-// Stands in for the namespace MailBee.Outlook of MailBee.NET (commercial): 002's GenericMessagingItem.cs imports it and
+// Stands in for the namespace MailBee.Outlook of MailBee.NET (commercial): MsgEngine's GenericMessagingItem.cs imports it and
 // uses nothing from it; a namespace from another assembly is known only through a type in it.
 namespace MailBee.Outlook
 {

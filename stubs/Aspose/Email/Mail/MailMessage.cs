@@ -1,5 +1,5 @@
 // Stands in for Aspose.Email's Aspose.Email.Mail.MailMessage, HeaderCollection, MailPriority, EmlLoadOptions and
-// SaveOptions (commercial; the layout 005's MailManipulator names): the members that 005 calls. The message and its
+// SaveOptions (commercial; the layout MailManipulator names): the members that MailManipulator calls. The message and its
 // header lines are MimeKit's; a .msg is written through the Aspose.Email.Outlook.MapiMessage stand-in (MsgKit).
 using System;
 using System.Collections.Generic;
@@ -156,7 +156,7 @@ namespace Aspose.Email.Mail
             objMail.Body = objMail.m_objMessage.TextBody;
             objMail.HtmlBody = objMail.m_objMessage.HtmlBody;
             objMail.IsBodyHtml = objMail.HtmlBody != null;
-            objMail.Priority = (MailPriority)(int)objMail.m_objMessage.Importance;
+            objMail.Priority = (MailPriority)objMail.m_objMessage.Importance;
             MimeParts objParts = new MimeParts(objMail.m_objMessage);
             foreach (MimeEntity objEntity in objParts.m_lstAll)
                 objMail.Attachments.Add(new Attachment(MimeParts.FileName(objEntity), MimeParts.Data(objEntity), objEntity.ContentId, objParts.m_lstRelated.Contains(objEntity)));

@@ -1,5 +1,5 @@
-// Stands in for Aspose.Email's Aspose.Email.Mail.MailAddress and MailAddressCollection (commercial; the layout 005's
-// MailManipulator names): the members that 005 calls; addresses are parsed by MimeKit.
+// Stands in for Aspose.Email's Aspose.Email.Mail.MailAddress and MailAddressCollection (commercial; the layout
+// MailManipulator names): the members that MailManipulator calls; addresses are parsed by MimeKit.
 using System;
 using System.Collections.Generic;
 using MimeKit;

@@ -1,5 +1,5 @@
 // Stands in for MailBee.NET's MailBee.Mime.Attachment, AttachmentCollection, HeaderCollection, NewAttachmentOptions
-// and MailTransferEncoding (commercial): the members that 002 (EMLReader) and 005 (MailManipulator) call; the parts are MimeKit's.
+// and MailTransferEncoding (commercial): the members that EMLReader and MailManipulator call; the parts are MimeKit's.
 using System;
 using System.Collections.Generic;
 using System.IO;

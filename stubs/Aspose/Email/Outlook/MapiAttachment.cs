@@ -1,6 +1,6 @@
 // Stands in for Aspose.Email's Aspose.Email.Outlook.MapiAttachment, MapiAttachmentCollection, MapiPropertyTag and the
-// attachment property collection (commercial; the layout 005's MailManipulator names): the members that 005 calls
-// (and ContainsKey, which 002 calls). Attachments of a .msg are read by MsgReader.
+// attachment property collection (commercial; the layout MailManipulator names): the members that MailManipulator calls
+// (and ContainsKey, which the EML reader calls). Attachments of a .msg are read by MsgReader.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -49,7 +49,7 @@ namespace Aspose.Email.Outlook
     {
         private const long TAG_ATTACH_CONTENT_DISPOSITION_W = 0x3716001F;
         // The attachment properties read from a .msg: Content-ID, Content-Location, flags, disposition and method.
-        private static readonly long[] READ_TAGS = { 0x3712001E, 0x3712001F, 0x3713001E, 0x3713001F, 0x37140003, 0x3716001E, 0x3716001F, 0x37050003 };
+        private static readonly long[] READ_TAGS = { MapiPropertyTag.PR_ATTACH_CONTENT_ID, MapiPropertyTag.PR_ATTACH_CONTENT_ID_W, 0x3713001E, 0x3713001F, MapiPropertyTag.PR_ATTACH_FLAGS, 0x3716001E, TAG_ATTACH_CONTENT_DISPOSITION_W, MapiPropertyTag.PR_ATTACH_METHOD };
 
         /// <summary>The content.</summary>
         public byte[] BinaryData { get; private set; }

@@ -1,5 +1,5 @@
-// Stands in for Aspose.Email's Aspose.Email.Mail.Attachment (commercial; the layout 005's MailManipulator names):
-// the members that 005 calls. The disposition is the framework's System.Net.Mime.ContentDisposition.
+// Stands in for Aspose.Email's Aspose.Email.Mail.Attachment (commercial; the layout MailManipulator names):
+// the members that MailManipulator calls. The disposition is the framework's System.Net.Mime.ContentDisposition.
 using System;
 using System.IO;
 using System.Net.Mime;

@@ -1,5 +1,5 @@
 // Stands in for Aspose.Email's Aspose.Email.Outlook.MapiMessage, BodyContentType, MapiMessageFlags and
-// MapiConversionOptions (commercial; the layout 005's MailManipulator names): the members that 005 calls.
+// MapiConversionOptions (commercial; the layout MailManipulator names): the members that MailManipulator calls.
 // A .msg is read by MsgReader and written by MsgKit; an RTF body is turned into HTML by RtfPipe.
 using System;
 using System.Collections.Generic;
@@ -233,7 +233,7 @@ namespace Aspose.Email.Outlook
                     objEmail.SentOn = ClientSubmitTime;
                 if (DeliveryTime != DateTime.MinValue)
                     objEmail.ReceivedOn = DeliveryTime;
-                objEmail.Importance = (MsgKit.Enums.MessageImportance)(int)m_enmPriority;
+                objEmail.Importance = (MsgKit.Enums.MessageImportance)m_enmPriority;
                 objEmail.InternetMessageId = InternetMessageId;
                 objEmail.TransportMessageHeadersText = m_strTransportMessageHeaders;
                 foreach (MapiAttachment objAttachment in Attachments)

@@ -1,6 +1,6 @@
-// Stands in for Aspose.Email's Aspose.Email.Mapi namespace (commercial; the layout 002's EMLReader names): 002 names
+// Stands in for Aspose.Email's Aspose.Email.Mapi namespace (commercial; the layout EMLReader names): EMLReader names
 // MapiMessage, MapiAttachment, BodyContentType and MapiPropertyTag only in code that nothing calls (setMailProperty,
-// IsInlineAttachment), so these are the Aspose.Email.Outlook stand-ins under the names 002 uses.
+// IsInlineAttachment), so these are the Aspose.Email.Outlook stand-ins under the names EMLReader uses.
 namespace Aspose.Email.Mapi
 {
     /// <summary>

@@ -1,5 +1,5 @@
 // Stands in for MailBee.NET's MailBee.Mime.EmailAddress and EmailAddressCollection (commercial): the members that
-// 002 (EMLReader) and 005 (MailManipulator) call; addresses are parsed by MimeKit.
+// EMLReader and MailManipulator call; addresses are parsed by MimeKit.
 using System.Collections.Generic;
 using System.Linq;
 using MimeKit;

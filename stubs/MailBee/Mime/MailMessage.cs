@@ -1,5 +1,5 @@
-// Stands in for MailBee.NET's MailBee.Mime.MailMessage (commercial): the members that 002 (EMLReader) and 005
-// (MailManipulator) call, to read and write EML files; the MIME work is MimeKit's.
+// Stands in for MailBee.NET's MailBee.Mime.MailMessage (commercial): the members that EMLReader and
+// MailManipulator call, to read and write EML files; the MIME work is MimeKit's.
 using System;
 using System.IO;
 using System.Linq;
