@@ -8,7 +8,7 @@ using PrinoVex.Archiving.Engine;
 namespace Examples
 {
     /// <summary>
-    /// D1-D5: the archiving data layer on a SQLite store in a folder: create the store and a table,
+    /// The archiving data layer on a SQLite store in a folder: create the store and a table,
     /// write rows, build a filter from the column types and read the rows it selects.
     /// </summary>
     internal static class ArchiveExample

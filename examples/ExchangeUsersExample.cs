@@ -8,8 +8,8 @@ using TORTEZA.Writer.SysWriterCommon;
 namespace Examples
 {
     /// <summary>
-    /// P5: the wizard's ExchangeUsrCntrl, hosted in a form with two rows (two mailbox files). A mailbox name is
-    /// typed into each row in turn; the control looks it up in Active Directory (001 SearchUser) and shows a
+    /// The wizard's ExchangeUsrCntrl, hosted in a form with two rows (two mailbox files). A mailbox name is
+    /// typed into each row in turn; the control looks it up in Active Directory (ADExchangeManager's SearchUser) and shows a
     /// tick or a cross. The window stays open until it is closed.
     /// </summary>
     internal static class ExchangeUsersExample

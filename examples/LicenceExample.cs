@@ -5,7 +5,7 @@ using SysLicensGeneration;
 namespace Examples
 {
     /// <summary>
-    /// L2: the vendor makes a demo licence with the licence library's generator calls.
+    /// The vendor makes a demo licence with the licence library's generator calls.
     /// </summary>
     internal static class LicenceExample
     {

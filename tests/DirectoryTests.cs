@@ -60,10 +60,10 @@ namespace Tests
     }
 
     /// <summary>
-    /// A1-A9 (001) and P5 (ExchangeUsrCntrl, 008) against the Active Directory stand-in. The seed (stubs/ad):
+    /// The Active Directory library (ADExchangeManager) and the wizard's ExchangeUsrCntrl against the Active Directory stand-in. The seed (stubs/ad):
     /// jsmith (SMTP john.smith@corp.local, on EX2010), mjones (mary.jones@corp.local, on EX2007), pbrown (no
     /// mailbox), alee (anna.lee@corp.local, on EX2010). Mono's limits (serverless binds, RootDSE, NativeObject, SetPassword, non-string values on save)
-    /// stop A1's server search, A3's and A5's writes, A6's domain name, A7 and A8: README, "Limits under Mono".
+    /// stop the Exchange server search, the mailbox and new-user writes, the domain name, the OU list and the admin check: README, "Limits under Mono".
     /// </summary>
     [Collection("Directory")]
     public class DirectoryTests
@@ -79,7 +79,7 @@ namespace Tests
         }
 
         [Fact]
-        public void A4_SearchUserFindsAUserByUpnOrSmtpAddressAndFillsItsSmtpAddress()
+        public void SearchUserFindsAUserByUpnOrSmtpAddressAndFillsItsSmtpAddress()
         {
             ADOperations objOps = new ADOperations();
             ExchangeUserCredentials c = Credentials();
@@ -100,7 +100,7 @@ namespace Tests
         }
 
         [Fact]
-        public void A4_TheSmtpAddressOfAUserAtAServerOrAtTheConfiguredServer()
+        public void TheSmtpAddressOfAUserAtAServerOrAtTheConfiguredServer()
         {
             ADOperations objOps = new ADOperations();
             Assert.Equal("mary.jones@corp.local", objOps.getUserSMTPAddress("mjones", ADStandIn.Admin, ADStandIn.Password, ADStandIn.Server));
@@ -112,7 +112,7 @@ namespace Tests
         }
 
         [Fact]
-        public void A6_TheExchangeServerOfAUserAtTheConfiguredServer()
+        public void TheExchangeServerOfAUserAtTheConfiguredServer()
         {
             ADOperations objOps = new ADOperations();
             Assert.Equal("EX2007", objOps.getExchServerName("mjones"));
@@ -121,7 +121,7 @@ namespace Tests
         }
 
         [Fact]
-        public void A1_TheVersionOfAnExchangeServerFromItsSerialNumber()
+        public void TheVersionOfAnExchangeServerFromItsSerialNumber()
         {
             CreateExchangeMailBox objMailBox = new CreateExchangeMailBox();
             Func<string, string> version = dn => objMailBox.GetExchangeServerVersionFromDirectoryEntry(new DirectoryEntry(Ldap + dn, ADStandIn.Admin, ADStandIn.Password));
@@ -130,9 +130,9 @@ namespace Tests
         }
 
         [Fact]
-        public void A2_ShortNamesOfTheServersAndStoresAndBack()
+        public void ShortNamesOfTheServersAndStoresAndBack()
         {
-            // A1's result for the stand-in's servers, as A1 builds it where it can read the root DSE
+            // GetExchangeServerPathsAndMailsStorePaths' result for the stand-in's servers, as it is built where the root DSE can be read
             string strDb2010 = Ldap + "CN=Mailbox Database 01,CN=Databases,CN=Exchange Administrative Group (FYDIBOHF23SPDLT),CN=Administrative Groups," + Org;
             string strStore2007 = Ldap + "CN=Mailbox Database,CN=First Storage Group,CN=InformationStore,CN=EX2007,CN=Servers,CN=First Administrative Group,CN=Administrative Groups," + Org;
             Dictionary<string, ArrayList> dictServers = new Dictionary<string, ArrayList> { { EX2010, new ArrayList { strDb2010 } }, { EX2007, new ArrayList { strStore2007 } } };
@@ -150,7 +150,7 @@ namespace Tests
         }
 
         [Fact]
-        public void A3_AUserWhoHasAMailboxGetsNoOther()
+        public void AUserWhoHasAMailboxGetsNoOther()
         {
             bool bStatus;
             string strError = new CreateExchangeMailBox().CreateMailBoxForUser(ADStandIn.Admin, ADStandIn.Password, Ldap + "CN=John Smith,OU=Sales,DC=corp,DC=local", "jsmith", "jsmith@corp.local",
@@ -160,7 +160,7 @@ namespace Tests
         }
 
         [Fact]
-        public void A9_Office365CredentialsAreInvalidWhenTheServiceCannotBeReached()
+        public void Office365CredentialsAreInvalidWhenTheServiceCannotBeReached()
         {
             ADOperations objOps = new ADOperations();
             Assert.False(objOps.ValidateOffice365EmailID("jsmith@corp.local", "administrator@corp.local", ADStandIn.Password));
@@ -263,7 +263,7 @@ namespace Tests
         }
 
         [Fact]
-        public void P5_EachTypedMailboxIsLookedUpAndTickedOrCrossed()
+        public void EachTypedMailboxIsLookedUpAndTickedOrCrossed()
         {
             // Typed one after another, and the second before the first lookup has ended.
             foreach (bool bAllAtOnce in new[] { false, true })
@@ -279,7 +279,7 @@ namespace Tests
         }
 
         [Fact]
-        public void P5_TheControlOfTheWizardListsTheSelectedFiles()
+        public void TheControlOfTheWizardListsTheSelectedFiles()
         {
             using (ExchangeUsrCntrl objCtrl = new ExchangeUsrCntrl(Files("a.mbox", "b.mbox"), (MailMigrationWizard.MainForm)null))
                 Assert.Equal(new[] { "a.mbox", "b.mbox" }, objCtrl.MailboxGridView.Rows.Cast<DataGridViewRow>().Select(r => (string)r.Cells[0].Value));

@@ -15,7 +15,7 @@ using SysFolder = TORTEZA.SysMessagingItems.Folder;
 namespace Tests
 {
     /// <summary>
-    /// R1-R8: the EML reader (002), made by EMLFactoryClass with the caller key, on .eml files the tests write.
+    /// The EML reader (MsgEngine), made by EMLFactoryClass with the caller key, on .eml files the tests write.
     /// </summary>
     public class EmlReaderTests : IDisposable
     {
@@ -163,9 +163,9 @@ namespace Tests
             return p_mail.Attachments.Cast<TORTEZA.SysMessagingItems.Attachment>().Select(a => a.FileName).ToArray();
         }
 
-        /// <summary>R1: the four overloads make readers; the CreateParam one returns null without a source; a wrong key throws.</summary>
+        /// <summary>The four overloads make readers; the CreateParam one returns null without a source; a wrong key throws.</summary>
         [Fact]
-        public void R1_CreateInstance_FourOverloadsWithTheCallerKey()
+        public void CreateInstance_FourOverloadsWithTheCallerKey()
         {
             string box = Tree();
 
@@ -178,10 +178,10 @@ namespace Tests
             Assert.ThrowsAny<Exception>(() => m_factory.CreateInstance(box, m_dest, "EML", "{00000000-0000-0000-0000-000000000000}"));
         }
 
-        /// <summary>R2: a file scan raises its mailbox, its folder and the mail with subject, addresses, body and every
+        /// <summary>A file scan raises its mailbox, its folder and the mail with subject, addresses, body and every
         /// inline image (one named like an earlier one among them).</summary>
         [Fact]
-        public void R2_ScanOfOneFile_RaisesMailboxFolderAndMail()
+        public void ScanOfOneFile_RaisesMailboxFolderAndMail()
         {
             string file = Html(Path.Combine(m_tmp, "in", "html.eml"));
             IReader reader = m_factory.CreateInstance(file, m_dest, "EML", KEY);
@@ -209,10 +209,10 @@ namespace Tests
             Assert.Equal(100, ev.Percentages.Last());
         }
 
-        /// <summary>R2: a folder scan raises one folder per directory and each .eml once, in its own folder (not
+        /// <summary>A folder scan raises one folder per directory and each .eml once, in its own folder (not
         /// the .txt file); an attachment and an attached message (as a nested Mail) come with their mails.</summary>
         [Fact]
-        public void R2_ScanOfAFolderTree_RaisesEachFolderAndEachMailOnce()
+        public void ScanOfAFolderTree_RaisesEachFolderAndEachMailOnce()
         {
             IReader reader = m_factory.CreateInstance(Tree(), m_dest, "EML", KEY);
             Events ev = new Events(reader);
@@ -233,9 +233,9 @@ namespace Tests
             Assert.Equal("inner body", inner.Body.TrimEnd());
         }
 
-        /// <summary>R2: the date filter of the scan's GetParams drops the mails outside its range, from a file and from a folder.</summary>
+        /// <summary>The date filter of the scan's GetParams drops the mails outside its range, from a file and from a folder.</summary>
         [Fact]
-        public void R2_Scan_DateFilterDropsMailsOutsideItsRange()
+        public void Scan_DateFilterDropsMailsOutsideItsRange()
         {
             DateTime from = s_date.AddDays(0.5).LocalDateTime, to = s_date.AddDays(2.5).LocalDateTime;
             string file = Plain(Path.Combine(m_tmp, "in", "plain.eml"));
@@ -252,9 +252,9 @@ namespace Tests
             Assert.Equal(new[] { "Html", "With attachment" }, ev.Mails.Select(m => m.Subject).OrderBy(s => s).ToArray());
         }
 
-        /// <summary>R3: after a scan the mailbox and the folders are raised again, and a folder's mails with their count.</summary>
+        /// <summary>After a scan the mailbox and the folders are raised again, and a folder's mails with their count.</summary>
         [Fact]
-        public void R3_AfterAScan_ListsMailboxFoldersAndFolderItemsAgain()
+        public void AfterAScan_ListsMailboxFoldersAndFolderItemsAgain()
         {
             IReader reader = m_factory.CreateInstance(Tree(), m_dest, "EML", KEY);
             Events ev = new Events(reader);
@@ -274,9 +274,9 @@ namespace Tests
             Assert.Equal(2u, ev.Completions.Single().m_uiFolderItemsCnt);
         }
 
-        /// <summary>R3: after a metadata-only scan (folders, no mails), GetFolderItems with GetParams reads a folder's mails and counts them.</summary>
+        /// <summary>After a metadata-only scan (folders, no mails), GetFolderItems with GetParams reads a folder's mails and counts them.</summary>
         [Fact]
-        public void R3_MetadataOnlyScan_ThenFolderItemsReadsTheFolder()
+        public void MetadataOnlyScan_ThenFolderItemsReadsTheFolder()
         {
             IReader reader = m_factory.CreateInstance(Tree(), m_dest, "EML", KEY);
             Events ev = new Events(reader);
@@ -290,9 +290,9 @@ namespace Tests
             Assert.Equal(2u, ev.Completions.Single().m_uiFolderItemsCnt);
         }
 
-        /// <summary>R4: Folder Explorer reads the maildir-style files of a directory (no .eml, no file without a mail header) with either overload.</summary>
+        /// <summary>Folder Explorer reads the maildir-style files of a directory (no .eml, no file without a mail header) with either overload.</summary>
         [Fact]
-        public void R4_FolderExplorer_ReadsMaildirFilesOfADirectory()
+        public void FolderExplorer_ReadsMaildirFilesOfADirectory()
         {
             string dir = Path.Combine(m_tmp, "maildir");
             Plain(Path.Combine(dir, "1001"));
@@ -313,10 +313,10 @@ namespace Tests
             Assert.Equal(2u, ev.Completions.Single().m_uiFolderItemsCnt);
         }
 
-        /// <summary>R5: after a scan a mail and each kind of attachment are fetched by id (the inline image after one of the
+        /// <summary>After a scan a mail and each kind of attachment are fetched by id (the inline image after one of the
         /// same name too), and GetMailList raises and counts the mails asked for.</summary>
         [Fact]
-        public void R5_AfterAScan_FetchesMailAttachmentAndList()
+        public void AfterAScan_FetchesMailAttachmentAndList()
         {
             IReader reader = m_factory.CreateInstance(Tree(), m_dest, "EML", KEY);
             Events ev = new Events(reader);
@@ -342,10 +342,10 @@ namespace Tests
             Assert.Equal(scanned.Select(m => m.Subject), ev.Mails.Select(m => m.Subject));
         }
 
-        /// <summary>R6: a reader restored from Serialize's file (through the CreateParam overload) has the same reader,
+        /// <summary>A reader restored from Serialize's file (through the CreateParam overload) has the same reader,
         /// mailbox and folders and fetches the same mail.</summary>
         [Fact]
-        public void R6_SerializeThenRestore_ListsTheSameFoldersAndFetchesTheSameMail()
+        public void SerializeThenRestore_ListsTheSameFoldersAndFetchesTheSameMail()
         {
             string box = Tree(), state = Path.Combine(m_tmp, "state.bin");
             IReader reader = m_factory.CreateInstance(box, m_dest, "EML", KEY);
@@ -385,9 +385,9 @@ namespace Tests
             Assert.All(ev.Folders, f => Assert.StartsWith(reader.GetReaderGuid() + "|" + reader.M_MailBoxId.m_strMailboxID + "|", f.m_objFolderID.GetUniqueFolderID()));
         }
 
-        /// <summary>R7: StopProcess stops the next scan (once), Reset and SetProcessFlag(false) let it run, SetProcessFlag(true) stops it.</summary>
+        /// <summary>StopProcess stops the next scan (once), Reset and SetProcessFlag(false) let it run, SetProcessFlag(true) stops it.</summary>
         [Fact]
-        public void R7_StopProcessSetProcessFlagAndReset()
+        public void StopProcessSetProcessFlagAndReset()
         {
             IReader reader = m_factory.CreateInstance(Tree(), m_dest, "EML", KEY);
             Events ev = new Events(reader);
@@ -407,9 +407,9 @@ namespace Tests
             Assert.True(reader.Scan(Scan(ScanType.MetadataOnly)));
         }
 
-        /// <summary>R8: getMailObj parses one file into a Mail, on a reader made without a view type.</summary>
+        /// <summary>GetMailObj parses one file into a Mail, on a reader made without a view type.</summary>
         [Fact]
-        public void R8_GetMailObj_ParsesOneFileIntoAMail()
+        public void GetMailObj_ParsesOneFileIntoAMail()
         {
             string file = Html(Path.Combine(m_tmp, "in", "html.eml"));
             IReader reader = m_factory.CreateInstance(file, m_dest, KEY);

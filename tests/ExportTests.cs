@@ -17,8 +17,8 @@ using Folder = TORTEZA.SysMessagingItems.Folder;
 namespace Tests
 {
     /// <summary>
-    /// P3: the wizard's step 2 exports the files chosen in step 1 into Thunderbird mail folders (the MBOX reader
-    /// of 002, or the EML reader, into the MBOX writer of 004 in Thunderbird mode), with its report. The main
+    /// The wizard's step 2 exports the files chosen in step 1 into Thunderbird mail folders (the MBOX reader
+    /// or the EML reader of MsgEngine, into the MBOX writer in Thunderbird mode), with its report. The main
     /// window is shown and only disposed (closing it ends the process).
     /// </summary>
     public class ExportTests : IDisposable
@@ -89,9 +89,9 @@ namespace Tests
             return File.ReadAllLines(Assert.Single(Directory.GetFiles(ReportDir)));
         }
 
-        /// <summary>P3: each MBOX file becomes a Thunderbird mail folder of its name with every message; the report counts them.</summary>
+        /// <summary>Each MBOX file becomes a Thunderbird mail folder of its name with every message; the report counts them.</summary>
         [Fact]
-        public void P3_ExportWritesEachMboxFileAsAThunderbirdMailFolder()
+        public void ExportWritesEachMboxFileAsAThunderbirdMailFolder()
         {
             string inbox = Mbox("Inbox.mbox", Message("First"), Message("Second"), Message("Third"));
             string sent = Mbox("Sent.mbox", Message("Quarterly report", true));
@@ -118,9 +118,9 @@ namespace Tests
             Assert.False(Directory.Exists(TempPath)); // the mails the readers kept for the export are gone
         }
 
-        /// <summary>P3 with EML sources: a folder of .eml files becomes a Thunderbird mail folder of its name.</summary>
+        /// <summary>With EML sources: a folder of .eml files becomes a Thunderbird mail folder of its name.</summary>
         [Fact]
-        public void P3_ExportWritesAFolderOfEmlFilesAsAThunderbirdMailFolder()
+        public void ExportWritesAFolderOfEmlFilesAsAThunderbirdMailFolder()
         {
             string folder = Directory.CreateDirectory(Path.Combine(m_tmp, "Projects")).FullName;
             Message("Plan").WriteTo(Path.Combine(folder, "a.eml"));
@@ -142,7 +142,7 @@ namespace Tests
             Assert.True(m_form.m_IsCompleted);
         }
 
-        /// <summary>P3: cancelling the destination dialog exports nothing and leaves step 2 as it was.</summary>
+        /// <summary>Cancelling the destination dialog exports nothing and leaves step 2 as it was.</summary>
         [Fact]
         public void CancellingTheDestinationExportsNothing()
         {
@@ -161,7 +161,7 @@ namespace Tests
             Assert.True(step2.BtnExport.Enabled && step2.btnPrevious.Enabled);
         }
 
-        /// <summary>P3: Previous goes back to step 1, where the files chosen are still listed.</summary>
+        /// <summary>Previous goes back to step 1, where the files chosen are still listed.</summary>
         [Fact]
         public void PreviousReturnsToStepOneWithTheFilesListed()
         {

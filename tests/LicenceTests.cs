@@ -8,7 +8,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// L1-L4: the licence library (003) through its public calls. The licence check reads the one .Lic
+    /// The licence library (SysLicensGeneration) through its public calls. The licence check reads the one .Lic
     /// beside the SysLicensGeneration assembly, so these tests share that folder and run one at a time.
     /// </summary>
     [Collection("Licence")]
@@ -24,7 +24,7 @@ namespace Tests
             Directory.Delete(m_tmp, true);
         }
 
-        /// <summary>L2: the vendor's four generator calls; the xml may be edited before it is sealed.</summary>
+        /// <summary>The vendor's four generator calls; the xml may be edited before it is sealed.</summary>
         internal static string MakeDemoLicence(string p_product, string p_days, string p_destDir, Action<XmlDocument> p_edit = null)
         {
             CreateXML objCreate = new CreateXML();

@@ -15,7 +15,7 @@ using Attachment = TORTEZA.SysMessagingItems.Attachment;
 namespace Tests
 {
     /// <summary>
-    /// W1-W5: the MBOX / Thunderbird writer (004) through MboxWriterFactory, with folders shaped as the EML
+    /// The MBOX / Thunderbird writer (MboxWriter) through MboxWriterFactory, with folders shaped as the EML
     /// reader hands them (m_folderPath "\\Box\\Box\Sub\"); the mbox files are read back with MimeKit's mbox parser.
     /// </summary>
     public class MboxWriterTests : IDisposable
@@ -76,9 +76,9 @@ namespace Tests
             return Directory.GetFiles(m_dest, "*", SearchOption.AllDirectories).Where(f => !f.Contains(Path.DirectorySeparatorChar + "Attach" + Path.DirectorySeparatorChar)).ToArray();
         }
 
-        /// <summary>W1: the factory opens a writer of its own on the folder of the given path; nothing is written yet.</summary>
+        /// <summary>The factory opens a writer of its own on the folder of the given path; nothing is written yet.</summary>
         [Fact]
-        public void W1_CreateInstance_OpensAWriter()
+        public void CreateInstance_OpensAWriter()
         {
             IWriter writer = Open(false);
             Assert.NotEqual(Guid.Empty, writer.GetWriterID());
@@ -86,9 +86,9 @@ namespace Tests
             Assert.False(File.Exists(Path.Combine(m_dest, "Export.mbox")));
         }
 
-        /// <summary>W2: AddFolder makes the folder's directory and an empty mbox file named after it; no folder, no file.</summary>
+        /// <summary>AddFolder makes the folder's directory and an empty mbox file named after it; no folder, no file.</summary>
         [Fact]
-        public void W2_AddFolder_MakesTheFolderAndItsMboxFile()
+        public void AddFolder_MakesTheFolderAndItsMboxFile()
         {
             IWriter writer = Open(false);
             Assert.True(writer.AddFolder(BoxFolder("Inbox")));
@@ -97,10 +97,10 @@ namespace Tests
             Assert.False(writer.AddFolder(null));
         }
 
-        /// <summary>W3: a mail from its fields (recipients, HTML body, attachment, inline image) and one from its EML
+        /// <summary>A mail from its fields (recipients, HTML body, attachment, inline image) and one from its EML
         /// file (with an attachment and an attached mail) are each one From_ line and MIME that MimeKit reads back.</summary>
         [Fact]
-        public void W3_AddItem_WritesMailsFromFieldsAndFromEmlFiles()
+        public void AddItem_WritesMailsFromFieldsAndFromEmlFiles()
         {
             string eml = Path.Combine(m_tmp, "in.eml");
             BodyBuilder body = new BodyBuilder { HtmlBody = "<p>Plan</p><img src=\"cid:logo@x\">" };
@@ -158,7 +158,7 @@ namespace Tests
             Assert.Equal("Earlier mail", ((MessagePart)second.Attachments.ElementAt(1)).Message.Subject);
         }
 
-        /// <summary>W3, Thunderbird mode: an EML-file mail whose reader lists its inline image (Hidden) beside a real
+        /// <summary>AddItem in Thunderbird mode: an EML-file mail whose reader lists its inline image (Hidden) beside a real
         /// attachment keeps the image inline only, once, and the attachment once.</summary>
         [Fact]
         public void Thunderbird_EmlItemWithInlineImage_KeepsTheImageInlineOnly()
@@ -183,10 +183,10 @@ namespace Tests
             Assert.Equal(new[] { "report.txt" }, read.Attachments.Select(a => a.ContentDisposition.FileName));
         }
 
-        /// <summary>W4: AddFolderItems writes every item in order, mails of the EML reader (EML) and of MailManipulator
+        /// <summary>AddFolderItems writes every item in order, mails of the EML reader (EML) and of MailManipulator
         /// (Standard) as well, each From_ line with its own received date and weekday; a body line "From" is escaped.</summary>
         [Fact]
-        public void W4_AddFolderItems_WritesEveryItem()
+        public void AddFolderItems_WritesEveryItem()
         {
             IWriter writer = Open(false);
             Folder folder = BoxFolder("Sub");
@@ -202,9 +202,9 @@ namespace Tests
             Assert.Equal(new[] { "one", "two", "three" }, m_ok);
         }
 
-        /// <summary>W5: after Release the writer holds no file open, and a writer in Append mode adds to the same mbox.</summary>
+        /// <summary>After Release the writer holds no file open, and a writer in Append mode adds to the same mbox.</summary>
         [Fact]
-        public void W5_Release_ClosesTheFiles()
+        public void Release_ClosesTheFiles()
         {
             IWriter writer = Open(false);
             Folder folder = BoxFolder("Sub");

@@ -14,7 +14,7 @@ using Attachment = TORTEZA.SysMessagingItems.Attachment;
 namespace Tests
 {
     /// <summary>
-    /// M1-M7: the messaging helper (005 MailManipulator) through its public calls, on mails the tests build in a
+    /// The messaging helper (MailManipulator) through its public calls, on mails the tests build in a
     /// temp folder; EML output is read back with MimeKit.
     /// </summary>
     public class MessagingTests : IDisposable
@@ -63,7 +63,7 @@ namespace Tests
             return new StreamReader(((MimePart)p_part).Content.Open()).ReadToEnd();
         }
 
-        /// <summary>What M1 and M2 both promise of the EML written from NewMail.</summary>
+        /// <summary>What both EML writers (Chilkat and MailBee) promise of the EML written from NewMail.</summary>
         private static void AssertWritten(string p_eml)
         {
             MimeMessage msg = MimeMessage.Load(p_eml);
@@ -85,18 +85,18 @@ namespace Tests
             return mail;
         }
 
-        /// <summary>M1: Mail -> EML through Chilkat (the three-argument call 002 and 004 make).</summary>
+        /// <summary>Mail -> EML through Chilkat (the three-argument call the EML reader and the MBOX writer make).</summary>
         [Fact]
         public void ConvertEmailItemToEml_Chilkat_WritesTheMail()
         {
             Mail mail = NewMail("Quarterly report");
-            string eml = Path.Combine(m_tmp, "m1.eml");
+            string eml = Path.Combine(m_tmp, "chilkat.eml");
             Assert.True(new MailManipulator().convertEmailItemToEml(ref mail, eml, m_tmp));
             AssertWritten(eml);
             MimeMessage msg = MimeMessage.Load(eml);
             Assert.Equal("m1@example.com", msg.MessageId);
             Assert.Equal("Outlook 16", msg.Headers["X-Mailer"]);
-            Assert.Equal(new[] { "m1.eml" }, Directory.GetFiles(m_tmp).Select(Path.GetFileName));
+            Assert.Equal(new[] { "chilkat.eml" }, Directory.GetFiles(m_tmp).Select(Path.GetFileName));
 
             // A single directory-style (X.500) recipient in To and in CC is kept.
             Mail x500 = new Mail { Subject = "X500", SenderEmailAddress = "alice@example.com", To = "/O=CORP/OU=EXCHANGE/CN=RECIPIENTS/CN=JSMITH", CC = "/O=CORP/OU=EXCHANGE/CN=RECIPIENTS/CN=MJONES", Body = "hi" };
@@ -106,12 +106,12 @@ namespace Tests
             Assert.Contains("CN=MJONES", msg.Headers["Cc"]);
         }
 
-        /// <summary>M2: Mail -> EML through MailBee (the overload ending in false).</summary>
+        /// <summary>Mail -> EML through MailBee (the overload ending in false).</summary>
         [Fact]
         public void ConvertEmailItemToEml_MailBee_WritesTheMail()
         {
             Mail mail = NewMail("Quarterly report");
-            string eml = Path.Combine(m_tmp, "m2.eml");
+            string eml = Path.Combine(m_tmp, "mailbee.eml");
             Assert.True(new MailManipulator().convertEmailItemToEml(ref mail, eml, m_tmp, false));
             AssertWritten(eml);
             MimeMessage msg = MimeMessage.Load(eml);
@@ -119,12 +119,12 @@ namespace Tests
             Assert.Equal("Outlook 16", msg.Headers["X-Mailer"]);
         }
 
-        /// <summary>M3: Mail -> MSG, read with MsgReader.</summary>
+        /// <summary>Mail -> MSG, read with MsgReader.</summary>
         [Fact]
         public void ConvertEmailItemToMsg_WritesAnOutlookMessage()
         {
             Mail mail = NewMail("Quarterly report");
-            string msg = Path.Combine(m_tmp, "m3.msg");
+            string msg = Path.Combine(m_tmp, "mail.msg");
             Assert.True(new MailManipulator().convertEmailItemToMsg(ref mail, msg, m_tmp));
             using (MsgReader.Outlook.Storage.Message read = new MsgReader.Outlook.Storage.Message(msg))
             {
@@ -134,10 +134,10 @@ namespace Tests
                 Assert.Contains("Hello Bob", read.BodyHtml);
                 Assert.Equal(new[] { "inner.eml", "logo.png", "report.txt" }, read.Attachments.OfType<MsgReader.Outlook.Storage.Attachment>().Select(a => a.FileName).OrderBy(n => n));
             }
-            Assert.Equal(new[] { "m3.msg" }, Directory.GetFiles(m_tmp).Select(Path.GetFileName));
+            Assert.Equal(new[] { "mail.msg" }, Directory.GetFiles(m_tmp).Select(Path.GetFileName));
         }
 
-        /// <summary>M4: an EML read into m_objMail (MailBee), attachments reported through l.</summary>
+        /// <summary>An EML read into m_objMail (MailBee), attachments reported through m_fnAttachmentFound.</summary>
         [Fact]
         public void MailHeaderPropertiesMapping_ReadsTheEml()
         {
@@ -151,7 +151,7 @@ namespace Tests
             BodyBuilder body = new BodyBuilder { HtmlBody = "<p>See the minutes</p>", TextBody = "See the minutes" };
             body.Attachments.Add("minutes.txt", Encoding.ASCII.GetBytes("agreed"));
             msg.Body = body.ToMessageBody();
-            string eml = Path.Combine(m_tmp, "m4.eml");
+            string eml = Path.Combine(m_tmp, "read.eml");
             msg.WriteTo(eml);
 
             MailManipulator manipulator = new MailManipulator { m_objMail = NewTarget() };
@@ -172,7 +172,7 @@ namespace Tests
             Assert.Equal(manipulator.GetMD5Value(mail), mail.MD5);
         }
 
-        /// <summary>M4, the other branch: an EML with neither To nor From is read with Chilkat, m_objMail keeping its id.</summary>
+        /// <summary>The other branch: an EML with neither To nor From is read with Chilkat, m_objMail keeping its id.</summary>
         [Fact]
         public void MailHeaderPropertiesMapping_WithoutAddresses_ReadsWithChilkat()
         {
@@ -186,12 +186,12 @@ namespace Tests
             Assert.Same(id, manipulator.m_objMail.m_objMailID);
         }
 
-        /// <summary>M5: the .msg of M3 read back into a Mail.</summary>
+        /// <summary>A .msg written by convertEmailItemToMsg read back into a Mail.</summary>
         [Fact]
         public void MailHeaderPropertyMapping_MSG_ReadsTheMsgBack()
         {
             Mail mail = NewMail("Quarterly report");
-            string msg = Path.Combine(m_tmp, "m5.msg");
+            string msg = Path.Combine(m_tmp, "roundtrip.msg");
             Assert.True(new MailManipulator().convertEmailItemToMsg(ref mail, msg, m_tmp));
             Mail read = ReadMsg(msg);
             Assert.Equal("Quarterly report", read.Subject);
@@ -206,7 +206,7 @@ namespace Tests
             Assert.Equal("numbers", Encoding.ASCII.GetString(atts[2].AsArray));
         }
 
-        /// <summary>M6: the English text of a weekly and of a monthly recurrence.</summary>
+        /// <summary>The English text of a weekly and of a monthly recurrence.</summary>
         [Fact]
         public void SetRecurrenceString_DescribesWeeklyAndMonthly()
         {
@@ -221,7 +221,7 @@ namespace Tests
             Assert.Equal("Occurs day 15 of every 2 months effective " + start.ToShortDateString() + " until " + until.ToShortDateString() + times, monthly.RecurrenceString);
         }
 
-        /// <summary>M6: a yearly "Nth weekday of a month" recurrence, as H5 decodes it (the week in WeekEnum), names the week.</summary>
+        /// <summary>A yearly "Nth weekday of a month" recurrence, as the reader helper's setRecuurence decodes it (the week in WeekEnum), names the week.</summary>
         [Fact]
         public void SetRecurrenceString_YearlyWeekdayNamesTheWeek()
         {
@@ -232,7 +232,7 @@ namespace Tests
             Assert.Contains("Monday of March effective", yearly.RecurrenceString);
         }
 
-        /// <summary>M7: equal mails give the same MD5, a changed field another.</summary>
+        /// <summary>Equal mails give the same MD5, a changed field another.</summary>
         [Fact]
         public void GetMD5Value_FollowsTheIdentifyingFields()
         {
@@ -244,7 +244,7 @@ namespace Tests
         }
 
         /// <summary>
-        /// Slips 1-3: an RTF-only mail keeps its converted body. A cut-off RTF is refused by the Itenso parser but read
+        /// An RTF-only mail keeps its converted body. A cut-off RTF is refused by the Itenso parser but read
         /// by the Aspose conversion (Chilkat path: its HTML is the EML's body) and by RichTextBox (MSG: its text is the
         /// body); the MailBee path writes the converted HTML as HTML, not as plain text.
         /// </summary>
@@ -252,7 +252,7 @@ namespace Tests
         public void RtfOnlyMail_EachWriterKeepsTheConvertedBody()
         {
             Mail chilkat = RtfMail(CutOffRtf), mailBee = RtfMail(@"{\rtf1\ansi Hello \b bold\b0\par}"), outlook = RtfMail(CutOffRtf);
-            string eml1 = Path.Combine(m_tmp, "s1.eml"), eml2 = Path.Combine(m_tmp, "s2.eml"), msg3 = Path.Combine(m_tmp, "s3.msg");
+            string eml1 = Path.Combine(m_tmp, "rtf-chilkat.eml"), eml2 = Path.Combine(m_tmp, "rtf-mailbee.eml"), msg3 = Path.Combine(m_tmp, "rtf.msg");
             MailManipulator manipulator = new MailManipulator();
             Assert.True(manipulator.convertEmailItemToEml(ref chilkat, eml1, m_tmp));
             Assert.True(manipulator.convertEmailItemToEml(ref mailBee, eml2, m_tmp, false));
@@ -264,7 +264,7 @@ namespace Tests
             Assert.Contains("Hello truncated", ReadMsg(msg3).Body ?? "");
         }
 
-        /// <summary>Slips 8 and 10: X-Mailer is read from X-Mailer; "exclude specific" leaves the named extensions unread.</summary>
+        /// <summary>X-Mailer is read from X-Mailer; "exclude specific" leaves the named extensions unread.</summary>
         [Fact]
         public void MailHeaderPropertiesMapping_KeepsXMailerAndFiltersExtensions()
         {

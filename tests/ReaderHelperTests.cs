@@ -10,7 +10,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// H1-H5: the reader helper (007) through its public calls.
+    /// The reader helper (SysReader2Helper) through its public calls.
     /// </summary>
     public class ReaderHelperTests : IDisposable
     {
@@ -22,9 +22,9 @@ namespace Tests
             Directory.Delete(m_tmp, true);
         }
 
-        /// <summary>H1: an .ics file with the appointment's subject, start and end, in a folder it creates.</summary>
+        /// <summary>An .ics file with the appointment's subject, start and end, in a folder it creates.</summary>
         [Fact]
-        public void H1_CreateIcsFile_WritesTheAppointmentAsICalendar()
+        public void CreateIcsFile_WritesTheAppointmentAsICalendar()
         {
             string dir = Path.Combine(m_tmp, "ics");
             AppointmentItem appt = new AppointmentItem { Subject = "Review, plan; budget", Start = new DateTime(2020, 3, 15, 9, 30, 0), End = new DateTime(2020, 3, 15, 10, 45, 0) };
@@ -44,9 +44,9 @@ namespace Tests
             Assert.Contains("SUMMARY:Review\\, plan\\; budget", lines);
         }
 
-        /// <summary>H1: a recurring appointment, its recurrence decoded by H5, keeps its recurrence as one RRULE line.</summary>
+        /// <summary>A recurring appointment, its recurrence decoded by setRecuurence, keeps its recurrence as one RRULE line.</summary>
         [Fact]
-        public void H1_CreateIcsFile_WritesTheRecurrenceRule()
+        public void CreateIcsFile_WritesTheRecurrenceRule()
         {
             // every 2 weeks on Monday, Wednesday and Friday, 5 times
             AppointmentItem appt = Recurring(2, RecurrenceBlob(0x200B, 1, 2, new[] { 0x02 | 0x08 | 0x20 }, 0x2022, 5));
@@ -61,9 +61,9 @@ namespace Tests
             Assert.Contains("RRULE:FREQ=WEEKLY;INTERVAL=2;COUNT=5;BYDAY=MO,WE,FR", File.ReadAllLines(appt.ICSPath));
         }
 
-        /// <summary>H2: nothing ticked scans mail only; "all" scans every kind; otherwise the ticked kinds, tasks too.</summary>
+        /// <summary>Nothing ticked scans mail only; "all" scans every kind; otherwise the ticked kinds, tasks too.</summary>
         [Fact]
-        public void H2_GetScanObject_ScansTheTickedKinds()
+        public void GetScanObject_ScansTheTickedKinds()
         {
             scanObject scan = null;
             m_helper.GetScanObject(null, ref scan);
@@ -81,10 +81,10 @@ namespace Tests
             return new[] { p_scan.m_bMail, p_scan.m_bCalendar, p_scan.m_bContact, p_scan.m_bTask, p_scan.m_bJournal, p_scan.m_bNote, p_scan.m_bDistList };
         }
 
-        /// <summary>H3: an item dated inside its kind's range is kept, one outside dropped (the EML reader's mails too);
+        /// <summary>An item dated inside its kind's range is kept, one outside dropped (the EML reader's mails too);
         /// the date is the received time, else the sent time; a range with no bound keeps everything.</summary>
         [Fact]
-        public void H3_ApplyFilter_KeepsOnlyItemsInsideTheDateRange()
+        public void ApplyFilter_KeepsOnlyItemsInsideTheDateRange()
         {
             DateTime from = new DateTime(2020, 1, 1), to = new DateTime(2020, 12, 31), inside = new DateTime(2020, 6, 1), outside = new DateTime(2015, 6, 1);
             GetParams p = new GetParams { ObjectFilter = new ObjectFilterOptions { ObjDateMailFrom = from, ObjDateMailTo = to, ObjDateCalFrom = from, ObjDateCalTo = to, ObjDateTaskFrom = from, ObjDateTaskTo = to } };
@@ -111,9 +111,9 @@ namespace Tests
             return fromTrue;
         }
 
-        /// <summary>H4: the zone name after the "(UTC...)" label, and the offset without its colon (+0000 for "(UTC)").</summary>
+        /// <summary>The zone name after the "(UTC...)" label, and the offset without its colon (+0000 for "(UTC)").</summary>
         [Fact]
-        public void H4_SetTimeZone_SplitsNameAndOffset()
+        public void SetTimeZone_SplitsNameAndOffset()
         {
             AppointmentItem appt = new AppointmentItem { TimeZone = "(UTC+05:30) Chennai, Kolkata, Mumbai, New Delhi" };
 
@@ -128,11 +128,11 @@ namespace Tests
             Assert.Equal(new[] { "Dublin, Edinburgh, Lisbon, London", "+0000", "+0000" }, new[] { utc.TimeZone, utc.StartTimeZoneOffset, utc.EndTimeZoneOffset });
         }
 
-        /// <summary>H5: daily, weekly, monthly and yearly MS-OXOCAL recurrence blobs decoded into the appointment's
+        /// <summary>Daily, weekly, monthly and yearly MS-OXOCAL recurrence blobs decoded into the appointment's
         /// Recurrence, with its start and end taken from the clip dates (the yearly month from the start's date,
         /// whatever the culture).</summary>
         [Fact]
-        public void H5_SetRecurrence_DecodesTheRecurrencePatterns()
+        public void SetRecurrence_DecodesTheRecurrencePatterns()
         {
             // every 2 days, 10 times, until the clip end
             AppointmentItem daily = Recurring(1, RecurrenceBlob(0x200A, 0, 2 * 1440, new int[0], 0x2022, 10));

@@ -18,7 +18,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// P1, P2, P4: the program's start and the wizard's window (008). The start reads the licence beside the
+    /// The program's start and the wizard's window (MailMigrationWizard). The start reads the licence beside the
     /// licence library, so these tests share the licence tests' collection. No test closes the main window:
     /// closing it ends the process (FormClosing), so the windows are only disposed.
     /// </summary>
